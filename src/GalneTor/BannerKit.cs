@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace GalneTor
+{
+    [ExecuteInEditMode]
+    public class BannerKit : MonoBehaviour
+    {
+        // Use this for initialization
+        void Awake()
+        {
+            gameObject.SetActive(GameKit.isEdior);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace GalneTor
+{
+    public class BaseController : MonoBehaviour
+    {
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+namespace GalneTor
+{
+    public class LayerLayout
+    {
+	}
+}

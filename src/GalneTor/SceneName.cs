@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace GalneTor
+{
+    public class SceneName : Singleton<SceneName> {
+		
+        private SceneName()
+        {
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using UnityEngine;
+using System.Collections;
+using GalneTor;
+using DG.Tweening;
+using UnityEngine.Events;
+
+public class MakeupManager : GamePageManager {
+	// 方便访问
+	public static MakeupManager Instance;
+
+	[Space]
+	public MakeupStoryController	storyController;
+	public MakeupViewController		viewController;
+	public MakeupUIController		uiController;
+	public MakeupModel				modelController;
+
+	[Space]
+	public bool showMenuInStoryView = true;
+
+	void Awake () {
+		Instance = this;
+	}
+
+	protected override void Init(){
+	}
+
+	protected override void OnLoadingRemoved(){
+		if(!GameKit.DEBUG.BUILD_RAW_APK){
+			ModuleManager.Instance.EnterModule(GameKit.STUDIONAME + "core_makeup", false);
+		}
+
+		if (GameKit.DEBUG.NO_STORY_BOARD) {
+			OnModuleStart ();
+		} 
+		else {
+			StoryBoardPopup popup = StoryBoardPopup.ShowStoyBoard(
+				"storyboard/1.png", "storyboard/text.png", "storyboard/1", 3f);
+			popup.onCloseEvent.AddListener(()=>{
+				OnModuleStart ();
+			});
+		}
+	}
+
+	public void OnModuleStart(){
+		if (GameKit.DEBUG.NO_STORY) {
+			OnViewStart ();
+		}
+		else {
+			BlockLayer.Show("BlockLayer2");
+
+			storyController.OnPreloaded += ()=>{
+				BlockLayer.Remove();
+				storyController.Init();
+				OnStoryStart();
+			};
+			storyController.StartPreLoad();	
+		}
+	}
+
+	public void OnStoryStart(){
+		uiController.OnExit();	
+		viewController.OnExit();	
+		storyController.OnEnter();
+	}
+	public void OnViewStart(){
+		storyController.OnExit();	
+		uiController.OnEnter();	
+		viewController.OnEnter();
+	}
+
+	public void OnStoryEnd(){
+		OnViewStart();
+	}
+
+	public void OnViewEnd(){
+		OnModuleEnd();
+	}
+
+	public void OnModuleEnd(){
+		StartCoroutine(ShowLevelComplete());
+	}
+
+	IEnumerator ShowLevelComplete() {
+		// 解锁关卡
+		int nextLevel = 2;
+		if (UnlockManager.instance.GetUnlockMapLevel () < nextLevel) {
+			GameData.SharedData ["UnlockedMap"] = nextLevel;
+			UnlockManager.instance.SetMapLevel (nextLevel);
+		}
+		UnlockManager.instance.SaveLvCompleteCount ();
+
+		AudioManager.Instance.PlaySoundEffect("UI/MagicWand", 1, 0);
+		levelfinishParticle.Play();
+
+		// 阻挡层，拦截误操作
+		BlockLayer.Show("BlockLayer2");
+
+		yield return new WaitForSeconds(2f);
+
+		// 解开所有阻挡层
+		BlockLayer.Remove();
+
+		// 显示提示框
+		BasePopUp.Show<PresentPopupController>("PresentPopup");
+	}
+
+	protected override void OnUnlockContents(){
+		Debug.Log ("OnUnlockContents");
+		uiController.UnlockAllSidebarTool();
+	}
+
+	protected override void OnUnlockLevels(){
+		Debug.Log ("OnUnlockLevels");
+		uiController.UnlockAllBenchTool();
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class ZeroViewController : BaseView {
+}
