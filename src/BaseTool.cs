@@ -124,7 +124,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
 
 	public void SetUnlocked()
 	{
-		if( adUnlockSprite != null && m_lockImg )
+		if( m_lockImg )
 		{
 			Destroy(m_lockImg.gameObject);
 			m_lockImg = null;
@@ -157,12 +157,12 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
 	public void SetLocked()
 	{
 		
-		if( adUnlockSprite != null && m_lockImg == null )
+		if( (lockType == LockType.Iap ? iapUnlockSprite : adUnlockSprite) != null && m_lockImg == null )
 		{
 			GameObject trapLockImg = new GameObject ("lockImg");
 			m_lockImg = trapLockImg.AddComponent<Image> ();
             m_lockImg.raycastTarget = false;
-			m_lockImg.sprite = adUnlockSprite;
+			m_lockImg.sprite = lockType == LockType.Iap ? iapUnlockSprite : adUnlockSprite;
             if ( !string.IsNullOrEmpty(groupId) )
             {
                 m_lockImg.rectTransform.SetParent(transform.parent);
@@ -299,6 +299,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
         m_drag = GetComponent<UGUIDrag>();
         if (m_drag != null)
         {
+            m_drag.DragValidCheckEvent += this.DragValidCheck;
             m_drag.OnBeginDragAction += this.OnDragToolBegin;
             m_drag.OnEndDragAction += this.OnDragToolEnd;
             m_drag.OnDragAction += this.OnDragTool;

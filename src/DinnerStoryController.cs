@@ -169,7 +169,7 @@ public class DinnerStoryController : BaseStoryView
     {
         string[] strAnims = new string[] {"kan shouji", "smile", "smile2", "talk"};
         int index = Random.Range (0, 100);
-        bool noChange = (index % strAnims.Length + 1 == 0) ? true : false;
+        bool noChange = (index % (strAnims.Length + 1) == 0) ? true : false;
         index = index % strAnims.Length;
         if (!noChange) {
             talkPlayer.PlayAnimation (strAnims [index], 0f, true);

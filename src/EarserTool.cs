@@ -19,7 +19,6 @@ public class EarserTool : BaseTool
         {
             dragingParticle.Play();
         }
-        m_OnToolStart.Invoke();
     }
     protected override void OnDragTool(UGUIDrag drag, UnityEngine.EventSystems.PointerEventData eventData)
     {
@@ -50,7 +49,6 @@ public class EarserTool : BaseTool
                 canvasPainter.EndDraw();
             }
         }
-        m_OnToolEnd.Invoke();
     }
 
     protected override void OnDragToolTweenOver(UGUIDrag drag)

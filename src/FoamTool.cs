@@ -68,6 +68,7 @@ public class FoamTool : BaseTool
     protected override void OnDragTool(UGUIDrag drag, UnityEngine.EventSystems.PointerEventData eventData)
     {
         base.OnDragTool(drag, eventData);
+        currentTool = this;
         AddFoam(drag.triggerPos.position);
     }
     public override void ResetStatus()

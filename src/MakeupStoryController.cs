@@ -35,7 +35,7 @@ public class MakeupStoryController : BaseStoryView {
 	{
 		yield return new WaitForSeconds(0);
 		talkPlayer.kitModel.MoveIn();
-		yield return talkPlayer.kitModel.duration;
+		yield return new WaitForSeconds(talkPlayer.kitModel.duration);
 		yield return new WaitForSeconds(0.5f);
 
 		talkPlayer.animModel.timeScale = 0.9f;

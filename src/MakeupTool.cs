@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MakeupTool : BaseTool
+public class MakeupTool : ScribbleTool
 {
     [Space]
     [Header("Makeup Tool")]
@@ -99,7 +99,6 @@ public class MakeupTool : BaseTool
             painterCanvas2.penMat.SetFloat("_Cutoff", 0.99f);
         }
         CreateTempPainter();
-        m_OnToolStart.Invoke();
     }
 
     protected virtual void CreateTempPainter()
@@ -220,7 +219,6 @@ public class MakeupTool : BaseTool
             m_tempPainterCanvas2 = null;
         }
 
-        m_OnToolEnd.Invoke();
     }
 
 }

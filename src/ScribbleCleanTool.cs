@@ -33,7 +33,6 @@ public class ScribbleCleanTool : BaseTool
             }
         }
         ScribbleTool.DisableCurrentScribbleTool();
-        m_OnToolStart.Invoke();
     }
     protected override void OnDragTool(UGUIDrag drag, UnityEngine.EventSystems.PointerEventData eventData)
     {
@@ -75,7 +74,6 @@ public class ScribbleCleanTool : BaseTool
             }
         }
 
-        m_OnToolEnd.Invoke();
 
         if (check)
         {

@@ -68,7 +68,7 @@ namespace GalneTor
         {
             sortingOrder = int.MinValue;
 
-            TextAsset content = null;
+            TextAsset content = System.IO.File.Exists(file) ? new TextAsset(System.IO.File.ReadAllText(file)) : null;
             if (null == content)
             {
                 Debug.LogWarningFormat("Load file [{0}] error!", file); return;
@@ -190,6 +190,12 @@ namespace GalneTor
             string pathNoSpace = folderImages + item.noSpaceName;
             string fileName = pathNoSpace + ".png";
             Sprite sp = null;
+            if (System.IO.File.Exists(fileName))
+            {
+                Texture2D tex = new Texture2D(2, 2);
+                tex.LoadImage(System.IO.File.ReadAllBytes(fileName));
+                sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f), referencePixelsPerUnit);
+            }
             return sp;
         }
 
