@@ -1,0 +1,122 @@
+// Stand-in for UnityEngine.Collider2D, BoxCollider2D, CircleCollider2D and PolygonCollider2D: shapes in the
+// object's local space (offset, size, radius, points), tested against world points through the Transform.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public abstract class Collider2D : Behaviour
+    {
+        public Vector2 offset;
+        public bool isTrigger;
+
+        /// <summary>True when the world point lies inside the shape (the object's enabled state is not checked).</summary>
+        public abstract bool OverlapPoint(Vector2 point);
+
+        /// <summary>The shape as a closed world-space polygon (circles give none).</summary>
+        internal abstract List<Vector2> WorldPolygon();
+
+        internal Vector2 World(Vector2 local) => transform.TransformPoint(new Vector3(local.x, local.y, 0));
+        internal Vector2 Local(Vector2 world)
+        {
+            var l = transform.InverseTransformPoint(new Vector3(world.x, world.y, transform.position.z));
+            return new Vector2(l.x, l.y);
+        }
+
+        // Size of the attached sprite in local units, for shapes added at run time (Unity fits them to the sprite).
+        internal bool SpriteBounds(out Bounds b)
+        {
+            var sr = GetComponent<SpriteRenderer>();
+            b = sr != null && sr.sprite != null ? sr.sprite.bounds : default;
+            return sr != null && sr.sprite != null;
+        }
+
+        internal static bool InPolygon(List<Vector2> poly, Vector2 p)
+        {
+            bool inside = false;
+            for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
+            {
+                Vector2 a = poly[i], b = poly[j];
+                if ((a.y > p.y) != (b.y > p.y) && p.x < (b.x - a.x) * (p.y - a.y) / (b.y - a.y) + a.x) inside = !inside;
+            }
+            return inside;
+        }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        [SerializeField] Vector2 m_Size = Vector2.one;
+        [SerializeField] bool m_Fitted;
+
+        /// <summary>Local size; a box never given one fits the sprite of its SpriteRenderer, as when Unity adds it.</summary>
+        public Vector2 size
+        {
+            get { Fit(); return m_Size; }
+            set { m_Size = value; m_Fitted = true; }
+        }
+
+        void Fit()
+        {
+            if (m_Fitted) return;
+            if (SpriteBounds(out var b)) { m_Size = new Vector2(b.size.x, b.size.y); offset = new Vector2(b.center.x, b.center.y); }
+            m_Fitted = true;
+        }
+
+        public override bool OverlapPoint(Vector2 point)
+        {
+            var s = size;
+            var l = Local(point) - offset;
+            return Mathf.Abs(l.x) <= s.x / 2 && Mathf.Abs(l.y) <= s.y / 2;
+        }
+
+        internal override List<Vector2> WorldPolygon()
+        {
+            var h = size / 2;
+            return new List<Vector2> {
+                World(offset + new Vector2(-h.x, -h.y)), World(offset + new Vector2(h.x, -h.y)),
+                World(offset + new Vector2(h.x, h.y)), World(offset + new Vector2(-h.x, h.y)) };
+        }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+
+        internal Vector2 worldCenter => World(offset);
+        internal float worldRadius
+        {
+            get { var s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); }
+        }
+
+        public override bool OverlapPoint(Vector2 point) => (point - worldCenter).sqrMagnitude <= worldRadius * worldRadius;
+        internal override List<Vector2> WorldPolygon() => null;
+    }
+
+    public class PolygonCollider2D : Collider2D
+    {
+        [SerializeField] Vector2[] m_Points;
+
+        /// <summary>Local points; a polygon never given any is the sprite's rectangle (else a unit square).</summary>
+        public Vector2[] points
+        {
+            get
+            {
+                if (m_Points == null)
+                {
+                    Bounds b = SpriteBounds(out var sb) ? sb : new Bounds(Vector3.zero, Vector3.one);
+                    m_Points = new[] { new Vector2(b.min.x, b.min.y), new Vector2(b.max.x, b.min.y), new Vector2(b.max.x, b.max.y), new Vector2(b.min.x, b.max.y) };
+                }
+                return m_Points;
+            }
+            set => m_Points = value;
+        }
+
+        public override bool OverlapPoint(Vector2 point) => InPolygon(WorldPolygon(), point);
+
+        internal override List<Vector2> WorldPolygon()
+        {
+            var list = new List<Vector2>();
+            foreach (var p in points) list.Add(World(offset + p));
+            return list;
+        }
+    }
+}

@@ -1,0 +1,80 @@
+// Stand-in for UnityEngine.Renderer, SpriteRenderer, MeshRenderer and MeshFilter: they hold what they would draw.
+// Nothing is drawn headless.
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        [SerializeField] bool m_Enabled = true;
+        [SerializeField] Material m_Material;
+        bool m_OwnMaterial;                    // material was instanced for this renderer (not copied on Instantiate)
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
+
+        public Material sharedMaterial
+        {
+            get { if (m_Material == null) m_Material = DefaultMaterial(); return m_Material; }
+            set { m_Material = value; m_OwnMaterial = false; }
+        }
+
+        /// <summary>As in Unity, the first read makes a copy of the shared material that only this renderer uses.</summary>
+        public Material material
+        {
+            get
+            {
+                if (!m_OwnMaterial)
+                {
+                    var src = sharedMaterial;
+                    m_Material = new Material(src) { name = src.name + " (Instance)" };
+                    m_OwnMaterial = true;
+                }
+                return m_Material;
+            }
+            set { m_Material = value; m_OwnMaterial = true; }
+        }
+
+        internal virtual Material DefaultMaterial() => new Material(Shader.Find("Standard")) { name = "Default-Material" };
+
+        /// <summary>World-space bounds (rotation ignored).</summary>
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+
+        internal Bounds ToWorld(Bounds local)
+        {
+            var s = transform.lossyScale;
+            var c = transform.position + Vector3.Scale(local.center, s);
+            var size = Vector3.Scale(local.size, s);
+            return new Bounds(c, new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
+        }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+
+        internal override Material DefaultMaterial() => new Material(Shader.Find("Sprites/Default")) { name = "Sprites-Default" };
+        public override Bounds bounds => sprite != null ? ToWorld(sprite.bounds) : base.bounds;
+    }
+
+    public class MeshRenderer : Renderer
+    {
+        public override Bounds bounds
+        {
+            get
+            {
+                var mf = GetComponent<MeshFilter>();
+                return mf != null && mf.sharedMesh != null ? ToWorld(mf.sharedMesh.bounds) : base.bounds;
+            }
+        }
+    }
+
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+        /// <summary>The mesh (made empty on first read when there is none).</summary>
+        public Mesh mesh { get { if (sharedMesh == null) sharedMesh = new Mesh(); return sharedMesh; } set => sharedMesh = value; }
+    }
+}
