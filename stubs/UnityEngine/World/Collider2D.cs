@@ -23,11 +23,10 @@ namespace UnityEngine
         }
 
         // Size of the attached sprite in local units, for shapes added at run time (Unity fits them to the sprite).
-        internal bool SpriteBounds(out Bounds b)
+        internal Sprite FitSprite()
         {
             var sr = GetComponent<SpriteRenderer>();
-            b = sr != null && sr.sprite != null ? sr.sprite.bounds : default;
-            return sr != null && sr.sprite != null;
+            return sr != null ? sr.sprite : null;
         }
 
         internal static bool InPolygon(List<Vector2> poly, Vector2 p)
@@ -57,7 +56,8 @@ namespace UnityEngine
         void Fit()
         {
             if (m_Fitted) return;
-            if (SpriteBounds(out var b)) { m_Size = new Vector2(b.size.x, b.size.y); offset = new Vector2(b.center.x, b.center.y); }
+            var sp = FitSprite();
+            if (sp != null) { m_Size = sp.localSize; offset = sp.localCenter; }
             m_Fitted = true;
         }
 
@@ -102,8 +102,9 @@ namespace UnityEngine
             {
                 if (m_Points == null)
                 {
-                    Bounds b = SpriteBounds(out var sb) ? sb : new Bounds(Vector3.zero, Vector3.one);
-                    m_Points = new[] { new Vector2(b.min.x, b.min.y), new Vector2(b.max.x, b.min.y), new Vector2(b.max.x, b.max.y), new Vector2(b.min.x, b.max.y) };
+                    var sp = FitSprite();
+                    Vector2 c = sp != null ? sp.localCenter : Vector2.zero, h = (sp != null ? sp.localSize : Vector2.one) / 2;
+                    m_Points = new[] { c - h, c + new Vector2(h.x, -h.y), c + h, c + new Vector2(-h.x, h.y) };
                 }
                 return m_Points;
             }

@@ -7,6 +7,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
+        static RenderTexture() { Host.OnReset += () => active = null; }
         public int depth;
 
         /// <summary>Blank placeholder.</summary>

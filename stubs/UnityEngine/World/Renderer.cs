@@ -36,17 +36,6 @@ namespace UnityEngine
         }
 
         internal virtual Material DefaultMaterial() => new Material(Shader.Find("Standard")) { name = "Default-Material" };
-
-        /// <summary>World-space bounds (rotation ignored).</summary>
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-
-        internal Bounds ToWorld(Bounds local)
-        {
-            var s = transform.lossyScale;
-            var c = transform.position + Vector3.Scale(local.center, s);
-            var size = Vector3.Scale(local.size, s);
-            return new Bounds(c, new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
-        }
     }
 
     public class SpriteRenderer : Renderer
@@ -56,20 +45,9 @@ namespace UnityEngine
         public bool flipX, flipY;
 
         internal override Material DefaultMaterial() => new Material(Shader.Find("Sprites/Default")) { name = "Sprites-Default" };
-        public override Bounds bounds => sprite != null ? ToWorld(sprite.bounds) : base.bounds;
     }
 
-    public class MeshRenderer : Renderer
-    {
-        public override Bounds bounds
-        {
-            get
-            {
-                var mf = GetComponent<MeshFilter>();
-                return mf != null && mf.sharedMesh != null ? ToWorld(mf.sharedMesh.bounds) : base.bounds;
-            }
-        }
-    }
+    public class MeshRenderer : Renderer { }
 
     public class MeshFilter : Component
     {

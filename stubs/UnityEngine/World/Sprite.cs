@@ -37,15 +37,8 @@ namespace UnityEngine
         public Vector2 pivot => m_Pivot;
         public float pixelsPerUnit => m_PixelsPerUnit;
 
-        /// <summary>Local-space bounds: rect size in units, centred so the pivot sits at the origin.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                var size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0);
-                var center = new Vector3((m_Rect.width / 2 - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height / 2 - m_Pivot.y) / m_PixelsPerUnit, 0);
-                return new Bounds(center, size);
-            }
-        }
+        // Local-space size and centre in units, the pivot at the origin (what a collider added at run time fits to).
+        internal Vector2 localSize => new Vector2(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit);
+        internal Vector2 localCenter => new Vector2((m_Rect.width / 2 - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height / 2 - m_Pivot.y) / m_PixelsPerUnit);
     }
 }
