@@ -41,6 +41,5 @@ namespace UnityEngine
         public Color GetColor(string name) => m_Colors.TryGetValue(name, out var v) ? v : Color.clear;
         public void SetTexture(string name, Texture value) => m_Textures[name] = value;
         public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out var v) ? v : null;
-        public bool HasProperty(string name) => m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Textures.ContainsKey(name);
     }
 }

@@ -6,12 +6,11 @@ namespace UnityEngine
         public Vector3[] vertices = new Vector3[0];
         public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
-        public Color[] colors = new Color[0];
 
         /// <summary>Blank placeholder: an empty mesh.</summary>
         public Mesh() { }
 
-        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; colors = new Color[0]; }
+        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
         public void RecalculateBounds() { }   // no bounds are kept
         public void RecalculateNormals() { }  // no lighting headless
     }

@@ -92,8 +92,6 @@ namespace UnityEngine
         /// <summary>Unity uploads to the GPU here; the pixels are already live.</summary>
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
-        public bool Resize(int width, int height) { Allocate(width, height, Color.clear); return true; }
-
         /// <summary>Copies a rectangle of RenderTexture.active (the screen when none: nothing is drawn there, so black).</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
