@@ -1,6 +1,6 @@
 // Stands in for the helper library's AudioManager: a singleton that plays sound effects and music from Resources
 // paths or clips. Headless nothing sounds: it records what plays (`effects`, `musics`), what is still playing
-// (`playing`) and what was stopped (`stopped`).
+// (`playing`: loops until stopped, the rest until their clip's length has passed) and what was stopped (`stopped`).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,6 +14,7 @@ public class AudioManager : MonoBehaviour
         public float delay;     // effects only
         public bool isLoop;     // music only
         public string guid;     // music only
+        internal float end;     // when a music that does not loop ends (unscaled time)
     }
 
     static AudioManager instance;
@@ -57,18 +58,30 @@ public class AudioManager : MonoBehaviour
         PlaySoundEffect(clip.name, volume, delay);
     }
 
-    // Returns the id StopMusicByGUID takes. Not looped, it plays once; it stays in `playing` until stopped.
+    // Returns the id StopMusicByGUID takes. Not looped, it plays once.
     public string PlayMusic(string path, float volume = 1f, bool isLoop = false, bool dontDestroy = false)
     {
+        AudioClip clip = string.IsNullOrEmpty(path) ? null : Resources.Load<AudioClip>(path);
+        return Play(path, clip, volume, isLoop);
+    }
+
+    public string PlayMusic(AudioClip clip, float volume = 1f, bool isLoop = false, bool dontDestroy = false)
+    {
+        return Play(clip.name, clip, volume, isLoop);
+    }
+
+    string Play(string path, AudioClip clip, float volume, bool isLoop)
+    {
         Sound s = new Sound { path = path, volume = volume, isLoop = isLoop, guid = Guid.NewGuid().ToString() };
+        s.end = Time.realtimeSinceStartup + (clip != null ? clip.length : 0f);
         musics.Add(s);
         playing.Add(s);
         return s.guid;
     }
 
-    public string PlayMusic(AudioClip clip, float volume = 1f, bool isLoop = false, bool dontDestroy = false)
+    void Update()
     {
-        return PlayMusic(clip.name, volume, isLoop, dontDestroy);
+        playing.RemoveAll(s => !s.isLoop && Time.realtimeSinceStartup >= s.end);
     }
 
     public void StopMusicByGUID(string guid)
