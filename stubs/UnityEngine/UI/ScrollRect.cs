@@ -26,7 +26,7 @@ namespace UnityEngine.UI
             if (content == null) return false;
             Rect view = View.rect, c = content.rect;
             float viewMin = axis == 0 ? view.xMin : view.yMin, viewSize = axis == 0 ? view.width : view.height;
-            float cMin = (axis == 0 ? content.localPosition.x + c.xMin : content.localPosition.y + c.yMin);
+            float cMin = axis == 0 ? content.localPosition.x + c.xMin : content.localPosition.y + c.yMin;
             hidden = (axis == 0 ? c.width : c.height) - viewSize;
             offset = viewMin - cMin;
             return hidden > 0f;
