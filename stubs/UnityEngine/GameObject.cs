@@ -66,6 +66,7 @@ namespace UnityEngine
             if (Type.GetType("UnityEngine.EventSystems.UIBehaviour") is Type ui && ui.IsAssignableFrom(type)) UseRectTransform();
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
+            Cloner.InitSerialized(c);
             m_components.Add(c);
             if (activeInHierarchy) Host.Activate(c);
             return c;

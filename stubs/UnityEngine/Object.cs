@@ -112,6 +112,25 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>As Unity's serializer does for a new component: serialized strings, arrays, lists and
+        /// [Serializable] classes are never null.</summary>
+        internal static void InitSerialized(Component c)
+        {
+            for (var t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (Serialized(f) && f.GetValue(c) == null) f.SetValue(c, Fresh(f.FieldType));
+        }
+
+        static object Fresh(Type type)
+        {
+            if (type == typeof(string)) return "";
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
+            return null;
+        }
+
         static bool Serialized(FieldInfo f) =>
             !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
