@@ -10,7 +10,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad, InQuart, OutQuart, InOutQuart, InExpo, OutExpo, InBack, OutBack, InOutBack, OutBounce }
+    public enum Ease { Linear, OutSine, InOutSine, OutQuad, InQuart, OutQuart, InOutQuart, InExpo, OutExpo, InBack, OutBack, InOutBack, OutBounce }
     public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd }
 
@@ -97,7 +97,6 @@ namespace DG.Tweening
             switch (e)
             {
                 case Ease.Linear: return x;
-                case Ease.InSine: return 1 - (float)Math.Cos(x * Math.PI / 2);
                 case Ease.OutSine: return (float)Math.Sin(x * Math.PI / 2);
                 case Ease.InOutSine: return -((float)Math.Cos(Math.PI * x) - 1) / 2;
                 case Ease.OutQuad: return 1 - (1 - x) * (1 - x);
