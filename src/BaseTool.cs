@@ -6,7 +6,7 @@ using UnityEngine.Assertions;
 using UnityEngine.UI;
 using DG.Tweening;
 using GalneTor;
-using GalneTor.GameKit;
+using static GalneTor.GameKit;
 /// <summary>
 /// 工具抽象基类
 /// </summary>
