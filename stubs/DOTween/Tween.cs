@@ -255,7 +255,7 @@ namespace DG.Tweening
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T Play<T>(this T t) where T : Tween => t; // tweens play as soon as they are made
-        public static void Kill(this Tween t, bool complete = false) => t.DoKill(complete);
+        public static void Kill(this Tween t, bool complete = false) => t?.DoKill(complete);
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
     }
 }
