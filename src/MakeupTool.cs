@@ -218,7 +218,6 @@ public class MakeupTool : ScribbleTool
             DestroyImmediate(m_tempPainterCanvas2.gameObject);
             m_tempPainterCanvas2 = null;
         }
-
     }
 
 }

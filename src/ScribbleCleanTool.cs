@@ -74,7 +74,6 @@ public class ScribbleCleanTool : BaseTool
             }
         }
 
-
         if (check)
         {
             check.EndDraw();
