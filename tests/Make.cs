@@ -1,0 +1,87 @@
+// The host's part: builds scene objects and prefabs as a scene would hold them (shared by the tests and the example).
+using System;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>Builds what a scene or a prefab holds.</summary>
+public static class Make
+{
+	public static GameObject Go(string name, Transform parent = null, bool ui = false)
+	{
+		var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	public static T Add<T>(string name = null, Transform parent = null) where T : Component =>
+		Go(name ?? typeof(T).Name, parent).AddComponent<T>();
+
+	/// <summary>The UI root: tagged "Canvas", rendered by the main camera so UI and world share one space.</summary>
+	public static Transform Canvas()
+	{
+		var cam = UnityEngine.Camera.main ?? Camera();
+		var canvas = Add<Canvas>("Canvas");
+		canvas.tag = "Canvas";
+		canvas.renderMode = RenderMode.ScreenSpaceCamera;
+		canvas.worldCamera = cam;
+		return canvas.transform;
+	}
+
+	public static Camera Camera()
+	{
+		var cam = Add<Camera>("Main Camera");
+		cam.tag = "MainCamera";
+		cam.orthographic = true;
+		cam.transform.position = new Vector3(0, 0, -10);
+		return cam;
+	}
+
+	/// <summary>Registers a prefab for Resources.Load(path): built off-scene, so no lifecycle runs on it.</summary>
+	public static T Prefab<T>(string path, Action<T> setup = null, int depth = 0) where T : Component
+	{
+		T c = null;
+		Host.Prefab(path, () => { c = Build(path, null, setup, depth); return c.gameObject; });
+		return c;
+	}
+
+	/// <summary>
+	/// A component on a new object, with its setup run and its still-empty references filled with blank objects
+	/// (children of their own, as a scene holds them) down to the given depth, before Awake runs.
+	/// </summary>
+	public static T Build<T>(string name = null, Transform parent = null, Action<T> setup = null, int depth = 1) where T : Component
+	{
+		var go = Go(name ?? typeof(T).Name, parent);
+		go.SetActive(false);
+		var c = go.AddComponent<T>();
+		setup?.Invoke(c);
+		Fill(c, depth);
+		go.SetActive(true);
+		return c;
+	}
+
+	/// <summary>Fills the component's empty serialized references with blank objects.</summary>
+	public static void Fill(Component c, int depth)
+	{
+		if (depth <= 0) return;
+		for (var t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsStatic) continue;
+				var ft = f.FieldType;
+				if (!typeof(UnityEngine.Object).IsAssignableFrom(ft) || (UnityEngine.Object)f.GetValue(c) != null) continue;
+				object v = null;
+				if (ft == typeof(GameObject)) v = Go(f.Name, c.transform);
+				else if (ft == typeof(Transform)) v = Go(f.Name, c.transform).transform;
+				else if (ft == typeof(RectTransform)) v = Go(f.Name, c.transform, true).transform;
+				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract) {
+					var child = Go(f.Name, c.transform).AddComponent(ft);
+					Fill(child, depth - 1);
+					v = child;
+				}
+				else if (!typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.GetConstructor(Type.EmptyTypes) != null) {
+					v = Activator.CreateInstance(ft);
+					((UnityEngine.Object)v).name = f.Name;
+				}
+				if (v != null) f.SetValue(c, v);
+			}
+	}
+}
