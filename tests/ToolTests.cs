@@ -1,0 +1,169 @@
+// Jobs 39-46: the drag tools, driven as the EventSystem drives them, on the host loop.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The EventSystem's part: one finger's press, drag and release, sent to every handler on the pressed object.</summary>
+internal sealed class Finger
+{
+	readonly GameObject m_go;
+	readonly Vector2 m_press;
+	Vector2 m_last;
+
+	Finger(GameObject go, Vector2 press) { m_go = go; m_press = m_last = press; }
+
+	/// <summary>The screen point of a world point under the main camera.</summary>
+	public static Vector2 Screen(float x, float y) => Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+
+	PointerEventData Event(Vector2 at, bool dragging) =>
+		new PointerEventData(null) { pressPosition = m_press, position = at, delta = at - m_last, dragging = dragging, pointerPress = m_go };
+
+	/// <summary>Presses at press and moves to at: begin drag and the first drag, then a frame.</summary>
+	public static Finger Drag(GameObject go, Vector2 press, Vector2 at)
+	{
+		var f = new Finger(go, press);
+		var e = f.Event(at, false);
+		foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
+		return f.To(at);
+	}
+
+	public Finger To(Vector2 at)
+	{
+		var e = Event(at, true);
+		foreach (var h in m_go.GetComponents<IDragHandler>()) h.OnDrag(e);
+		m_last = at;
+		Host.Frame();
+		return this;
+	}
+
+	/// <summary>Moves through the points in the given number of steps each.</summary>
+	public Finger Through(int steps, params Vector2[] points)
+	{
+		foreach (var p in points) {
+			var from = m_last;
+			for (int i = 1; i <= steps; i++) To(Vector2.Lerp(from, p, (float)i / steps));
+		}
+		return this;
+	}
+
+	public void Up()
+	{
+		var e = Event(m_last, true);
+		foreach (var h in m_go.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
+	}
+
+	public static void Click(GameObject go, Vector2 at)
+	{
+		var e = new PointerEventData(null) { pressPosition = at, position = at, pointerPress = go };
+		foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
+		foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(e);
+	}
+}
+
+public class ToolTests : GameTest
+{
+	static readonly Vector2 Home = new Vector2(512, 384);   // the world origin under the main camera
+	static readonly Vector2 Up = Home + new Vector2(0, 40);
+
+	/// <summary>Where the finger goes to bring a tool gripped at Home (dragged off by Up) to a world point.</summary>
+	static Vector2 At(float x, float y) => Finger.Screen(x, y) + (Up - Home);
+
+	// A tool in the bag under the canvas: its graphic, its UGUIDrag, its tool script set up as the scene holds it.
+	static T Tool<T>(Action<T> setup = null, float x = 0) where T : BaseTool
+	{
+		var canvas = GameObject.FindGameObjectWithTag("Canvas")?.transform ?? Make.Canvas();
+		return Make.Build<T>(typeof(T).Name, canvas, t => {
+			t.gameObject.AddComponent<Image>();
+			t.gameObject.AddComponent<UGUIDrag>();
+			t.transform.localPosition = new Vector3(x, 0, 0);
+			setup?.Invoke(t);
+		}, 0);
+	}
+
+	static AudioManager Audio => AudioManager.Instance;
+
+	[Fact]
+	public void Dragging_a_tool_upward_shows_its_tips_and_sounds_follows_the_finger_and_tweens_home()
+	{
+		var canvas = Make.Canvas();
+		var tip = Make.Go("tip", canvas);
+		tip.SetActive(false);
+		var hint = Make.Go("hint", canvas);
+		var used = new Sprite();
+		int started = 0, ended = 0;
+		var tool = Tool<BaseTool>(t => {
+			t.tool_default_Image = Make.Add<Image>("icon", t.transform);
+			t.tool_used_sprite = used;
+			t.draggingTip = tip;
+			t.dragHideTip = hint;
+			t.startDragSoundPath = "tool/start";
+			t.dragingToolSoundPath = "tool/loop";
+			t.endDragSoundPath = "tool/end";
+			t.onToolStart.AddListener(() => started++);
+			t.onToolEnd.AddListener(() => ended++);
+		});
+		var icon = tool.tool_default_Image.sprite;
+		Host.Frame();
+
+		Finger.Drag(tool.gameObject, Home, Home + new Vector2(30, -20)).To(Home + new Vector2(60, 20)).Up();   // pulled downward: not a tool drag
+		Assert.Equal(0, started);
+
+		var finger = Finger.Drag(tool.gameObject, Home, Up).To(Up + new Vector2(100, 80));
+		Assert.Equal(1, started);
+		Assert.Same(used, tool.tool_default_Image.sprite);
+		Assert.True(tip.activeSelf);
+		Assert.False(hint.activeSelf);
+		Assert.Contains(Audio.effects, s => s.path == "tool/start");
+		Assert.Contains(Audio.playing, s => s.path == "tool/loop");
+		Assert.True(Vector2.Distance(Home + new Vector2(100, 80), Camera.main.WorldToScreenPoint(tool.transform.position)) < 0.5f);
+		Assert.False(tool.IsRaycastLocationValid(Home, Camera.main));
+
+		finger.Up();
+		Assert.Equal(1, ended);
+		Assert.False(tip.activeSelf);
+		Assert.DoesNotContain(Audio.playing, s => s.path == "tool/loop");
+		Assert.Contains(Audio.effects, s => s.path == "tool/end");
+		Host.Step(0.5f);
+		Assert.Equal(Vector3.zero, tool.transform.localPosition);
+		Assert.Same(canvas, tool.transform.parent);
+		Assert.Same(icon, tool.tool_default_Image.sprite);
+		Assert.True(tool.IsRaycastLocationValid(Home, Camera.main));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Hovering_a_dragged_tool_over_its_target_raises_hover_then_hover_out()
+	{
+		Make.Canvas();
+		var target = Make.Add<BoxCollider2D>("face");
+		target.transform.position = new Vector3(3, 0, 0);
+		int over = 0;
+		var tool = Tool<CollisionTriggerTool>(t => {
+			t.colliders = new Collider2D[] { target };
+			t.hoverParticle2D = Make.Add<Particle2DSystem>("sparks", t.transform);
+			t.hoverToolSoundPath = "tool/hover";
+			t.onHoverCollisionsEvt.AddListener(() => over++);
+		});
+		Host.Frame();
+		Assert.False(target.enabled);
+		var finger = Finger.Drag(tool.gameObject, Home, Up);
+		Assert.True(target.enabled);
+
+		finger.To(At(3, 0)).To(At(3.1f, 0.1f));
+		Assert.Equal(2, over);
+		Assert.Same(target, tool.currentCollider);
+		Assert.True(tool.hoverParticle2D.isPlaying);
+		Assert.Contains(Audio.playing, s => s.path == "tool/hover");
+
+		finger.To(At(-3, 0));
+		Assert.Equal(2, over);
+		Assert.False(tool.hoverParticle2D.isPlaying);
+		Assert.DoesNotContain(Audio.playing, s => s.path == "tool/hover");
+		finger.Up();
+		Assert.False(target.enabled);
+		Assert.Empty(Host.Exceptions);
+	}
+}
