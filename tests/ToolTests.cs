@@ -166,4 +166,76 @@ public class ToolTests : GameTest
 		Assert.False(target.enabled);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	[Fact]
+	public void Tapping_a_video_locked_tool_opens_its_shop_and_only_a_rewarded_video_unlocks_it_for_a_day()
+	{
+		Make.Prefab<IapPopUp>("MiniIapPopup", null, 1);
+		Host.Prefab("IconParticle", () => new GameObject("IconParticle"));
+		int clicks = 0;
+		var tool = Tool<BaseTool>(t => {
+			t.id = "tool_comb";
+			t.lockType = BaseTool.LockType.Video;
+			t.adUnlockSprite = new Sprite();
+			t.onToolClick.AddListener(() => clicks++);
+		});
+		Host.Frame();
+		Assert.True(tool.IsLocked);
+		Assert.False(tool.drager.enabled);
+
+		Finger.Click(tool.gameObject, Home);
+		Assert.Equal(0, clicks);
+		Host.Step(1f);
+		var shop = IapPopUp.Instance;
+		Assert.NotNull(shop);
+		shop.OnClickVideo();   // no ad is ready
+		Host.Step(1f);
+		Assert.True(tool.IsLocked);
+		Assert.False(PlayerPrefs.HasKey("tool_comb"));
+
+		PluginManager.Instance.TestMakeAdReady();
+		shop.OnClickVideo();
+		PluginManager.Instance.TestRewardVideo();
+		Host.Step(1f);
+		Assert.False(tool.IsLocked);
+		Assert.True(tool.drager.enabled);
+		Assert.True(shop == null);
+		Assert.True(PlayerPrefs.HasKey("tool_comb"));
+		Finger.Click(tool.gameObject, Home);
+		Assert.Equal(1, clicks);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void A_video_stamp_unlocks_for_24_hours_while_an_iap_tool_stays_locked_and_opens_the_store()
+	{
+		Make.Prefab<IapPopUp>("IapPopUp", null, 1);
+		PlayerPrefs.SetString("tool_old", DateTime.Now.AddHours(-25).Ticks.ToString());
+		PlayerPrefs.SetString("tool_new", DateTime.Now.AddHours(-23).Ticks.ToString());
+		PlayerPrefs.SetString("tool_iap", DateTime.Now.Ticks.ToString());
+		BaseTool Locked(string id, BaseTool.LockType type) => Tool<BaseTool>(t => {
+			t.id = id;
+			t.lockType = type;
+			t.adUnlockSprite = new Sprite();
+			t.iapUnlockSprite = new Sprite();
+		});
+		var old = Locked("tool_old", BaseTool.LockType.Video);
+		var fresh = Locked("tool_new", BaseTool.LockType.Video);
+		var iap = Locked("tool_iap", BaseTool.LockType.Iap);
+		Host.Frame();
+		Assert.True(old.IsLocked);
+		Assert.False(fresh.IsLocked);
+		Assert.True(iap.IsLocked);
+
+		Finger.Click(iap.gameObject, Home);
+		Host.Step(1f);
+		Assert.NotNull(IapPopUp.Instance);
+		Assert.StartsWith("IapPopUp", IapPopUp.Instance.name);
+
+		PlayerPrefs.SetInt("all_level", 1);
+		var bought = Locked("tool_iap", BaseTool.LockType.Iap);
+		Host.Frame();
+		Assert.False(bought.IsLocked);
+		Assert.Empty(Host.Exceptions);
+	}
 }
