@@ -15,6 +15,7 @@ public class EarserTool : BaseTool
     protected override void OnDragToolBegin(UGUIDrag drag, UnityEngine.EventSystems.PointerEventData eventData)
     {
         base.OnDragToolBegin(drag, eventData);
+        foreach (RenderTexturePainter canvasPainter in painterCanvas) canvasPainter.isErase = true;
         if (dragingParticle)
         {
             dragingParticle.Play();
