@@ -238,4 +238,131 @@ public class ToolTests : GameTest
 		Assert.False(bought.IsLocked);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	// The painter's pixel under a world point (the painter sits at the origin, 100 canvas pixels a unit), read back as Unity reads one.
+	static Color Pixel(RenderTexturePainter painter, float x, float y)
+	{
+		var rt = painter.renderTexture;
+		var t = new Texture2D(1, 1);
+		RenderTexture.active = rt;
+		t.ReadPixels(new Rect(rt.width / 2 + x * 100, rt.height / 2 + y * 100, 1, 1), 0, 0);
+		RenderTexture.active = null;
+		return t.GetPixel(0, 0);
+	}
+
+	static Texture2D Plain(Color c, int size = 64)
+	{
+		var t = new Texture2D(size, size);
+		t.SetPixels(Enumerable.Repeat(c, size * size).ToArray());
+		return t;
+	}
+
+	// One upward pull off the bag, then the tool's grip through the world points, then release.
+	static void Stroke(BaseTool tool, params Vector2[] world)
+	{
+		var f = Finger.Drag(tool.gameObject, Home, Up);
+		f.Through(12, world.Select(w => At(w.x, w.y)).ToArray()).Up();
+		Host.Step(0.5f);
+	}
+
+	[Fact]
+	public void The_makeup_tool_paints_where_it_is_dragged_and_the_eraser_clears_it()
+	{
+		var painter = Make.Add<RenderTexturePainter>("cheek");
+		painter.isAutoInit = false;
+		var rouge = Tool<MakeupTool>(t => { t.painterCanvas = painter; t.sourceTex = Plain(Color.red, 512); });
+		var eraser = Tool<EarserTool>(t => t.painterCanvas = new[] { painter });
+		Host.Frame();
+
+		Stroke(rouge, new Vector2(-1, 0), new Vector2(1, 0));
+		Assert.Equal(Color.red, Pixel(painter, 0.5f, 0));
+		Assert.Equal(Color.red, Pixel(painter, -1, 0));
+		Assert.Equal(0f, Pixel(painter, 0, 1.5f).a);
+		Assert.Null(GameObject.Find("temp paint canvas"));
+
+		Stroke(eraser, new Vector2(0.5f, 0));
+		Assert.Equal(0f, Pixel(painter, 0.5f, 0).a);
+		Assert.Equal(Color.red, Pixel(painter, -1, 0));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Scrubbing_raises_coverage_stroke_by_stroke_and_completes_once_past_its_rate()
+	{
+		var painter = Make.Add<RenderTexturePainter>("dirt");
+		var check = painter.gameObject.AddComponent<PaintCompleteChecker>();
+		int done = 0;
+		var sponge = Tool<ScribbleCleanTool>(t => {
+			t.painterCanvas = new[] { painter };
+			t.check = check;
+			t.penScale = 4;
+			t.OnCheckComplete = new UnityEngine.Events.UnityEvent();
+			t.OnCheckComplete.AddListener(() => done++);
+		});
+		Host.Frame();
+		painter.ClickDraw(Home, null, Plain(Color.gray, 512), 1, null);   // the dirt the level starts with
+
+		float last = 0;
+		foreach (var y in new[] { -2f, -1f, 0f, 1f }) {
+			Stroke(sponge, new Vector2(-2.6f, y), new Vector2(2.6f, y));
+			Assert.True(check.Progress > last);
+			last = check.Progress;
+		}
+		Assert.Equal(0, done);
+		Assert.False(painter.isErase);
+		Assert.Equal(0f, Pixel(painter, 1, 1).a);
+		Assert.Equal(Color.gray, Pixel(painter, 1, 2.2f));
+
+		Stroke(sponge, new Vector2(-2.6f, 2), new Vector2(2.6f, 2));
+		Stroke(sponge, new Vector2(-2.6f, 2), new Vector2(2.6f, 2));
+		Assert.Equal(1, done);
+		Assert.True(check.Progress > 0.9f);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Foam_covers_its_points_to_the_complete_rate_then_the_shower_rinses_it_all_and_completes()
+	{
+		var zone = Make.Go("body").transform;
+		var data = ScriptableObject.CreateInstance<ScribbleCheckData>();
+		for (int x = -1; x <= 1; x++)
+			for (int y = -1; y <= 1; y++) data.checkPoints.Add(new Vector2(x, y));
+		data.gridSize = new Vector2(50, 50);
+		var bubble = Host.Prefab("bubble", () => new GameObject("bubble")).transform;
+		int added = 0, rinsed = 0;
+		float progress = 0;
+		var soap = Tool<FoamTool>(t => {
+			t.checkData = data;
+			t.foamPrefab = bubble;
+			t.foamAddContainer = zone;
+			t.onAddComplete = new UnityEngine.Events.UnityEvent();
+			t.onAddComplete.AddListener(() => added++);
+			t.GetComponent<UGUIDrag>().triggerPos = Make.Go("nozzle", t.transform).transform;
+		});
+		soap.onAddingFoam += p => progress = p;
+		var shower = Tool<FoamCleanTool>(t => {
+			t.foamTools = new[] { soap };
+			t.onCleanComplete = new UnityEngine.Events.UnityEvent();
+			t.onCleanComplete.AddListener(() => rinsed++);
+			t.GetComponent<UGUIDrag>().triggerPos = Make.Go("head", t.transform).transform;
+			t.GetComponent<UGUIDrag>().triggerRadius = 0.6f;
+		});
+		Host.Frame();
+
+		Stroke(soap, new Vector2(-1, -1), new Vector2(1, -1), new Vector2(1, 0), new Vector2(-1, 0), new Vector2(-1, 1), new Vector2(0, 1));
+		Assert.Equal(8, soap.foamCount);
+		Assert.Equal(0, added);
+		Assert.True(progress > 0.9f && progress < 1f);
+		Stroke(soap, new Vector2(1, 1));
+		Assert.Equal(1, added);
+		Assert.Equal(9, zone.childCount);
+
+		Stroke(shower, new Vector2(-1, -1), new Vector2(1, -1), new Vector2(1, 0), new Vector2(-1, 0), new Vector2(-1, 1));
+		Assert.Equal(0, rinsed);
+		Stroke(shower, new Vector2(0, 1), new Vector2(1, 1));
+		Assert.Equal(0, soap.foamCount);
+		Assert.Equal(1, rinsed);
+		Assert.Equal(0, zone.childCount);
+		Assert.Empty(Host.Exceptions);
+	}
 }
