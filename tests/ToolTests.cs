@@ -290,31 +290,32 @@ public class ToolTests : GameTest
 	public void Scrubbing_raises_coverage_stroke_by_stroke_and_completes_once_past_its_rate()
 	{
 		var painter = Make.Add<RenderTexturePainter>("dirt");
+		painter.canvasWidth = painter.canvasHeight = 256;
 		var check = painter.gameObject.AddComponent<PaintCompleteChecker>();
 		int done = 0;
 		var sponge = Tool<ScribbleCleanTool>(t => {
 			t.painterCanvas = new[] { painter };
 			t.check = check;
-			t.penScale = 4;
+			t.penScale = 2;
 			t.OnCheckComplete = new UnityEngine.Events.UnityEvent();
 			t.OnCheckComplete.AddListener(() => done++);
 		});
 		Host.Frame();
-		painter.ClickDraw(Home, null, Plain(Color.gray, 512), 1, null);   // the dirt the level starts with
+		painter.ClickDraw(Home, null, Plain(Color.gray, 256), 1, null);   // the dirt the level starts with
 
 		float last = 0;
-		foreach (var y in new[] { -2f, -1f, 0f, 1f }) {
-			Stroke(sponge, new Vector2(-2.6f, y), new Vector2(2.6f, y));
+		foreach (var y in new[] { -1f, -0.5f, 0f, 0.5f }) {
+			Stroke(sponge, new Vector2(-1.3f, y), new Vector2(1.3f, y));
 			Assert.True(check.Progress > last);
 			last = check.Progress;
 		}
 		Assert.Equal(0, done);
 		Assert.False(painter.isErase);
-		Assert.Equal(0f, Pixel(painter, 1, 1).a);
-		Assert.Equal(Color.gray, Pixel(painter, 1, 2.2f));
+		Assert.Equal(0f, Pixel(painter, 1, 0.5f).a);
+		Assert.Equal(Color.gray, Pixel(painter, 1, 1.1f));
 
-		Stroke(sponge, new Vector2(-2.6f, 2), new Vector2(2.6f, 2));
-		Stroke(sponge, new Vector2(-2.6f, 2), new Vector2(2.6f, 2));
+		Stroke(sponge, new Vector2(-1.3f, 1), new Vector2(1.3f, 1));
+		Stroke(sponge, new Vector2(-1.3f, 1), new Vector2(1.3f, 1));
 		Assert.Equal(1, done);
 		Assert.True(check.Progress > 0.9f);
 		Assert.Empty(Host.Exceptions);
