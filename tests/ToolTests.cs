@@ -366,4 +366,71 @@ public class ToolTests : GameTest
 		Assert.Equal(0, zone.childCount);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	// A world sprite tool (SpriteRenderer, collider, SpriteDrag) held by the mouse through the world points, then let go.
+	static void Rub(Component tool, params Vector2[] world)
+	{
+		Input.SetMouse(Finger.Screen(tool.transform.position.x, tool.transform.position.y), true);
+		Host.Frame();
+		foreach (var w in world)
+			for (int i = 1; i <= 12; i++) {
+				var p = Vector2.Lerp(tool.transform.position, w, (float)i / 12);
+				Input.SetMouse(Finger.Screen(p.x, p.y), true);
+				Host.Frame();
+			}
+		Input.SetMouse(Input.mousePosition, false);
+		Host.Step(0.5f);
+	}
+
+	static T SpriteTool<T>(float x, Action<T> setup) where T : MonoBehaviour
+	{
+		var go = Make.Go(typeof(T).Name);
+		go.transform.position = new Vector3(x, 0, 0);
+		go.AddComponent<SpriteRenderer>().sprite = new Sprite();
+		go.AddComponent<BoxCollider2D>();
+		go.AddComponent<SpriteDrag>();
+		var t = go.AddComponent<T>();
+		setup(t);
+		return t;
+	}
+
+	[Fact]
+	public void Sprite_foam_and_sprite_scribble_tools_reach_on_complete_once_and_go_home()
+	{
+		Make.Camera();
+		var zone = Make.Go("tub").transform;
+		var data = ScriptableObject.CreateInstance<ScribbleCheckData>();
+		for (int x = -1; x <= 1; x++) data.checkPoints.Add(new Vector2(x, 0));
+		data.gridSize = new Vector2(50, 50);
+		int foamed = 0;
+		var soap = SpriteTool<SpriteFoamTool>(-4, t => {
+			t.checkData = data;
+			t.foamPrefab = Host.Prefab("bubble", () => new GameObject("bubble")).transform;
+			t.foamAddContainer = zone;
+			t.onComplete = () => foamed++;
+		});
+		Host.Frame();
+		Rub(soap, new Vector2(-1, 0), new Vector2(0.3f, 0));
+		Assert.Equal(0, foamed);
+		Rub(soap, new Vector2(-1, 0), new Vector2(1, 0), new Vector2(1, 1));
+		Assert.Equal(1, foamed);
+		Assert.Equal(3, zone.childCount);
+		Assert.Equal(new Vector3(-4, 0, 0), soap.transform.position);
+
+		var glass = Make.Add<RenderTexturePainter>("glass");
+		glass.canvasWidth = glass.canvasHeight = 128;
+		glass.brushScale = 2;
+		glass.gameObject.AddComponent<PaintCompleteChecker>();
+		int wiped = 0;
+		var cloth = SpriteTool<SpriteScribbleTool>(4, t => {
+			t.painters = new[] { glass };
+			t.onComplete = () => wiped++;
+		});
+		Host.Frame();
+		Rub(cloth, new Vector2(-0.6f, -0.4f), new Vector2(0.6f, -0.4f), new Vector2(0.6f, 0.2f), new Vector2(-0.6f, 0.2f), new Vector2(-0.6f, 0.6f), new Vector2(0.6f, 0.6f), new Vector2(2, 2));
+		Assert.Equal(1, wiped);
+		Assert.True(glass.GetComponent<PaintCompleteChecker>().Progress >= 0.9f);
+		Assert.Equal(new Vector3(4, 0, 0), cloth.transform.position);
+		Assert.Empty(Host.Exceptions);
+	}
 }
