@@ -117,4 +117,94 @@ public class TouchTests : GameTest
 		f.Up();
 		Assert.Empty(Host.Exceptions);
 	}
+
+	[Fact]
+	public void Eyes_follow_the_pressed_pointer_within_their_radii_and_come_back()
+	{
+		Make.Camera();
+		var head = Make.Go("head").transform;
+		head.position = new Vector3(1, 1, 0);
+		var eye = Make.Add<EyeFollowMouse>("eye", head);
+		eye.radiusX = 0.3f;
+		eye.radiusY = 0.1f;
+		Host.Frame();
+
+		Input.SetMouse(Finger.Screen(4, 4), true);
+		Host.Step(3f);
+		var p = eye.transform.localPosition;
+		Assert.InRange(p.x, 0.25f, 0.3f);
+		Assert.InRange(p.y, 0.08f, 0.1f);
+		Input.SetMouse(Finger.Screen(-4, 1), true);
+		Host.Step(3f);
+		Assert.InRange(eye.transform.localPosition.x, -0.3f, -0.25f);
+
+		Input.SetMouse(Finger.Screen(-4, 1), false);
+		Host.Step(2f);
+		Assert.True(eye.transform.localPosition.magnitude < 0.001f);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void A_screenshot_puts_a_picture_sprite_in_place_and_hides_the_ui_it_used()
+	{
+		var canvas = Make.Canvas().GetComponent<Canvas>();
+		var shot = Make.Build<Screenshots>("camera button", null, s => {
+			typeof(Screenshots).GetField("HaveUI", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s, true);
+			typeof(Screenshots).GetField("_canvas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s, canvas);
+		});
+		var picture = shot.GetComponentInChildren<Image>();
+		var show = shot.transform.Find("Show");
+		show.localScale = Vector3.zero;
+		Host.Frame();
+
+		shot.Click();
+		Host.Frame();
+		Assert.Equal(Vector3.one, show.localScale);
+		Assert.NotNull(picture.sprite);
+		Assert.Equal(new Vector2(Screen.width / 2 + 150, Screen.height / 2 + 300), picture.rectTransform.sizeDelta);
+		Assert.False(canvas.gameObject.activeSelf);
+		Assert.Null(canvas.worldCamera);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void One_finger_on_the_collider_scales_or_rotates_the_sprite_and_misses_elsewhere()
+	{
+		Make.Camera();
+		GalneTor.SpriteScaleable Scaleable(float x)
+		{
+			var s = Make.Add<GalneTor.SpriteScaleable>("sticker");
+			s.transform.position = new Vector3(x, 0, 0);
+			s.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
+			s.keepScaleItems = new[] { Make.Go("label", s.transform).transform };
+			return s;
+		}
+		var sticker = Scaleable(-2);
+		var wheel = Make.Add<GalneTor.SpriteRotatable>("wheel");
+		wheel.transform.position = new Vector3(2, 0, 0);
+		wheel.gameObject.AddComponent<CircleCollider2D>().radius = 1;
+		Host.Frame();
+		void Press(float x0, float y0, float x1, float y1)
+		{
+			Input.SetMouse(Finger.Screen(x0, y0), true);
+			Host.Frame();
+			Input.SetMouse(Finger.Screen(x1, y1), true);
+			Host.Frame();
+			Input.SetMouse(Finger.Screen(x1, y1), false);
+			Host.Frame();
+		}
+
+		Press(-1.5f, 0, -1, 0);
+		Assert.InRange(sticker.transform.localScale.x, 1.95f, 2.05f);
+		Assert.Equal(sticker.transform.localScale.x, sticker.transform.localScale.y);
+		Assert.InRange(sticker.keepScaleItems[0].localScale.x, 0.48f, 0.52f);
+
+		Press(2.8f, 0, 2, 1);
+		Assert.InRange(wheel.transform.localEulerAngles.z, 89.9f, 90.1f);
+
+		Press(0, 3, 0, 4);   // on neither collider
+		Assert.InRange(sticker.transform.localScale.x, 1.95f, 2.05f);
+		Assert.InRange(wheel.transform.localEulerAngles.z, 89.9f, 90.1f);
+		Assert.Empty(Host.Exceptions);
+	}
 }
