@@ -72,13 +72,12 @@ public class ToolTests : GameTest
 	static Vector2 At(float x, float y) => Finger.Screen(x, y) + (Up - Home);
 
 	// A tool in the bag under the canvas: its graphic, its UGUIDrag, its tool script set up as the scene holds it.
-	static T Tool<T>(Action<T> setup = null, float x = 0) where T : BaseTool
+	static T Tool<T>(Action<T> setup = null) where T : BaseTool
 	{
 		var canvas = GameObject.FindGameObjectWithTag("Canvas")?.transform ?? Make.Canvas();
 		return Make.Build<T>(typeof(T).Name, canvas, t => {
 			t.gameObject.AddComponent<Image>();
 			t.gameObject.AddComponent<UGUIDrag>();
-			t.transform.localPosition = new Vector3(x, 0, 0);
 			setup?.Invoke(t);
 		}, 0);
 	}
