@@ -101,6 +101,18 @@ public class BusyDayTests : GameTest
 	internal static TalkingKit Talk(Transform p) =>
 		Make.Build<TalkingKit>("talk", p, t => Make.Add<LabelKit>("label", (t.kitPanel = Make.Add<ActionKit>("panel", t.transform)).transform));
 
+	/// <summary>A story answer card: a tappable image with its label.</summary>
+	internal static ActionKit Answer(Transform p)
+	{
+		var go = Make.Go("answer", p, true);
+		go.AddComponent<Image>();
+		go.AddComponent<UITouch>().onTouchClick = new UnityEngine.Events.UnityEvent();
+		Make.Add<LabelKit>("label", go.transform);
+		return go.AddComponent<ActionKit>();
+	}
+
+	internal static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(null));
+
 	/// <summary>A bench layer whose tools are done at once (no done animation), as the level's bench holds them.</summary>
 	internal static BenchKit Bench(BaseLayerWidget ui, string name, out Transform panel)
 	{
