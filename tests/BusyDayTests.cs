@@ -90,12 +90,18 @@ public class BusyDayTests : GameTest
 	/// <summary>The level's storyboard art and the gift popup exist, and the level was unlocked before.</summary>
 	internal static void Opened(string scene)
 	{
-		var f = Path.Combine(Application.streamingAssetsPath, "storyboard", "text.png");
-		Directory.CreateDirectory(Path.GetDirectoryName(f));
-		File.WriteAllBytes(f, new Texture2D(2, 2).EncodeToPNG());
+		Art("storyboard/text.png");
 		Make.Prefab<StoryBoardPopup>("StoryBoardPopup", null, 1);
 		Make.Prefab<PresentPopupController>("PresentPopup", p => p.gameObject.AddComponent<Animator>());
 		PlayerPrefs.SetInt(scene, 1);
+	}
+
+	/// <summary>A picture under StreamingAssets.</summary>
+	internal static void Art(string path)
+	{
+		var f = Path.Combine(Application.streamingAssetsPath, path);
+		Directory.CreateDirectory(Path.GetDirectoryName(f));
+		File.WriteAllBytes(f, new Texture2D(2, 2).EncodeToPNG());
 	}
 
 	internal static TalkingKit Talk(Transform p) =>
