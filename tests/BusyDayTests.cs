@@ -133,11 +133,18 @@ public class BusyDayTests : GameTest
 
 	internal static UGUIDrag Tool(Transform panel, string name, Action<CollisionTriggerTool> hover, params Collider2D[] targets)
 	{
+		var drag = Part(panel, name, hover, targets);
+		var bt = drag.gameObject.AddComponent<BenchTool>();
+		Set(bt, "doneItemTemplate", Make.Go("done", drag.transform));
+		Set(bt, "doneItemAnim", false);
+		return drag;
+	}
+
+	/// <summary>A draggable image whose hover over its targets reaches the view's handler (the scene's UnityEvent).</summary>
+	internal static UGUIDrag Part(Transform panel, string name, Action<CollisionTriggerTool> hover, params Collider2D[] targets)
+	{
 		var go = Make.Go(name, panel, true);
 		go.AddComponent<Image>();
-		var bt = go.AddComponent<BenchTool>();
-		Set(bt, "doneItemTemplate", Make.Go("done", go.transform));
-		Set(bt, "doneItemAnim", false);
 		var drag = go.AddComponent<UGUIDrag>();
 		var t = go.AddComponent<CollisionTriggerTool>();
 		t.colliders = targets;
@@ -172,7 +179,7 @@ public class BusyDayTests : GameTest
 				d.OnDrag(e);
 				Host.Frame();
 			}
-		d.OnEndDrag(e);
+		if (d) d.OnEndDrag(e);   // a part used up is gone
 		Host.Step(0.5f);
 	}
 
