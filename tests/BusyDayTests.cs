@@ -48,7 +48,9 @@ public class BusyDayTests : GameTest
 		var canvas = Make.Canvas();
 		Opened("SceneLevel3");
 		var s = new Level();
-		foreach (var n in new[] { "PuzzleCameraPopup", "WireLinkPopup", "FixBagPopup" }) Host.Prefab(n, () => Popup(n).gameObject);
+		Make.Prefab<PuzzleCameraPopupController>("PuzzleCameraPopup");
+		Make.Prefab<WireLinkPopupController>("WireLinkPopup");
+		Make.Prefab<FixBagPopupController>("FixBagPopup");
 		s.story = Make.Build<BusyDayStoryController>("Story", canvas, c => {
 			c.talkPlayer = Talk(c.transform); c.talkMaya = Talk(c.transform);
 			c.kitComics = new[] { Make.Add<ActionKit>(), Make.Add<ActionKit>(), Make.Add<ActionKit>(), Make.Add<ActionKit>() };
@@ -72,9 +74,6 @@ public class BusyDayTests : GameTest
 		Make.Build<BusyDayManager>("Manager", null, m => { m.storyController = s.story; m.viewController = v; m.uiController = ui; });
 		return s;
 	}
-
-	static BasePopUp Popup(string n) => n == "PuzzleCameraPopup" ? Make.Build<PuzzleCameraPopupController>(n, null, null, 0)
-		: n == "WireLinkPopup" ? Make.Build<WireLinkPopupController>(n, null, null, 0) : Make.Build<FixBagPopupController>(n, null, null, 0);
 
 	/// <summary>The mini-game plays out (its open animation over), then reaches its completion.</summary>
 	static void Finish<T>(Action<T> done) where T : BasePopUp
