@@ -202,7 +202,7 @@ namespace UnityEngine
             bool now = go.activeInHierarchy;
             if (now == was) return;
             var comps = new List<Component>();
-            Collect(go.transform, comps);
+            Collect(go.transform, comps, true);
             foreach (var c in comps)
             {
                 if (!(c is MonoBehaviour mb) || c.m_destroyed) continue;
@@ -216,9 +216,9 @@ namespace UnityEngine
             }
         }
 
-        static void Collect(Transform t, List<Component> into)
+        static void Collect(Transform t, List<Component> into, bool root = false)
         {
-            if (!t.gameObject.m_active) return;
+            if (!root && !t.gameObject.m_active) return;   // the object switched itself counts, its inactive children don't
             into.AddRange(t.gameObject.m_components);
             foreach (var ch in t.m_children.ToArray()) Collect(ch, into);
         }
