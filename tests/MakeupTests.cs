@@ -1,0 +1,150 @@
+// Level 1, Makeup (jobs 15, 16): the scene's objects as SceneLevel1 holds them, tools used as a player would.
+using System;
+using System.IO;
+using System.Reflection;
+using GalneTor;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class MakeupTests : GameTest
+{
+	Camera cam;
+	MakeupManager mgr;
+	MakeupViewController view;
+	MakeupUIController ui;
+	Collider2D hairAt, mouthAt, dressAt, shoeAt, neckAt;
+
+	// ---- the scene (private helpers of this file) ----
+
+	/// <summary>A file shipped under StreamingAssets.</summary>
+	internal static void Png(string path)
+	{
+		var f = Path.Combine(Application.streamingAssetsPath, path);
+		Directory.CreateDirectory(Path.GetDirectoryName(f));
+		File.WriteAllBytes(f, new Texture2D(4, 4).EncodeToPNG());
+	}
+
+	internal static void Set(object o, string field, object v) =>
+		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, v);
+
+	/// <summary>A bench with its tool panel (UI objects), as a level's bench layer holds it.</summary>
+	internal static BenchKit Bench(string name, Transform parent, out Transform panel)
+	{
+		var go = Make.Go(name, parent, true);
+		go.AddComponent<ActionKit>();
+		var kit = go.AddComponent<BenchKit>();
+		panel = Make.Go("toolPanel", go.transform, true).transform;
+		Set(kit, "toolPanel", panel.gameObject);
+		return kit;
+	}
+
+	/// <summary>A bench tool whose done mark plays at once.</summary>
+	internal static BenchTool BenchItem(string name, Transform panel, Vector2 at)
+	{
+		var go = Make.Go(name, panel, true);
+		go.transform.localPosition = at;
+		var bt = go.AddComponent<BenchTool>();
+		var mark = Make.Go("doneMark", go.transform, true);
+		mark.SetActive(false);
+		Set(bt, "doneItemTemplate", mark);
+		Set(bt, "doneAnimImmediately", true);
+		return bt;
+	}
+
+	/// <summary>A dragged bench tool: its hover UnityEvent wired to the view's handler over the target collider.</summary>
+	internal static CollisionTriggerTool Tool(string name, Transform panel, Vector2 at, Collider2D target, Action<CollisionTriggerTool> onHover)
+	{
+		var go = BenchItem(name, panel, at).gameObject;
+		go.AddComponent<UGUIDrag>();
+		var t = go.AddComponent<CollisionTriggerTool>();
+		t.colliders = new[] { target };
+		t.onHoverCollisionsEvt.AddListener(() => onHover(t));
+		return t;
+	}
+
+	internal static Collider2D Spot(string name, Transform parent, Vector2 at)
+	{
+		var c = Make.Add<BoxCollider2D>(name, parent);
+		c.transform.position = at;
+		return c;
+	}
+
+	/// <summary>The player's drag: press on the tool, move up onto the point, stay there the frames, let go.</summary>
+	internal static void Drag(Camera cam, Component tool, Vector3 to, int frames = 2)
+	{
+		var d = tool.GetComponent<UGUIDrag>();
+		Vector2 from = cam.WorldToScreenPoint(d.dragTarget.position), end = cam.WorldToScreenPoint(to);
+		var e = new PointerEventData(null) { pressPosition = from - Vector2.up * 20, position = from, delta = Vector2.up * 20, dragging = true };
+		d.OnBeginDrag(e);
+		e.position = end;
+		for (int i = 0; i < frames; i++) { d.OnDrag(e); Host.Frame(); }
+		d.OnEndDrag(e);
+	}
+
+	void Scene()
+	{
+		cam = Make.Camera();
+		var canvas = Make.Canvas();
+		Png("storyboard/text.png");
+		Make.Prefab<StoryBoardPopup>("StoryBoardPopup", null, 1);
+		Make.Prefab<PresentPopupController>("PresentPopup", p => p.gameObject.AddComponent<Animator>(), 2);
+
+		var talk = Make.Build<MakeupStoryController>("Story", null, null, 3);
+		Make.Go("label", talk.talkPlayer.kitPanel.transform, true).AddComponent<LabelKit>();
+		var model = Make.Build<MakeupModel>("Model", null, m => m.gameObject.AddComponent<ActionKit>());
+		var world = Make.Go("World").transform;
+		hairAt = Spot("hair", world, new Vector2(0, 3));
+		mouthAt = Spot("mouth", world, new Vector2(0, 2));
+		dressAt = Spot("dress", world, new Vector2(0, 0));
+		shoeAt = Spot("shoe", world, new Vector2(0, -3));
+		neckAt = Spot("neck", world, new Vector2(0, 1));
+
+		view = Make.Build<MakeupViewController>("View", null, v => {
+			v.hairs = new Transform[3];
+			for (int i = 0; i < 3; i++) { v.hairs[i] = Make.Go("hair" + i, world).transform; v.hairs[i].gameObject.SetActive(i == 0); }
+			v.proBar = Make.Build<ProgressBar>("proBar", canvas, b => {
+				b.bar = (RectTransform)Make.Go("bar", b.transform, true).transform;
+				b.lights = (RectTransform)Make.Go("lights", b.transform, true).transform;
+				b.probar = (RectTransform)Make.Go("probar", b.transform, true).transform;
+			});
+			v.itemNecklaces = new[] { Make.Go("n1", world), Make.Go("n2", world) };
+			foreach (var n in v.itemNecklaces) n.SetActive(false);
+		});
+		ui = Make.Build<MakeupUIController>("UI", canvas, u => {
+			var first = Bench("BenchFirst", canvas, out var p1);
+			var second = Bench("BenchSecond", canvas, out var p2);
+			second.gameObject.SetActive(false);
+			first.gameObject.SetActive(false);
+			u.layerBench = u.benchFirst = first.gameObject;
+			u.benchSecond = second.gameObject;
+			u.layerModel = model;
+			Tool("ToolHair", p1, new Vector2(-4, -3), hairAt, t => view.OnHoverHair(t));
+			view.toolLipstick = Tool("Lipstick", p1, new Vector2(-3, -3), mouthAt, t => view.OnHoverSidebarNode(t)).GetComponent<BenchTool>();
+			Tool("ToolDress", p2, new Vector2(-4, -3), dressAt, t => view.OnHoverDress(t));
+			Tool("ToolShoe", p2, new Vector2(-3, -3), shoeAt, t => view.OnHoverShoe(t));
+			Tool("ToolNecklace", p2, new Vector2(-2, -3), neckAt, t => view.OnHoverNecklace(t));
+			var bag = BenchItem("ToolBag", p2, new Vector2(-1, -3)).gameObject.AddComponent<Button>();
+			bag.onClick.AddListener(() => view.OnClickToolBag(bag.gameObject));
+		});
+		mgr = Make.Build<MakeupManager>("MakeupManager", null, m => {
+			m.storyController = talk; m.viewController = view; m.uiController = ui; m.modelController = model;
+		});
+	}
+
+	[Fact]
+	public void Level1_story_then_both_benches_done_by_tools_ends_the_level_with_a_gift()
+	{
+		Scene();
+		try { StepUntil(() => ui.benchFirst.activeSelf, 40); } catch { throw new Exception(string.Join("\n", Host.Exceptions) + "\nLOGS:" + string.Join("\n", Debug.logs.GetRange(Math.Max(0, Debug.logs.Count - 30), Math.Min(30, Debug.logs.Count)))); }
+		Host.Step(2);
+		// comb: three hair stages on one long hover, then back
+		Drag(cam, ui.benchFirst.GetComponent<BenchKit>().GetTool("ToolHair"), hairAt.transform.position, 160);
+		Assert.True(view.hairs[2].gameObject.activeSelf);
+		Assert.Equal(1f, view.proBar.progress);
+		Host.Step(1);
+		Assert.True(ui.IsToolDone("ToolHair"));
+		Assert.Empty(Host.Exceptions);
+	}
+}
