@@ -57,6 +57,7 @@ public class MakeupTests : GameTest
 	internal static CollisionTriggerTool Tool(string name, Transform panel, Vector2 at, Collider2D target, Action<CollisionTriggerTool> onHover)
 	{
 		var go = BenchItem(name, panel, at).gameObject;
+		go.AddComponent<Image>();
 		go.AddComponent<UGUIDrag>();
 		var t = go.AddComponent<CollisionTriggerTool>();
 		t.colliders = new[] { target };
@@ -83,12 +84,51 @@ public class MakeupTests : GameTest
 		d.OnEndDrag(e);
 	}
 
+	/// <summary>A sidebar's data: its target node (a sprite) and an icon template, with icon 1 and image 1 shipped.</summary>
+	static SidebarData Data(string name, Transform parent, Transform nodeParent, Transform template)
+	{
+		var d = Make.Add<SidebarData>(name, parent);
+		d.template = template;
+		d.targetNode = Make.Add<TargetNode>(name + "Node", nodeParent);
+		d.targetNode.gameObject.AddComponent<SpriteRenderer>();
+		d.targetNode.iconFormat = name + "/icon/{0}.png";
+		d.targetNode.imageFormat = name + "/{0}.png";
+		Png(name + "/icon/1.png");
+		Png(name + "/1.png");
+		return d;
+	}
+
+	/// <summary>The "MakeupMouthPopup" prefab: painter, sticker box and texture node in the layer it leaves behind.</summary>
+	static void MouthPopup()
+	{
+		Png("comm/button/reset_item.png");
+		Make.Prefab<LisptickPopupController>("MakeupMouthPopup", p => {
+			var u = p.gameObject.AddComponent<LisptickUIController>();
+			Make.Fill(u, 1);
+			p.sidebar = u.sidebarKit;
+			p.layerLipstick = Make.Go("layerLipstick", p.transform);
+			p.lisptickPaint = Make.Add<RenderTexturePainter>("paint", p.layerLipstick.transform);
+			p.mouthlight = Make.Add<SpriteRenderer>("mouthlight", p.layerLipstick.transform);
+			p.pasterContainer = Make.Go("pasters", p.layerLipstick.transform).transform;
+			p.mouthContainer = Make.Go("mouth", p.layerLipstick.transform).transform;
+			Make.Add<BoxCollider2D>("lips", p.mouthContainer).gameObject.layer = LayerMask.NameToLayer("UI");
+			var icon = Make.Go("IconTemplate", p.transform, true);
+			icon.AddComponent<ToolIconButton>();
+			Make.Go("Icon", icon.transform, true).AddComponent<Image>();
+			p.firstData = Data("LipstickTool", p.transform, p.layerLipstick.transform, icon.transform);
+			Data("PasterTool", p.transform, p.layerLipstick.transform, icon.transform);
+			Data("TextureTool", p.transform, p.layerLipstick.transform, icon.transform);
+		}, 1);
+	}
+
 	void Scene()
 	{
 		cam = Make.Camera();
 		var canvas = Make.Canvas();
 		Png("storyboard/text.png");
 		Make.Prefab<StoryBoardPopup>("StoryBoardPopup", null, 1);
+		MouthPopup();
+		Make.Prefab<PuzzleBagPopupController>("PuzzleBagPopup");
 		Make.Prefab<PresentPopupController>("PresentPopup", p => p.gameObject.AddComponent<Animator>(), 2);
 
 		var talk = Make.Build<MakeupStoryController>("Story", null, null, 3);
@@ -137,7 +177,7 @@ public class MakeupTests : GameTest
 	public void Level1_story_then_both_benches_done_by_tools_ends_the_level_with_a_gift()
 	{
 		Scene();
-		try { StepUntil(() => ui.benchFirst.activeSelf, 40); } catch { throw new Exception(string.Join("\n", Host.Exceptions) + "\nLOGS:" + string.Join("\n", Debug.logs.GetRange(Math.Max(0, Debug.logs.Count - 30), Math.Min(30, Debug.logs.Count)))); }
+		StepUntil(() => ui.benchFirst.activeSelf, 40);
 		Host.Step(2);
 		// comb: three hair stages on one long hover, then back
 		Drag(cam, ui.benchFirst.GetComponent<BenchKit>().GetTool("ToolHair"), hairAt.transform.position, 160);
@@ -145,6 +185,36 @@ public class MakeupTests : GameTest
 		Assert.Equal(1f, view.proBar.progress);
 		Host.Step(1);
 		Assert.True(ui.IsToolDone("ToolHair"));
+		// lipstick: onto the mouth, the popup opens; its close leaves the lips on the face
+		Drag(cam, view.toolLipstick, mouthAt.transform.position);
+		Host.Step(2);
+		var mouth = UnityEngine.Object.FindObjectOfType<LisptickPopupController>();
+		mouth.Close();
+		Host.Step(1);
+		Assert.True(view.toolLipstick.IsDone);
+		Assert.NotNull(view.layerMakeup.Find("layerLipstick"));
+		// all of the first bench done: the second bench and the dressed model
+		Host.Step(3);
+		Assert.Same(ui.benchSecond, ui.layerBench);
+		Assert.True(ui.benchSecond.activeSelf);
+		var kit = ui.benchSecond.GetComponent<BenchKit>();
+		Drag(cam, kit.GetTool("ToolDress"), dressAt.transform.position);
+		Drag(cam, kit.GetTool("ToolShoe"), shoeAt.transform.position);
+		Drag(cam, kit.GetTool("ToolNecklace"), neckAt.transform.position);
+		Host.Step(3);
+		Assert.True(view.dressClone.gameObject.activeSelf && view.shoeClone.gameObject.activeSelf);
+		Assert.True(view.itemNecklaces[1].activeSelf);
+		Assert.True(kit.IsToolDone("ToolDress") && kit.IsToolDone("ToolShoe") && kit.IsToolDone("ToolNecklace"));
+		// bag: its puzzle popup, finished
+		kit.GetTool("ToolBag").GetComponent<Button>().onClick.Invoke();
+		Host.Step(1);
+		UnityEngine.Object.FindObjectOfType<PuzzleBagPopupController>().OnFinish();
+		Host.Step(1);
+		Assert.True(kit.IsToolDone("ToolBag"));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<PuzzleBagPopupController>());
+		// the level ends: level 2 opened, the gift shown
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<PresentPopupController>() != null, 10);
+		Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
 		Assert.Empty(Host.Exceptions);
 	}
 }
