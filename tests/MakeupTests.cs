@@ -217,4 +217,55 @@ public class MakeupTests : GameTest
 		Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
 		Assert.Empty(Host.Exceptions);
 	}
+
+	static Color Pixel(RenderTexture rt, int x, int y)
+	{
+		RenderTexture.active = rt;
+		var t = new Texture2D(rt.width, rt.height);
+		t.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
+		return t.GetPixel(x, y);
+	}
+
+	static void ClickIcon(LisptickPopupController pop, string data)
+	{
+		if (data != null) pop.ReshowSidebar(pop.transform.Find(data).GetComponent<SidebarData>());
+		Host.Step(1);
+		var icons = pop.sidebar.GetComponentsInChildren<ToolIconButton>();
+		Array.Find(icons, b => b.name == "Item_1").OnPointerClick(new PointerEventData(null));
+		Host.Step(0.5f);
+	}
+
+	[Fact]
+	public void Lipstick_popup_paints_lips_adds_a_sticker_and_a_texture_and_leaves_them_on_the_face()
+	{
+		Scene();
+		StepUntil(() => ui.benchFirst.activeSelf, 40);
+		Host.Step(2);
+		Drag(cam, view.toolLipstick, mouthAt.transform.position);
+		Host.Step(1.5f);
+		var pop = UnityEngine.Object.FindObjectOfType<LisptickPopupController>();
+		ClickIcon(pop, null);       // the first sidebar: lipstick colour 1
+		var rt = pop.lisptickPaint.renderTexture;
+		Input.SetMouse(new Vector3(512, 384), true);
+		Host.Frame();
+		Input.SetMouse(new Vector3(530, 384), true);
+		Host.Frame();
+		Input.SetMouse(new Vector3(530, 384), false);
+		Host.Frame();
+		ClickIcon(pop, "PasterTool");
+		ClickIcon(pop, "TextureTool");
+		pop.Close();
+		Host.Step(1);
+
+		var layer = view.layerMakeup.Find("layerLipstick");
+		Assert.Equal(Vector3.one * 0.25f, new Vector3(layer.localScale.x, layer.localScale.y, 0.25f));
+		var lips = Pixel(rt, 256, 256);
+		Assert.True(lips.r > 0.9f && lips.g < 0.05f && lips.b > 0.8f, lips.ToString());   // #ea00cf
+		Assert.Equal(0f, Pixel(rt, 10, 10).a);
+		Assert.Equal(1, layer.Find("pasters").childCount);
+		Assert.Equal("TextureTool/1.png", layer.Find("TextureToolNode").GetComponent<SpriteRenderer>().sprite.texture.name);
+		Assert.Null(GameData.Instance.GetObject(ModelInfo.CLONE_LAYER_LIPSTICK));
+		Assert.True(view.toolLipstick.IsDone);
+		Assert.Empty(Host.Exceptions);
+	}
 }
