@@ -41,7 +41,7 @@ public class MakeupTests : GameTest
 	}
 
 	/// <summary>A bench tool whose done mark plays at once.</summary>
-	internal static BenchTool BenchItem(string name, Transform panel, Vector2 at)
+	internal static BenchTool BenchItem(string name, Transform panel, Vector2 at, bool markAtOnce = true)
 	{
 		var go = Make.Go(name, panel, true);
 		go.transform.localPosition = at;
@@ -49,14 +49,14 @@ public class MakeupTests : GameTest
 		var mark = Make.Go("doneMark", go.transform, true);
 		mark.SetActive(false);
 		Set(bt, "doneItemTemplate", mark);
-		Set(bt, "doneAnimImmediately", true);
+		Set(bt, "doneAnimImmediately", markAtOnce);
 		return bt;
 	}
 
 	/// <summary>A dragged bench tool: its hover UnityEvent wired to the view's handler over the target collider.</summary>
-	internal static CollisionTriggerTool Tool(string name, Transform panel, Vector2 at, Collider2D target, Action<CollisionTriggerTool> onHover)
+	internal static CollisionTriggerTool Tool(string name, Transform panel, Vector2 at, Collider2D target, Action<CollisionTriggerTool> onHover, bool markAtOnce = true)
 	{
-		var go = BenchItem(name, panel, at).gameObject;
+		var go = BenchItem(name, panel, at, markAtOnce).gameObject;
 		go.AddComponent<Image>();
 		go.AddComponent<UGUIDrag>();
 		var t = go.AddComponent<CollisionTriggerTool>();
