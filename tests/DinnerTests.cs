@@ -155,6 +155,21 @@ public class DinnerTests : GameTest
 		});
 	}
 
+	/// <summary>The juice tool clicked, then the popup played: both bottles, the spoon, the ice, each onto the big cup.</summary>
+	JuicePopupController MixJuice()
+	{
+		view.toolGuozhi.GetComponent<Button>().onClick.Invoke();
+		Host.Step(1);
+		var pop = Find<JuicePopupController>();
+		WireJuice(pop);
+		var cup = pop.transform.Find("cupCollider").position;
+		foreach (var tool in new Component[] { pop.transform.Find("red"), pop.transform.Find("blue"), pop.spoon, pop.ice }) {
+			Drag(cam, tool, cup);
+			Host.Step(4);
+		}
+		return pop;
+	}
+
 	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
 	[Fact]
@@ -174,6 +189,35 @@ public class DinnerTests : GameTest
 		Host.Step(2);
 		Assert.True(bench.IsToolDone("ToolHuaping"));
 		Assert.Equal("vase/1.png", bench.GetTool("ToolHuaping").GetComponent<SidebarData>().targetNode.GetComponent<SpriteRenderer>().sprite.texture.name);
+		// candle onto the table, then the lighter that takes its place
+		Drag(cam, ((Transform)bench.transform.Find("toolPanel")).Find("ToolLazhu"), candleAt.transform.position);
+		Host.Step(1);
+		Assert.True(view.toolDahuoji.activeSelf);
+		Drag(cam, view.toolDahuoji.transform, candleAt.transform.position);
+		Host.Step(1);
+		Assert.True(bench.IsToolDone("ToolDahuoji"));
+		Assert.True(bench.GetTool("ToolDahuoji").GetComponent<SidebarData>().targetNode.gameObject.activeSelf);
+		// juice mixed, then poured into both glasses
+		MixJuice();
+		Host.Step(4);
+		Assert.True(view.toolBeizi.activeSelf);
+		Drag(cam, view.toolBeizi.transform, glass1.transform.position);
+		Host.Step(3);
+		Drag(cam, view.toolBeizi.transform, glass2.transform.position);
+		Host.Step(4);
+		Assert.True(bench.IsToolDone("ToolBeizi"));
+		Assert.Equal(1f, view.colorGuozhi2.color.a);
+		// phone: its popup hides the bench; finished, the bench is back and the level goes on to story two
+		bench.GetTool("ToolShouji").GetComponent<Button>().onClick.Invoke();
+		Host.Step(1);
+		Assert.False(bench.gameObject.activeSelf);
+		Find<PhonePopupController>().OnFinish();
+		Host.Step(1.5f);
+		Assert.True(bench.IsToolDone("ToolShouji"));
+		StepUntil(() => story.kitCake.gameObject.activeSelf, 20);
+		StepUntil(() => Find<PresentPopupController>() != null, 60);
+		Assert.Equal(BaseStoryView.EStoryStep.MAX, story.nextStep);
+		Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
 		Assert.Empty(Host.Exceptions);
 	}
 }
