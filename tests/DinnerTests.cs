@@ -220,4 +220,23 @@ public class DinnerTests : GameTest
 		Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
 		Assert.Empty(Host.Exceptions);
 	}
+
+	[Fact]
+	public void Juice_popup_pours_both_bottles_stirs_adds_ice_and_hands_the_mixed_colour_to_the_glass()
+	{
+		Scene();
+		StepUntil(() => bench.gameObject.activeSelf, 40);
+		var pop = MixJuice();
+		Assert.Equal(Color.red, pop.itemSelecteds[0].color);
+		Assert.Equal(Color.blue, pop.itemSelecteds[1].color);
+		Assert.Same(pop.cupBig.transform, pop.ice.transform.parent);
+		Host.Step(2);
+		Assert.Null(Find<JuicePopupController>());
+		var c = view.toolBeiziColor.color;
+		Assert.True(Math.Abs(c.r - 0.5f) < 0.01f && c.g == 0f && Math.Abs(c.b - 0.5f) < 0.01f, c.ToString());
+		Assert.False(view.toolGuozhi.activeSelf);
+		Assert.True(view.toolBeizi.activeSelf);
+		Assert.Equal(0f, view.colorGuozhi1.color.a);
+		Assert.Empty(Host.Exceptions);
+	}
 }
