@@ -10,7 +10,6 @@ using static MakeupTests;
 public class DinnerTests : GameTest
 {
 	Camera cam;
-	DinnerManager mgr;
 	DinnerViewController view;
 	DinnerUIController ui;
 	DinnerStoryController story;
@@ -150,7 +149,7 @@ public class DinnerTests : GameTest
 			var phone = BenchItem("ToolShouji", panel, new Vector2(-1, -3)).gameObject.AddComponent<Button>();
 			phone.onClick.AddListener(() => view.OnClickPhone(phone.gameObject));
 		});
-		mgr = Make.Build<DinnerManager>("DinnerManager", null, m => {
+		Make.Build<DinnerManager>("DinnerManager", null, m => {
 			m.storyController = story; m.viewController = view; m.uiController = ui;
 		});
 	}

@@ -11,7 +11,6 @@ using Xunit;
 public class MakeupTests : GameTest
 {
 	Camera cam;
-	MakeupManager mgr;
 	MakeupViewController view;
 	MakeupUIController ui;
 	Collider2D hairAt, mouthAt, dressAt, shoeAt, neckAt;
@@ -168,7 +167,7 @@ public class MakeupTests : GameTest
 			var bag = BenchItem("ToolBag", p2, new Vector2(-1, -3)).gameObject.AddComponent<Button>();
 			bag.onClick.AddListener(() => view.OnClickToolBag(bag.gameObject));
 		});
-		mgr = Make.Build<MakeupManager>("MakeupManager", null, m => {
+		Make.Build<MakeupManager>("MakeupManager", null, m => {
 			m.storyController = talk; m.viewController = view; m.uiController = ui; m.modelController = model;
 		});
 	}
