@@ -1,0 +1,163 @@
+// Jobs 11, 12, 24: entering a level (storyboard, gate), an in-level story segment, level complete and the gift.
+using System;
+using System.IO;
+using System.Linq;
+using GalneTor;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The host's part for the level tests: streaming files, the shared popups and the level scenes.</summary>
+static class Lv
+{
+	public static void Files(params string[] paths)
+	{
+		foreach (var rel in paths) {
+			var p = Path.Combine(Application.streamingAssetsPath, rel);
+			Directory.CreateDirectory(Path.GetDirectoryName(p));
+			File.WriteAllBytes(p, new Texture2D(4, 4).EncodeToPNG());
+		}
+	}
+
+	/// <summary>A fresh streaming-assets folder with the storyboard text, and the popups every level loads.</summary>
+	public static void Popups()
+	{
+		Application.streamingAssetsPath = Path.Combine(Path.GetTempPath(), "t-flow-" + Guid.NewGuid().ToString("N"));
+		Files("storyboard/text.png");
+		Make.Prefab<StoryBoardPopup>("StoryBoardPopup", null, 1);
+		Make.Prefab<ScenLockedController>("SceneLocked", s => {
+			s.mask = s.gameObject.AddComponent<Image>();
+			s.lockBtn = Make.Add<Button>("lockBtn", s.transform).transform;
+		});
+		Make.Prefab<IapPopUp>("MiniIapPopup", null, 1);
+		Make.Prefab<PresentPopupController>("PresentPopup", p => {
+			p.gameObject.AddComponent<Animator>().enabled = false;
+			Image Box(string n) {
+				var b = Make.Add<Image>(n, p.transform);
+				b.gameObject.AddComponent<Button>().interactable = false;
+				Make.Add<Image>("bg", b.transform);
+				return b;
+			}
+			p.box1 = Box("box1"); p.box2 = Box("box2"); p.box3 = Box("box3");
+			p.itemLight = Make.Add<Image>("itemLight", p.transform).transform;
+			Make.Add<Image>("light", p.itemLight);
+		}, 1);
+	}
+
+	public static TalkingKit Talker(string name, Transform parent) =>
+		Make.Build<TalkingKit>(name, parent, t => {
+			t.kitPanel = Make.Add<ActionKit>("panel", t.transform);
+			Make.Add<LabelKit>("label", t.kitPanel.transform);
+		});
+
+	/// <summary>An answer button of a story question: ActionKit, Image, UITouch and a LabelKit child.</summary>
+	public static ActionKit Answer(string name, Transform parent) =>
+		Make.Build<ActionKit>(name, parent, k => {
+			Make.Add<LabelKit>("label", k.transform);
+			k.gameObject.AddComponent<Image>();
+			k.gameObject.AddComponent<UITouch>();
+		}, 0);
+
+	public static void Story(BaseStoryView s)
+	{
+		s.kitQA = Answer("QA", s.transform);
+		s.kitQB = Answer("QB", s.transform);
+		s.kitHandTips = Make.Add<ActionKit>("handTips", s.transform);
+		s.kitHandTips.gameObject.SetActive(false);
+	}
+
+	public static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(EventSystem.current));
+
+	/// <summary>Waits for the story's question and taps answer A (1) or B (2).</summary>
+	public static void Answer(BaseStoryView s, int pick, Action<Func<bool>, float> stepUntil)
+	{
+		stepUntil(() => s.kitHandTips.gameObject.activeSelf, 60f);
+		Tap(pick == 1 ? s.kitQA : s.kitQB);
+	}
+
+	/// <summary>A drag from the tool to a world point, as the EventSystem sends it to the tool's UGUIDrag.</summary>
+	public static void Drag(Component tool, Vector3 to)
+	{
+		var cam = Camera.main;
+		Vector2 a = cam.WorldToScreenPoint(tool.transform.position), b = cam.WorldToScreenPoint(to);
+		var drag = tool.GetComponent<UGUIDrag>();
+		var e = new PointerEventData(EventSystem.current) { pressPosition = a, position = a + Vector2.up * 5, delta = Vector2.up * 5 };
+		drag.OnBeginDrag(e);
+		e.position = b; e.delta = b - a;
+		drag.OnDrag(e);
+	}
+
+	/// <summary>Level 6 (Sorting) as its scene holds it: manager, story, view with 8 parts and their slots, UI.</summary>
+	public static void SortingScene()
+	{
+		Host.RegisterScene("SceneLevel6", () => {
+			Make.Camera();
+			var canvas = Make.Canvas();
+			var ui = Make.Build<SortingUIController>("UI", canvas, u => u.menuKit = Make.Build<MenuKit>("Menu", canvas, null, 0));
+			ui.transform.Find("itemHandTip").gameObject.AddComponent<Image>();
+			var view = Make.Build<SortingViewController>("View", canvas);
+			for (int i = 0; i < 8; i++) {
+				var slot = Make.Add<BoxCollider2D>("slot" + i, view.viewPanel.transform);
+				slot.transform.position = new Vector3(i - 3.5f, 2f, 0f);
+				slot.gameObject.AddComponent<Image>().enabled = false;
+				var part = Make.Build<CollisionTriggerTool>("part" + i, view.viewPanel.transform, t => {
+					t.gameObject.AddComponent<UGUIDrag>();
+					t.colliders = new Collider2D[] { slot };
+				}, 0);
+				part.transform.position = new Vector3(i - 3.5f, -2f, 0f);
+				part.onHoverCollisionsEvt.AddListener(() => view.OnPartHover(part));
+			}
+			var story = Make.Build<SortingStoryController>("Story", canvas, s => {
+				Story(s);
+				s.talkPlayer = Talker("talkPlayer", s.transform);
+				s.talkFarkle = Talker("talkFarkle", s.transform);
+			});
+			Make.Build<SortingManager>("Manager", null, m => {
+				m.storyController = story;
+				m.viewController = view;
+				m.uiController = ui;
+			});
+		});
+	}
+}
+
+public class LevelFlowTests : GameTest
+{
+	[Fact]
+	public void Level_storyboard_closes_then_gate_stays_locked_until_the_players_own_video_reward()
+	{
+		Lv.Popups();
+		Lv.SortingScene();
+		SceneManager.LoadScene("SceneLevel6");
+		Host.Frame();
+		var board = UnityEngine.Object.FindObjectOfType<StoryBoardPopup>();
+		Assert.Equal("Canvas", board.transform.parent.name);
+		Assert.Contains(("vampirestory1.0_noncore_level6", true), ModuleManager.Instance.entered);
+		Host.Step(1f);
+		Assert.NotNull(board.txtInfo.texture);
+		Assert.Contains(AudioManager.Instance.musics, m => m.path == "storyboard/6");
+
+		StepUntil(() => GameObject.Find("MiniIapPopup(Clone)") != null);
+		Assert.False(board);
+		var gate = UnityEngine.Object.FindObjectOfType<ScenLockedController>();
+		Assert.Equal("Canvas", gate.transform.parent.name);
+		var shop = GameObject.Find("MiniIapPopup(Clone)").GetComponent<IapPopUp>();
+		Host.Step(0.5f);
+		Assert.Equal(IapPopUp.IapShopType.Full_Level, shop.shopType);
+		shop.OnClickVideo();                    // the stand-in has no ad ready
+		Host.Step(1f);
+		Assert.True(gate);
+		Assert.Equal(0, PlayerPrefs.GetInt("SceneLevel6"));
+
+		PluginManager.Instance.TestMakeAdReady();
+		shop.OnClickVideo();
+		PluginManager.Instance.TestRewardVideo();
+		Host.Step(1f);
+		Assert.Equal(1, PlayerPrefs.GetInt("SceneLevel6"));
+		Assert.False(gate);
+		Assert.True(SortingManager.Instance.storyController.storyPanel.activeSelf);
+		Assert.Empty(Host.Exceptions);
+	}
+}
