@@ -68,6 +68,8 @@ static class Lv
 		s.kitHandTips.gameObject.SetActive(false);
 	}
 
+	public static string Said(TalkingKit t) => t.kitPanel.GetComponentInChildren<LabelKit>(true).text;
+
 	public static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(EventSystem.current));
 
 	/// <summary>Waits for the story's question and taps answer A (1) or B (2).</summary>
@@ -158,6 +160,42 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt("SceneLevel6"));
 		Assert.False(gate);
 		Assert.True(SortingManager.Instance.storyController.storyPanel.activeSelf);
+		Assert.Empty(Host.Exceptions);
+	}
+	/// <summary>Loads level 6 as the map does and opens its gate with the test's own video reward.</summary>
+	static SortingManager EnterSorting()
+	{
+		Lv.Popups();
+		Lv.SortingScene();
+		Loading.Create("SceneLevel6", 1f);
+		StepUntil(() => GameObject.Find("MiniIapPopup(Clone)") != null);
+		Host.Step(0.5f);
+		PluginManager.Instance.TestMakeAdReady();
+		GameObject.Find("MiniIapPopup(Clone)").GetComponent<IapPopUp>().OnClickVideo();
+		PluginManager.Instance.TestRewardVideo();
+		return SortingManager.Instance;
+	}
+
+	[Fact]
+	public void Story_segment_runs_its_steps_in_order_and_a_tap_answers_the_question()
+	{
+		var m = EnterSorting();
+		var s = m.storyController;
+		StepUntil(() => Lv.Said(s.talkFarkle) == "Riley? Is that you?");
+		Assert.Equal("Yes…sorry I didn't see you!", Lv.Said(s.talkPlayer));
+		Lv.Answer(s, 2, StepUntil);
+		Assert.Equal("Oh, it's you Farkle. What are you doing here?", s.kitQB.GetComponentInChildren<LabelKit>().text);
+		Assert.Equal(new Color32(0xFF, 0xDB, 0x4F, 0xFF), (Color32)s.kitQB.GetComponent<Image>().color);
+		Assert.False(s.kitHandTips.gameObject.activeSelf);
+		Host.Step(0.2f);
+		Assert.Equal("anim/lv6/A/5_2", AudioManager.Instance.effects.Last().path);
+		Assert.Equal("3", s.talkPlayer.animModel.state.GetCurrent(0).Animation.Name);
+
+		StepUntil(() => m.viewController.viewPanel.activeSelf);
+		var steps = Debug.logs.Select(l => l.message).Where(l => l.StartsWith("FINISH") || l.StartsWith("NEXT")).ToList();
+		Assert.Equal(new[] { "FINISH: FIRST", "NEXT START STEP: SECOND" }, steps);
+		Assert.Equal(BaseStoryView.EStoryStep.SECOND, s.nextStep);
+		Assert.False(s.storyPanel.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
 }
