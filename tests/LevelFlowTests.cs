@@ -162,17 +162,21 @@ public class LevelFlowTests : GameTest
 		Assert.True(SortingManager.Instance.storyController.storyPanel.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
-	/// <summary>Loads level 6 as the map does and opens its gate with the test's own video reward.</summary>
-	static SortingManager EnterSorting()
+	/// <summary>Loads level 6 as the map does and opens its gate with the test's own video reward or purchase.</summary>
+	static SortingManager EnterSorting(bool buyAllLevels = false)
 	{
 		Lv.Popups();
 		Lv.SortingScene();
 		Loading.Create("SceneLevel6", 1f);
 		StepUntil(() => GameObject.Find("MiniIapPopup(Clone)") != null);
 		Host.Step(0.5f);
-		PluginManager.Instance.TestMakeAdReady();
-		GameObject.Find("MiniIapPopup(Clone)").GetComponent<IapPopUp>().OnClickVideo();
-		PluginManager.Instance.TestRewardVideo();
+		if (buyAllLevels)
+			PluginManager.Instance.TestPurchaseSucceeds(UnlockManager.all_level);
+		else {
+			PluginManager.Instance.TestMakeAdReady();
+			GameObject.Find("MiniIapPopup(Clone)").GetComponent<IapPopUp>().OnClickVideo();
+			PluginManager.Instance.TestRewardVideo();
+		}
 		return SortingManager.Instance;
 	}
 
@@ -196,6 +200,42 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(new[] { "FINISH: FIRST", "NEXT START STEP: SECOND" }, steps);
 		Assert.Equal(BaseStoryView.EStoryStep.SECOND, s.nextStep);
 		Assert.False(s.storyPanel.activeSelf);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Level_played_from_its_scene_load_unlocks_the_next_level_opens_a_gift_and_returns_to_the_map()
+	{
+		int maps = 0;
+		Host.RegisterScene("SceneMap", () => maps++);
+		var m = EnterSorting(buyAllLevels: true);
+		foreach (var kind in new[] { "bag", "bottoms", "coat", "necklace", "top" })
+			for (int i = 1; i <= 6; i++) Lv.Files($"Assets/Preloads/Texture/matchpk/{kind}/icon/{i}.png");
+		var s = m.storyController;
+		Lv.Answer(s, 1, StepUntil);
+		StepUntil(() => m.viewController.viewPanel.activeSelf);
+		Host.Frame();
+		var slots = m.viewController.viewPanel.GetComponentsInChildren<BoxCollider2D>();
+		foreach (var part in m.viewController.viewPanel.GetComponentsInChildren<CollisionTriggerTool>())
+			Lv.Drag(part, part.colliders[0].transform.position);
+		StepUntil(() => s.storyPanel.activeSelf);
+		Assert.All(slots, c => Assert.True(c.GetComponent<Image>().enabled));
+		for (int q = 0; q < 2; q++) Lv.Answer(s, 2, StepUntil);
+
+		StepUntil(() => GameObject.Find("PresentPopup(Clone)") != null, 120f);
+		Assert.Equal(7, UnlockManager.instance.GetUnlockMapLevel());
+		Assert.Equal(7, GameData.SharedData["UnlockedMap"]);
+		Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
+		Assert.Equal(1, m.levelfinishParticle.playCount);
+		var gift = GameObject.Find("PresentPopup(Clone)").GetComponent<PresentPopupController>();
+		StepUntil(() => gift.GetComponent<Animator>().enabled);
+		gift.SendMessage("OnAnimComplete");         // the opening animation's event
+		Assert.True(gift.box2.GetComponent<Button>().interactable);
+		gift.OnClickBox(gift.box2);                 // the box's button
+		Assert.False(gift.box1.GetComponent<Button>().interactable);
+		StepUntil(() => gift.reward.sprite != null);
+		StepUntil(() => maps == 1);
+		Assert.Equal("SceneMap", Host.ActiveScene);
 		Assert.Empty(Host.Exceptions);
 	}
 }
