@@ -149,6 +149,7 @@ public class LevelFlowTests : GameTest
 		Host.Step(0.5f);
 		Assert.Equal(IapPopUp.IapShopType.Full_Level, shop.shopType);
 		shop.OnClickVideo();                    // the stand-in has no ad ready
+		shop.OnClickGetAllLevel();              // and its store answers unpaid
 		Host.Step(1f);
 		Assert.True(gate);
 		Assert.Equal(0, PlayerPrefs.GetInt("SceneLevel6"));
@@ -237,5 +238,25 @@ public class LevelFlowTests : GameTest
 		StepUntil(() => maps == 1);
 		Assert.Equal("SceneMap", Host.ActiveScene);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Level_1_has_no_gate_and_a_storyboard_without_its_text_image_stops_a_level()
+	{
+		Lv.Popups();
+		BenchTests.MakeupScene(false);
+		SceneManager.LoadScene("SceneLevel1");
+		StepUntil(() => MakeupManager.Instance.storyController.storyPanel.activeSelf);
+		Assert.Contains(("vampirestory1.0_core_makeup", false), ModuleManager.Instance.entered);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<ScenLockedController>());
+		Assert.Empty(Host.Exceptions);
+
+		File.Delete(Path.Combine(Application.streamingAssetsPath, "storyboard/text.png"));
+		Lv.SortingScene();
+		SceneManager.LoadScene("SceneLevel6");
+		Host.Step(8f);
+		Assert.IsType<System.Collections.Generic.KeyNotFoundException>(Assert.Single(Host.Exceptions));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<ScenLockedController>());
+		Assert.False(SortingManager.Instance.storyController.storyPanel.activeSelf);
 	}
 }
