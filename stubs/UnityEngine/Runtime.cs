@@ -73,7 +73,8 @@ namespace UnityEngine
     public static class Application
     {
         static readonly string s_root = Path.Combine(Path.GetTempPath(), "game-host-" + Environment.ProcessId);
-        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
+        /// <summary>A desktop player; the host may set a device to run the game's device-only branches.</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
@@ -91,6 +92,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             openedUrls.Clear();
+            platform = RuntimePlatform.WindowsPlayer;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             streamingAssetsPath = Dir("StreamingAssets");
             targetFrameRate = -1;
