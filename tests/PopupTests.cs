@@ -34,6 +34,10 @@ public class PopupTests : GameTest
 			p.pic = pic.AddComponent<RawImage>();
 			pic.AddComponent<AspectRatioFitter>();
 		});
+		var zone = Make.Go("zone");
+		zone.tag = "CameraZone";
+		Make.Go("topLeft", zone.transform).transform.position = new Vector3(-2, 1, 0);
+		Make.Go("bottomRight", zone.transform).transform.position = new Vector3(2, -1, 0);
 		var menu = Make.Build<MenuKit>("Menu", canvas, null, 0);
 		var cam = Make.Add<MenuItem>("Camera", menu.transform);
 		cam.menuType = MenuType.CAMERA;
@@ -47,9 +51,10 @@ public class PopupTests : GameTest
 		StepUntil(() => File.Exists(file), 2);
 		var shot = new Texture2D(2, 2);
 		Assert.True(shot.LoadImage(File.ReadAllBytes(file)));
-		Assert.Equal((Screen.width, Screen.height), (shot.width, shot.height));
+		var size = Camera.main.WorldToScreenPoint(new Vector3(2, 1, 0)) - Camera.main.WorldToScreenPoint(new Vector3(-2, -1, 0));
+		Assert.Equal(((int)size.x, (int)size.y), (shot.width, shot.height));
 		Assert.Equal(Vector3.one, photo.transform.localScale);
-		Assert.Equal(Screen.width, photo.pic.texture.width);
+		Assert.Equal(shot.width, photo.pic.texture.width);
 
 		photo.OnClickDown();
 		Assert.Equal("RequestPermission()", Sdk.calls.Last());

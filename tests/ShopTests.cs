@@ -167,10 +167,7 @@ public class ShopTests : GameTest
 		var canvas = Make.Canvas();
 		ShopPrefab("MiniIapPopup");
 		Host.Prefab("IconParticle", () => new GameObject("IconParticle"));
-		Make.Prefab<ScenLockedController>("SceneLocked", l => {
-			l.gameObject.AddComponent<Image>();
-			l.lockBtn = Make.Go("lock", l.transform, true).AddComponent<Button>().transform;
-		}, 1);
+		UiPrefab.Make<ScenLockedController>("SceneLocked", l => l.lockBtn = Make.Go("lock", l.transform, true).AddComponent<Button>().transform);
 		bool sceneLockRemoved = false;
 		var page = Make.Build<ZeroManager>("Page", null, null, 0);
 		Host.Frame();
