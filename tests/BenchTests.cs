@@ -6,12 +6,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Make;
 
 public class BenchTests : GameTest
 {
-	/// <summary>An inspector value of a private serialized field.</summary>
-	static void Set(object o, string field, object value) =>
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
 
 	static BenchTool Tool(string name, Transform panel, System.Action<BenchTool> setup = null) =>
 		Make.Build<BenchTool>(name, panel, t => { t.gameObject.AddComponent<Image>(); setup?.Invoke(t); }, 1);
@@ -133,7 +131,7 @@ public class BenchTests : GameTest
 	public void Sidebar_loads_until_the_first_missing_icon_picks_resets_unlocks_by_own_video_and_returns_to_the_bench()
 	{
 		var ui = EnterMakeup(sidebarTool: true);
-		Lv.Files("comm/button/reset_item.png", "lv1/eyes/icon/1.png", "lv1/eyes/icon/2.png", "lv1/eyes/icon/3.png",
+		Png("comm/button/reset_item.png", "lv1/eyes/icon/1.png", "lv1/eyes/icon/2.png", "lv1/eyes/icon/3.png",
 			"lv1/eyes/1.png", "lv1/eyes/2.png", "lv1/eyes/3.png");
 		Host.Step(1.5f);
 		var eyes = ui.benchFirst.transform.Find("toolPanel/ToolEyes");

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Make;
 
 public class BusyDayTests : GameTest
 {
@@ -89,18 +90,10 @@ public class BusyDayTests : GameTest
 	/// <summary>The level's storyboard art and the gift popup exist, and the level was unlocked before.</summary>
 	internal static void Opened(string scene)
 	{
-		Art("storyboard/text.png");
+		Png("storyboard/text.png");
 		Make.Prefab<StoryBoardPopup>("StoryBoardPopup", null, 1);
 		Make.Prefab<PresentPopupController>("PresentPopup", p => p.gameObject.AddComponent<Animator>());
 		PlayerPrefs.SetInt(scene, 1);
-	}
-
-	/// <summary>A picture under StreamingAssets.</summary>
-	internal static void Art(string path)
-	{
-		var f = Path.Combine(Application.streamingAssetsPath, path);
-		Directory.CreateDirectory(Path.GetDirectoryName(f));
-		File.WriteAllBytes(f, new Texture2D(2, 2).EncodeToPNG());
 	}
 
 	internal static TalkingKit Talk(Transform p) =>
@@ -115,8 +108,6 @@ public class BusyDayTests : GameTest
 		Make.Add<LabelKit>("label", go.transform);
 		return go.AddComponent<ActionKit>();
 	}
-
-	internal static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(null));
 
 	/// <summary>A bench layer whose tools are done at once (no done animation), as the level's bench holds them.</summary>
 	internal static BenchKit Bench(BaseLayerWidget ui, string name, out Transform panel)
@@ -168,7 +159,7 @@ public class BusyDayTests : GameTest
 	/// <summary>A finger drags the tool upward, then over each target for some frames, then lets go.</summary>
 	internal static void Drag(UGUIDrag d, int frames, params Collider2D[] over)
 	{
-		var cam = Camera.main;
+		var cam = UnityEngine.Camera.main;
 		Vector2 at = cam.WorldToScreenPoint(d.transform.position);
 		var e = new PointerEventData(null) { pressPosition = at - Vector2.up * 20, position = at, delta = Vector2.up * 20, dragging = true };
 		d.OnBeginDrag(e);
@@ -180,13 +171,5 @@ public class BusyDayTests : GameTest
 			}
 		if (d) d.OnEndDrag(e);   // a part used up is gone
 		Host.Step(0.5f);
-	}
-
-	internal static T Set<T>(T o, string field, object v)
-	{
-		FieldInfo f = null;
-		for (var t = o.GetType(); f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		f.SetValue(o, v);
-		return o;
 	}
 }

@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static MakeupTests;
+using static Make;
 
 public class DinnerTests : GameTest
 {

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 using static BusyDayTests;
+using static Make;
 
 public class DressupTests : GameTest
 {

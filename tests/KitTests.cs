@@ -7,19 +7,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Make;
 
 /// <summary>The host's part shared by KitTests and SceneKitTests.</summary>
 static class KitHost
 {
-	/// <summary>Writes a real w x h PNG under the given root (streaming assets when none).</summary>
-	public static void Png(string path, int w, int h, string root = null)
-	{
-		path = Path.Combine(root ?? Application.streamingAssetsPath, path);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		var t = new Texture2D(w, h);
-		t.SetPixel(0, 0, Color.red);
-		File.WriteAllBytes(path, t.EncodeToPNG());
-	}
 
 	/// <summary>A component on a new UI object (RectTransform), set up before its Awake.</summary>
 	public static T Ui<T>(string name, Transform parent, Action<T> setup = null) where T : Component
@@ -34,10 +26,6 @@ static class KitHost
 
 	public static RectTransform Rect(string name, Transform parent) => (RectTransform)Make.Go(name, parent, true).transform;
 
-	/// <summary>Sets a serialized field as the inspector does.</summary>
-	public static void Set(object o, string field, object value) =>
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-
 	public static Vector2 Size(Image i) => i.sprite.rect.size;
 }
 
@@ -48,8 +36,8 @@ public class KitTests : GameTest
 	[Fact]
 	public void Talk_ui_opens_left_then_right_bubble_with_voice_and_next_fires_once()
 	{
-		KitHost.Png("talk/l.png", 40, 20);
-		KitHost.Png("talk/r.png", 30, 10);
+		Png("talk/l.png", 40, 20);
+		Png("talk/r.png", 30, 10);
 		var ui = Make.Build<TalkUIController>("Talk", null, t => {
 			t.leftBg = KitHost.Rect("leftBg", t.transform); Make.Add<Image>("img", t.leftBg);
 			t.rightBg = KitHost.Rect("rightBg", t.transform); Make.Add<Image>("img", t.rightBg);
@@ -97,7 +85,7 @@ public class KitTests : GameTest
 	[Fact]
 	public void Deactivating_the_talk_ui_stops_its_load_for_good()
 	{
-		KitHost.Png("talk/l.png", 40, 20);
+		Png("talk/l.png", 40, 20);
 		var ui = Make.Build<TalkUIController>("Talk", null, t => {
 			t.leftBg = KitHost.Rect("leftBg", t.transform); Make.Add<Image>("img", t.leftBg);
 		});
@@ -214,8 +202,8 @@ public class KitTests : GameTest
 	public void Target_node_loads_the_indexed_sprite_with_its_binding_hides_on_a_missing_file_and_keeps_the_choice()
 	{
 		foreach (var i in new[] { 1, 2 }) {
-			KitHost.Png($"model/hair/{i}.png", 8 * i, 4 * i);
-			KitHost.Png($"model/back/{i}.png", 6 * i, 3 * i);
+			Png($"model/hair/{i}.png", 8 * i, 4 * i);
+			Png($"model/back/{i}.png", 6 * i, 3 * i);
 		}
 		var back = KitHost.Ui<Image>("HairBack", null).gameObject.AddComponent<TargetNodeBinding>();
 		back.imageFormat = "model/back/{0}.png";

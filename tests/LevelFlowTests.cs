@@ -8,24 +8,17 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Make;
 
 /// <summary>The host's part for the level tests: streaming files, the shared popups and the level scenes.</summary>
 static class Lv
 {
-	public static void Files(params string[] paths)
-	{
-		foreach (var rel in paths) {
-			var p = Path.Combine(Application.streamingAssetsPath, rel);
-			Directory.CreateDirectory(Path.GetDirectoryName(p));
-			File.WriteAllBytes(p, new Texture2D(4, 4).EncodeToPNG());
-		}
-	}
 
 	/// <summary>A fresh streaming-assets folder with the storyboard text, and the popups every level loads.</summary>
 	public static void Popups()
 	{
 		Application.streamingAssetsPath = Path.Combine(Path.GetTempPath(), "t-flow-" + Guid.NewGuid().ToString("N"));
-		Files("storyboard/text.png");
+		Png("storyboard/text.png");
 		Make.Prefab<StoryBoardPopup>("StoryBoardPopup", null, 1);
 		Make.Prefab<ScenLockedController>("SceneLocked", s => {
 			s.mask = s.gameObject.AddComponent<Image>();
@@ -70,8 +63,6 @@ static class Lv
 
 	public static string Said(TalkingKit t) => t.kitPanel.GetComponentInChildren<LabelKit>(true).text;
 
-	public static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(EventSystem.current));
-
 	/// <summary>Waits for the story's question and taps answer A (1) or B (2).</summary>
 	public static void Answer(BaseStoryView s, int pick, Action<Func<bool>, float> stepUntil)
 	{
@@ -82,7 +73,7 @@ static class Lv
 	/// <summary>A drag from the tool to a world point, as the EventSystem sends it to the tool's UGUIDrag.</summary>
 	public static void Drag(Component tool, Vector3 to)
 	{
-		var cam = Camera.main;
+		var cam = UnityEngine.Camera.main;
 		Vector2 a = cam.WorldToScreenPoint(tool.transform.position), b = cam.WorldToScreenPoint(to);
 		var drag = tool.GetComponent<UGUIDrag>();
 		var e = new PointerEventData(EventSystem.current) { pressPosition = a, position = a + Vector2.up * 5, delta = Vector2.up * 5 };
@@ -211,7 +202,7 @@ public class LevelFlowTests : GameTest
 		Host.RegisterScene("SceneMap", () => maps++);
 		var m = EnterSorting(buyAllLevels: true);
 		foreach (var kind in new[] { "bag", "bottoms", "coat", "necklace", "top" })
-			for (int i = 1; i <= 6; i++) Lv.Files($"Assets/Preloads/Texture/matchpk/{kind}/icon/{i}.png");
+			for (int i = 1; i <= 6; i++) Png($"Assets/Preloads/Texture/matchpk/{kind}/icon/{i}.png");
 		var s = m.storyController;
 		Lv.Answer(s, 1, StepUntil);
 		StepUntil(() => m.viewController.viewPanel.activeSelf);

@@ -1,7 +1,9 @@
 // The host's part: builds scene objects and prefabs as a scene would hold them (shared by the tests and the example).
 using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>Builds what a scene or a prefab holds.</summary>
 public static class Make
@@ -84,4 +86,32 @@ public static class Make
 				if (v != null) f.SetValue(c, v);
 			}
 	}
+
+	/// <summary>Sets a serialized field (private ones too) as the inspector does.</summary>
+	public static T Set<T>(T o, string field, object value)
+	{
+		FieldInfo f = null;
+		for (var t = o.GetType(); f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		f.SetValue(o, value);
+		return o;
+	}
+
+	/// <summary>Ships small real PNG files under the streaming assets.</summary>
+	public static void Png(params string[] paths)
+	{
+		foreach (var path in paths) Png(path, 4, 4);
+	}
+
+	/// <summary>Ships a real w x h PNG under the given root (the streaming assets when none).</summary>
+	public static void Png(string path, int w, int h, string root = null)
+	{
+		path = Path.Combine(root ?? Application.streamingAssetsPath, path);
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		var t = new Texture2D(w, h);
+		t.SetPixel(0, 0, Color.red);
+		File.WriteAllBytes(path, t.EncodeToPNG());
+	}
+
+	/// <summary>A tap on a UITouch button, as the EventSystem sends it.</summary>
+	public static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(EventSystem.current));
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Make;
 
 public class MakeupTests : GameTest
 {
@@ -16,17 +17,6 @@ public class MakeupTests : GameTest
 	Collider2D hairAt, mouthAt, dressAt, shoeAt, neckAt;
 
 	// ---- the scene (private helpers of this file) ----
-
-	/// <summary>A file shipped under StreamingAssets.</summary>
-	internal static void Png(string path)
-	{
-		var f = Path.Combine(Application.streamingAssetsPath, path);
-		Directory.CreateDirectory(Path.GetDirectoryName(f));
-		File.WriteAllBytes(f, new Texture2D(4, 4).EncodeToPNG());
-	}
-
-	internal static void Set(object o, string field, object v) =>
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, v);
 
 	/// <summary>A bench with its tool panel (UI objects), as a level's bench layer holds it.</summary>
 	internal static BenchKit Bench(string name, Transform parent, out Transform panel)

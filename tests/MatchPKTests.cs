@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static BusyDayTests;
+using static Make;
 
 public class MatchPKTests : GameTest
 {
@@ -57,7 +58,7 @@ public class MatchPKTests : GameTest
 		typeof(MatchPKLayer).GetField("playIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);   // a new process
 		var canvas = Make.Canvas();
 		Opened("SceneLevel5");
-		Art("pk/1.png");
+		Png("pk/1.png");
 		Make.Prefab<RankingPopupController>("LayerRanking");
 		Make.Prefab<BasePopUp>("LayerTryAgain");
 		Make.Prefab<MatchPKItem>("MatchPKItem", i => {

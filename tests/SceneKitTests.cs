@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Make;
 
 public class SceneKitTests : GameTest
 {
@@ -56,8 +57,8 @@ public class SceneKitTests : GameTest
 	[Fact]
 	public void Preload_fills_the_kits_from_streaming_assets_and_resources_then_reports()
 	{
-		KitHost.Png("ui/bg.png", 32, 16);
-		KitHost.Png("ui/paper.png", 12, 10);
+		Png("ui/bg.png", 32, 16);
+		Png("ui/paper.png", 12, 10);
 		var icon = new Sprite();
 		Host.RegisterAsset("icons/star", icon);
 		var root = Make.Go("Layer");
@@ -94,8 +95,8 @@ public class SceneKitTests : GameTest
 		Directory.CreateDirectory(folder);
 		File.WriteAllText(folder + "layout.json",
 			"{\"bed\":{\"x\":10,\"y\":-20,\"z\":0,\"width\":64,\"height\":32},\"old lamp\":{\"x\":1,\"y\":2,\"z\":0,\"width\":8,\"height\":8}}");
-		KitHost.Png("bed.png", 64, 32, folder + "images");
-		var kit = KitHost.Ui<ModelKit>("Room", Make.Canvas(), k => KitHost.Set(k, "folderPrefix", "room/"));
+		Png("bed.png", 64, 32, folder + "images");
+		var kit = KitHost.Ui<ModelKit>("Room", Make.Canvas(), k => Set(k, "folderPrefix", "room/"));
 		var cwd = Directory.GetCurrentDirectory();
 		Directory.SetCurrentDirectory(project);   // the editor runs from the project folder
 		try {

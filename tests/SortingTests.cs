@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static BusyDayTests;
+using static Make;
 
 public class SortingTests : GameTest
 {
