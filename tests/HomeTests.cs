@@ -1,0 +1,167 @@
+using System;
+using System.Linq;
+using GalneTor;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Test helper (this file): the home scene and a menu, as the scenes hold them.</summary>
+static class Scenes
+{
+	public static Transform Canvas() => GameObject.FindGameObjectWithTag("Canvas")?.transform ?? Make.Canvas();
+
+	/// <summary>A menu item as the scenes wire it: its UITouch click calls MenuKit.OnClickItem(item).</summary>
+	public static MenuItem Item(MenuKit kit, MenuType type, Vector2 offset = default)
+	{
+		var go = Make.Go(type.ToString(), kit.transform, true);
+		var touch = go.AddComponent<UITouch>();
+		go.AddComponent<ActionKit>().offsetMove = offset;
+		var item = go.AddComponent<MenuItem>();
+		item.menuType = type;
+		((RectTransform)go.transform).sizeDelta = new Vector2(100, 100);
+		touch.onTouchClick = new UnityEngine.Events.UnityEvent();
+		touch.onTouchClick.AddListener(() => kit.OnClickItem(item));
+		return item;
+	}
+
+	/// <summary>The music item: a Toggle with MusicItem (on = muted), stepped in by its ActionKit.</summary>
+	public static MusicItem Music(Transform parent, Vector2 offset = default)
+	{
+		var go = Make.Go("itemMusic", parent, true);
+		go.AddComponent<Toggle>();
+		go.AddComponent<ActionKit>().offsetMove = offset;
+		go.AddComponent<MenuItem>();
+		return go.AddComponent<MusicItem>();
+	}
+
+	public static MenuKit Menu(Transform parent, params MenuType[] types) => Make.Build<MenuKit>("MenuKit", parent, k => {
+		k.btnMenu = Item(k, MenuType.MENU);
+		k.btnMenu.gameObject.AddComponent<Toggle>();
+		k.listHorizontal = types.Select(t => Item(k, t, new Vector2(0, 300))).ToArray();
+		k.listVertical = new MenuItem[0];
+		k.listStepItems = new MenuItem[0];
+	}, 0);
+
+	/// <summary>A press on a UI object: the EventSystem hands the click to its handler.</summary>
+	public static void Click(Component c) =>
+		c.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(null) { pointerPress = c.gameObject });
+
+	public static MenuItem Find(MenuKit kit, MenuType t) => kit.listHorizontal.Concat(new[] { kit.btnMenu }).First(i => i.menuType == t);
+
+	public static HomeManager Home(Action<HomeManager> setup = null)
+	{
+		var canvas = Canvas();
+		return Make.Build<HomeManager>("HomeManager", null, h => {
+			h.uiController = Make.Build<HomeUIController>("HomeUI", canvas, ui => {
+				ui.menuKit = Menu(ui.transform, MenuType.SHOP, MenuType.PRIVACY);
+				ui.btnPlay = Make.Go("btnPlay", ui.transform, true).AddComponent<RawImage>();
+				ui.btnPlay.gameObject.AddComponent<ActionKit>().offsetMove = new Vector2(0, -400);
+				Make.Add<Particle2DUGUI>("particle", ui.btnPlay.transform);
+				ui.itemMusic = (RectTransform)Music(ui.menuKit.transform, new Vector2(0, 300)).transform;
+				ui.menuKit.listStepItems = new[] { ui.itemMusic.GetComponent<MenuItem>() };
+				ui.itemFB = (RectTransform)Make.Go("itemFB", ui.transform, true).transform;
+				ui.itemFB.gameObject.AddComponent<ActionKit>();
+				ui.layerBenner = (RectTransform)Make.Go("layerBenner", ui.transform, true).transform;
+				ui.layerBenner.position = new Vector3(0, -3, 0);
+			});
+			h.viewController = Make.Build<HomeViewController>("HomeView");
+			setup?.Invoke(h);
+		});
+	}
+
+	/// <summary>The "ConfirmPopUp" prefab (a UI root with mask, container, text and the yes/no buttons).</summary>
+	public static void ConfirmPrefab() => Make.Prefab<ConfirmPopUpController>("ConfirmPopUp", c => {
+		c.gameObject.AddComponent<Image>();
+		Make.Go("yes", c.transform, true).AddComponent<Button>();
+	}, 1);
+}
+
+public class HomeTests : GameTest
+{
+	[Fact]
+	public void Home_intro_steps_in_menu_and_play_then_play_goes_to_story_through_loading()
+	{
+		int story = 0;
+		Host.RegisterScene("SceneStory", () => story++);
+		var home = Scenes.Home();
+		var ui = home.uiController;
+		var music = ui.itemMusic;
+		Host.Frame();
+		Assert.Equal(("vampirestory1.0_home", true), ModuleManager.Instance.entered.Single());
+		Host.Step(1.6f);
+		Assert.Equal(-3f, ((RectTransform)ui.menuKit.transform).position.y, 3);   // ads shown: menu on the banner layer
+		Assert.Equal("animation", home.viewController.animModel.state.GetCurrent(0).ToString());
+		Host.Step(4.5f);
+		Assert.Equal(300f, music.anchoredPosition.y, 1);
+		Host.Step(1.5f);
+		Assert.Equal(0f, music.anchoredPosition.y, 1);
+		var play = (RectTransform)ui.btnPlay.transform;
+		Assert.InRange(play.anchoredPosition.y, -5f, 5f);   // moved in from -400 (ScaleLoop kills the last frame)
+		Host.Step(0.7f);
+		Assert.True(play.localScale.x > 1.01f);   // Play pulses
+
+		ui.OnClickPlay();
+		Assert.Contains(AudioManager.Instance.effects, e => e.path == "effect/play_magic");
+		Assert.True(ui.btnPlay.GetComponentInChildren<Particle2DUGUI>().isPlaying);
+		Host.Step(1.9f);
+		Assert.Equal(0, story);
+		StepUntil(() => story == 1, 0.5f);
+		Assert.Equal("SceneStory", Host.ActiveScene);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Menu_sits_at_the_top_without_ads_and_items_shift_with_the_full_version()
+	{
+		PluginManager.Instance.IsAdRemovedByIAP = true;
+		PlayerPrefs.SetInt(UnlockManager.full_version, 1);
+		var ui = Scenes.Home().uiController;
+		((RectTransform)ui.menuKit.transform).anchoredPosition = new Vector2(0, -50);
+		Host.Step(0.5f);
+		Assert.Equal(0f, ((RectTransform)ui.menuKit.transform).anchoredPosition.y, 3);
+		Assert.Equal(-190f, ui.itemMusic.anchoredPosition.x, 3);
+		Assert.Equal(-310f, ui.itemFB.anchoredPosition.x, 3);
+		Assert.Equal(("vampirestory1.0_home", false), ModuleManager.Instance.entered.Single());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Escape_on_home_asks_to_quit_yes_quits_no_closes()
+	{
+		Scenes.ConfirmPrefab();
+		Scenes.Home();
+		Host.Frame();
+		Input.PressKey(KeyCode.Escape);
+		Host.Frame();
+		var confirm = ConfirmPopUpController.instance;
+		Assert.NotNull(confirm);
+		Assert.Equal("Are you sure you want to quit this game?", confirm.txtInfo.text);
+		Input.PressKey(KeyCode.Escape);
+		Host.Frame();
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<ConfirmPopUpController>());
+		confirm.OnClickNO();
+		StepUntil(() => !confirm, 3);
+		Assert.Empty(PluginManager.Instance.calls);
+
+		Input.PressKey(KeyCode.Escape);
+		Host.Frame();
+		ConfirmPopUpController.instance.OnClickYES();
+		Host.Step(0.5f);
+		Assert.Empty(PluginManager.Instance.calls);
+		StepUntil(() => PluginManager.Instance.calls.Contains("QuitGame()"), 3);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Escape_is_ignored_while_a_loading_is_up()
+	{
+		Scenes.ConfirmPrefab();
+		Scenes.Home();
+		Host.Frame();
+		Loading.Create("SceneStory", 5);
+		Input.PressKey(KeyCode.Escape);
+		Host.Frame();
+		Assert.Null(ConfirmPopUpController.instance);
+	}
+}
