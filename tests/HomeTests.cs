@@ -70,6 +70,28 @@ static class Scenes
 		});
 	}
 
+	public static StoryManager Story()
+	{
+		var canvas = Canvas();
+		return Make.Build<StoryManager>("StoryManager", null, m => {
+			m.uiController = Make.Build<StoryUIController>("StoryUI", canvas, null, 0);
+			m.viewController = Make.Build<StoryViewController>("StoryView", null, v => {
+				v.pages = new GameObject[4];
+				v.players = new Spine.Unity.SkeletonAnimation[4];
+				for (int i = 0; i < 4; i++) {
+					v.pages[i] = Make.Go("page" + i, v.transform);
+					v.pages[i].SetActive(false);
+					v.players[i] = Make.Add<Spine.Unity.SkeletonAnimation>("player", v.pages[i].transform);
+					v.players[i].gameObject.AddComponent<ActionKit>();
+				}
+				var label = Make.Go("label", canvas, true);
+				label.AddComponent<Text>();
+				v.label = label.AddComponent<LabelKit>();
+				v.btnSkip = Make.Go("btnSkip", canvas, true).AddComponent<Image>();
+			});
+		});
+	}
+
 	/// <summary>The "ConfirmPopUp" prefab (a UI root with mask, container, text and the yes/no buttons).</summary>
 	public static void ConfirmPrefab() => Make.Prefab<ConfirmPopUpController>("ConfirmPopUp", c => {
 		c.gameObject.AddComponent<Image>();
@@ -163,5 +185,58 @@ public class HomeTests : GameTest
 		Input.PressKey(KeyCode.Escape);
 		Host.Frame();
 		Assert.Null(ConfirmPopUpController.instance);
+	}
+
+	[Fact]
+	public void Story_plays_its_pages_in_order_without_skip_then_marks_finished_and_loads_the_map()
+	{
+		int map = 0;
+		Host.RegisterScene("SceneMap", () => map++);
+		var view = Scenes.Story().viewController;
+		var music = AudioManager.Instance.musics;
+		Host.Frame();
+		Host.Step(1f);
+		Assert.True(view.pages[0].activeSelf);
+		Assert.Equal("01", view.players[0].state.GetCurrent(0).ToString());
+		Host.Step(3.5f);
+		Assert.False(view.btnSkip.gameObject.activeSelf);
+		Assert.True(view.pages[1].activeSelf);
+		Assert.False(view.pages[0].activeSelf);
+		StepUntil(() => view.pages[3].activeSelf, 25);
+		Assert.False(GalneTor.GameData.SharedData.ContainsKey("FINISHSTORY"));
+		StepUntil(() => map == 1, 15);
+		Assert.Equal(new[] { "story/1", "story/2", "story/3", "story/4", "story/5", "story/6", "story/7" }, music.Select(m => m.path));
+		Assert.Equal(1, GalneTor.GameData.SharedData["FINISHSTORY"]);
+		Assert.False(view.btnSkip.gameObject.activeSelf);
+		Assert.Equal("SceneMap", Host.ActiveScene);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Theory]
+	[InlineData(2, false)]
+	[InlineData(1, true)]
+	public void Skip_shows_once_the_map_was_unlocked_or_the_story_finished_and_jumps_page_by_page(int unlockedMap, bool finished)
+	{
+		PlayerPrefs.SetInt("UnlockMapLevel", unlockedMap);
+		if (finished) GalneTor.GameData.SharedData["FINISHSTORY"] = 1;
+		int map = 0;
+		Host.RegisterScene("SceneMap", () => map++);
+		var view = Scenes.Story().viewController;
+		Host.Step(2.9f);
+		Assert.False(view.btnSkip.gameObject.activeSelf);
+		Host.Step(0.2f);
+		Assert.True(view.btnSkip.gameObject.activeSelf);
+		Assert.True(view.pages[0].activeSelf);
+		view.OnClickSkip();
+		Host.Frame();
+		Assert.True(view.pages[1].activeSelf);
+		view.OnClickSkip();
+		Host.Frame();
+		view.OnClickSkip();
+		Host.Frame();
+		Assert.True(view.pages[3].activeSelf);
+		view.OnClickSkip();
+		StepUntil(() => map == 1, 1);
+		Assert.Empty(Host.Exceptions);
 	}
 }
