@@ -134,18 +134,30 @@ public class HomeTests : GameTest
 	}
 
 	[Fact]
-	public void Menu_sits_at_the_top_without_ads_and_items_shift_with_the_full_version()
+	public void Menu_moves_to_the_top_and_items_shift_once_no_ads_and_the_full_version_are_bought()
 	{
+		var ui = Scenes.Home().uiController;
+		var menu = (RectTransform)ui.menuKit.transform;
+		Host.Step(0.5f);
+		Assert.Equal(-3f, menu.position.y, 3);
+		Assert.Equal(0f, ui.itemMusic.anchoredPosition.x, 3);
 		PluginManager.Instance.IsAdRemovedByIAP = true;
 		PlayerPrefs.SetInt(UnlockManager.full_version, 1);
-		var ui = Scenes.Home().uiController;
-		((RectTransform)ui.menuKit.transform).anchoredPosition = new Vector2(0, -50);
+		MenuKit.OnShopCloseHandler();   // the shop closing after the purchase
 		Host.Step(0.5f);
-		Assert.Equal(0f, ((RectTransform)ui.menuKit.transform).anchoredPosition.y, 3);
+		Assert.Equal(0f, menu.anchoredPosition.y, 3);
 		Assert.Equal(-190f, ui.itemMusic.anchoredPosition.x, 3);
 		Assert.Equal(-310f, ui.itemFB.anchoredPosition.x, 3);
-		Assert.Equal(("vampirestory1.0_home", false), ModuleManager.Instance.entered.Single());
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void Home_without_ads_enters_its_module_without_ads()
+	{
+		PluginManager.Instance.IsAdRemovedByIAP = true;
+		Scenes.Home();
+		Host.Frame();
+		Assert.Equal(("vampirestory1.0_home", false), ModuleManager.Instance.entered.Single());
 	}
 
 	[Fact]
