@@ -9,7 +9,7 @@ public class FrameworkTests : GameTest
 	public void Scene_start_preloads_inits_removes_loading_then_starts_and_a_popup_ad_pauses_time()
 	{
 		HomeManager home = null;
-		Host.RegisterScene("SceneHome", () => home = Scenes.Home(h => h.preLoadTextures = new[] {
+		Host.RegisterScene("SceneHome", () => home = SceneBuild.Home(h => h.preLoadTextures = new[] {
 			new BasePageManager.Asset { path = "home/bg", type = BasePageManager.AssetType.Sprite, folder = BasePageManager.AssetPath.Resources } }));
 		var loading = Loading.Create("SceneHome");
 		loading.nextDelay = 1f;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Test helper (this file): the home scene and a menu, as the scenes hold them.</summary>
-static class Scenes
+static class SceneBuild
 {
 	public static Transform Canvas() => GameObject.FindGameObjectWithTag("Canvas")?.transform ?? Make.Canvas();
 
@@ -106,7 +106,7 @@ public class HomeTests : GameTest
 	{
 		int story = 0;
 		Host.RegisterScene("SceneStory", () => story++);
-		var home = Scenes.Home();
+		var home = SceneBuild.Home();
 		var ui = home.uiController;
 		var music = ui.itemMusic;
 		Host.Frame();
@@ -136,7 +136,7 @@ public class HomeTests : GameTest
 	[Fact]
 	public void Menu_moves_to_the_top_and_items_shift_once_no_ads_and_the_full_version_are_bought()
 	{
-		var ui = Scenes.Home().uiController;
+		var ui = SceneBuild.Home().uiController;
 		var menu = (RectTransform)ui.menuKit.transform;
 		Host.Step(0.5f);
 		Assert.Equal(-3f, menu.position.y, 3);
@@ -155,7 +155,7 @@ public class HomeTests : GameTest
 	public void Home_without_ads_enters_its_module_without_ads()
 	{
 		PluginManager.Instance.IsAdRemovedByIAP = true;
-		Scenes.Home();
+		SceneBuild.Home();
 		Host.Frame();
 		Assert.Equal(("vampirestory1.0_home", false), ModuleManager.Instance.entered.Single());
 	}
@@ -163,8 +163,8 @@ public class HomeTests : GameTest
 	[Fact]
 	public void Escape_on_home_asks_to_quit_yes_quits_no_closes()
 	{
-		Scenes.ConfirmPrefab();
-		Scenes.Home();
+		SceneBuild.ConfirmPrefab();
+		SceneBuild.Home();
 		Host.Frame();
 		Input.PressKey(KeyCode.Escape);
 		Host.Frame();
@@ -190,8 +190,8 @@ public class HomeTests : GameTest
 	[Fact]
 	public void Escape_is_ignored_while_a_loading_is_up()
 	{
-		Scenes.ConfirmPrefab();
-		Scenes.Home();
+		SceneBuild.ConfirmPrefab();
+		SceneBuild.Home();
 		Host.Frame();
 		Loading.Create("SceneStory", 5);
 		Input.PressKey(KeyCode.Escape);
@@ -204,7 +204,7 @@ public class HomeTests : GameTest
 	{
 		int map = 0;
 		Host.RegisterScene("SceneMap", () => map++);
-		var view = Scenes.Story().viewController;
+		var view = SceneBuild.Story().viewController;
 		var music = AudioManager.Instance.musics;
 		Host.Frame();
 		Host.Step(1f);
@@ -233,7 +233,7 @@ public class HomeTests : GameTest
 		if (finished) GalneTor.GameData.SharedData["FINISHSTORY"] = 1;
 		int map = 0;
 		Host.RegisterScene("SceneMap", () => map++);
-		var view = Scenes.Story().viewController;
+		var view = SceneBuild.Story().viewController;
 		Host.Step(2.9f);
 		Assert.False(view.btnSkip.gameObject.activeSelf);
 		Host.Step(0.2f);

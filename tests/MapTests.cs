@@ -11,7 +11,7 @@ public class MapTests : GameTest
 	/// <summary>The map scene: nodes "L1".."L4" (sprite, collider, colour child) 2 units apart, the click picker, the menu.</summary>
 	static MapManager Map()
 	{
-		var canvas = Scenes.Canvas();
+		var canvas = SceneBuild.Canvas();
 		return Make.Build<MapManager>("MapManager", null, m => {
 			m.viewController = Make.Build<MapViewController>("MapView", m.transform, v => {
 				v.roadLvs = Make.Go("roadLvs", v.transform).transform;
@@ -24,7 +24,7 @@ public class MapTests : GameTest
 				}
 				(v.mapStatusGray, v.mapStatusUnlocked, v.mapStatusCurrent, v.mapStatusClick) = (gray, unlocked, current, click);
 			});
-			m.uiController = Make.Build<MapUIController>("MapUI", m.transform, u => u.menuKit = Scenes.Menu(canvas, MenuType.RESET), 0);
+			m.uiController = Make.Build<MapUIController>("MapUI", m.transform, u => u.menuKit = SceneBuild.Menu(canvas, MenuType.RESET), 0);
 			Make.Add<SpriteLayerInputManager>("input", m.transform).receiver = m.viewController.gameObject;
 		});
 	}
@@ -129,7 +129,7 @@ public class MapTests : GameTest
 	[Fact]
 	public void Reset_after_its_confirm_rewinds_progress_and_keeps_purchases()
 	{
-		Scenes.ConfirmPrefab();
+		SceneBuild.ConfirmPrefab();
 		PlayerPrefs.SetInt("UnlockMapLevel", 4);
 		PlayerPrefs.SetInt("CurrentLv", 3);
 		UnlockManager.currentLv = 3;
@@ -137,7 +137,7 @@ public class MapTests : GameTest
 		foreach (var key in new[] { "full_version", "SceneLevel2", "rate_us" }) PlayerPrefs.SetInt(key, 1);
 		var map = Map();
 		Host.Step(1.5f);
-		Scenes.Click(Scenes.Find(map.uiController.menuKit, MenuType.RESET).GetComponent<UITouch>());
+		SceneBuild.Click(SceneBuild.Find(map.uiController.menuKit, MenuType.RESET).GetComponent<UITouch>());
 		Host.Step(0.5f);
 		var confirm = ConfirmPopUpController.instance;
 		Assert.Equal(4, PlayerPrefs.GetInt("UnlockMapLevel"));

@@ -5,13 +5,13 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-	static MenuKit Menu() => Scenes.Menu(Scenes.Canvas(), MenuType.HOME, MenuType.MAP, MenuType.SHOP,
+	static MenuKit Menu() => SceneBuild.Menu(SceneBuild.Canvas(), MenuType.HOME, MenuType.MAP, MenuType.SHOP,
 		MenuType.PRIVACY, MenuType.FACEBOOK, MenuType.MOREGAME);
 
 	static void Press(MenuKit kit, MenuType t)
 	{
 		Host.Step(0.6f);   // past the touch interval and the menu's own lock
-		Scenes.Click(Scenes.Find(kit, t).GetComponent<UITouch>());
+		SceneBuild.Click(SceneBuild.Find(kit, t).GetComponent<UITouch>());
 	}
 
 	[Fact]
@@ -19,7 +19,7 @@ public class MenuTests : GameTest
 	{
 		var kit = Menu();
 		Host.Frame();
-		var home = Scenes.Find(kit, MenuType.HOME).transform;
+		var home = SceneBuild.Find(kit, MenuType.HOME).transform;
 		var open = home.localPosition;
 		Assert.NotEqual(kit.btnMenu.transform.localPosition.x, open.x);
 		Press(kit, MenuType.MENU);
@@ -48,8 +48,8 @@ public class MenuTests : GameTest
 		int closed = 0;
 		kit.onCloseShopCallback += () => closed++;
 		Host.Frame();
-		var shop = Scenes.Find(kit, MenuType.SHOP);
-		var privacy = Scenes.Find(kit, MenuType.PRIVACY).transform;
+		var shop = SceneBuild.Find(kit, MenuType.SHOP);
+		var privacy = SceneBuild.Find(kit, MenuType.PRIVACY).transform;
 		var shopPlace = shop.transform.localPosition;
 		Assert.True(shop.gameObject.activeSelf);
 
@@ -61,14 +61,14 @@ public class MenuTests : GameTest
 
 		var next = Menu();
 		Host.Frame();
-		Assert.False(Scenes.Find(next, MenuType.SHOP).gameObject.activeSelf);
+		Assert.False(SceneBuild.Find(next, MenuType.SHOP).gameObject.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]
 	public void Home_leaves_at_once_map_leaves_after_its_confirm()
 	{
-		Scenes.ConfirmPrefab();
+		SceneBuild.ConfirmPrefab();
 		int home = 0, map = 0;
 		Host.RegisterScene("SceneHome", () => home++);
 		Host.RegisterScene("SceneMap", () => map++);
@@ -103,15 +103,15 @@ public class MenuTests : GameTest
 		PlayerPrefs.SetInt("audio", 0);
 		Menu();
 		Assert.Equal(0f, AudioListener.volume);
-		var music = Scenes.Music(Scenes.Canvas());
+		var music = SceneBuild.Music(SceneBuild.Canvas());
 		var toggle = music.GetComponent<Toggle>();
 		Host.Frame();
 		Assert.True(toggle.isOn);   // on = muted
-		Scenes.Click(toggle);
+		SceneBuild.Click(toggle);
 		Assert.Equal(1, PlayerPrefs.GetInt("audio"));
 		Assert.Equal(1f, AudioListener.volume);
 		Assert.Contains(AudioManager.Instance.effects, e => e.path == "UI/button_common");
-		Scenes.Click(toggle);
+		SceneBuild.Click(toggle);
 		Assert.Equal(0, PlayerPrefs.GetInt("audio"));
 		Assert.Equal(0f, AudioListener.volume);
 	}
