@@ -17,7 +17,7 @@ public class FrameworkTests : GameTest
 		Assert.Same(loading, Loading.current);
 		Assert.Empty(ModuleManager.Instance.entered);
 		StepUntil(() => ModuleManager.Instance.entered.Count > 0, 1.1f);
-		Assert.Null(Loading.current);
+		Assert.False(Loading.current);
 		Host.Frame();
 		Assert.False(loading);
 

@@ -110,7 +110,7 @@ public class MapTests : GameTest
 		Tap(Node(map, 4));
 		Host.Step(0.5f);
 		Assert.DoesNotContain(AudioManager.Instance.effects, e => e.path == "UI/hd_fx_sys_itemplus");
-		Assert.Null(Loading.current);
+		Assert.False(Loading.current);
 		Assert.Equal(1, PlayerPrefs.GetInt("CurrentLv", 1));
 
 		Tap(Node(map, 3));

@@ -80,7 +80,7 @@ public class MenuTests : GameTest
 		ConfirmPopUpController.instance.OnClickNO();
 		Host.Step(2f);
 		Assert.Null(ConfirmPopUpController.instance);
-		Assert.Null(Loading.current);
+		Assert.False(Loading.current);
 
 		Press(kit, MenuType.MAP);
 		Host.Step(0.5f);
