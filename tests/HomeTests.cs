@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Test helper (this file): the home scene and a menu, as the scenes hold them.</summary>
+/// <summary>Test helper (this file): the home and story scenes, menus and the confirm prefab, as the scenes hold them.</summary>
 static class SceneBuild
 {
 	public static Transform Canvas() => GameObject.FindGameObjectWithTag("Canvas")?.transform ?? Make.Canvas();
@@ -92,7 +92,7 @@ static class SceneBuild
 		});
 	}
 
-	/// <summary>The "ConfirmPopUp" prefab (a UI root with mask, container, text and the yes/no buttons).</summary>
+	/// <summary>The "ConfirmPopUp" prefab (a UI root with mask, container, text and a button).</summary>
 	public static void ConfirmPrefab() => Make.Prefab<ConfirmPopUpController>("ConfirmPopUp", c => {
 		c.gameObject.AddComponent<Image>();
 		Make.Go("yes", c.transform, true).AddComponent<Button>();
