@@ -119,9 +119,7 @@ public class PopupTests : GameTest
 	public void Checklist_pops_the_steps_whose_flags_the_page_set()
 	{
 		Make.Canvas();
-		string book = Path.Combine(Application.streamingAssetsPath, "comm", "openBook.png");
-		Directory.CreateDirectory(Path.GetDirectoryName(book));
-		File.WriteAllBytes(book, new Texture2D(4, 4).EncodeToPNG());
+		Make.Png("comm/openBook.png");
 		UiPrefab.Make<CheckListPopup>("CheckListPopup");
 		var page = Make.Build<ZeroManager>("Page", null, null, 0);
 		page.STEP_1 = page.STEP_3 = true;

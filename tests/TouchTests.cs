@@ -149,8 +149,8 @@ public class TouchTests : GameTest
 	{
 		var canvas = Make.Canvas().GetComponent<Canvas>();
 		var shot = Make.Build<Screenshots>("camera button", null, s => {
-			typeof(Screenshots).GetField("HaveUI", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s, true);
-			typeof(Screenshots).GetField("_canvas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s, canvas);
+			Make.Set(s, "HaveUI", true);
+			Make.Set(s, "_canvas", canvas);
 		});
 		var picture = shot.GetComponentInChildren<Image>();
 		var show = shot.transform.Find("Show");
