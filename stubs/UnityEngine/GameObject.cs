@@ -11,7 +11,6 @@ namespace UnityEngine
         [SerializeField] internal bool m_active = true;
         internal bool m_isAsset;
         internal bool m_dontDestroy;
-        internal bool m_wasActive;
         Transform m_transform;
 
         public string tag { get; set; } = "Untagged";
@@ -20,16 +19,15 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_active;
         public bool activeInHierarchy => !m_destroyed && !m_isAsset && m_active && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, false)
+        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
             Host.AddToScene(this);
             foreach (var t in components) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
         }
 
-        internal GameObject(string name, bool rect, bool clone)
+        internal GameObject(string name, bool rect)
         {
             this.name = name;
             m_isAsset = Host.building;
@@ -86,7 +84,6 @@ namespace UnityEngine
         }
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_transform.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_transform.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_transform.GetComponentInParent<T>();
 
         public void SetActive(bool value)
         {
@@ -96,9 +93,7 @@ namespace UnityEngine
             Host.ActiveChanged(this, was);
         }
 
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Host.Send(this, method, value, options, false);
-        public void SendMessage(string method, SendMessageOptions options) => Host.Send(this, method, null, options, false);
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Host.Send(this, method, value, options, true);
+        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Host.Send(this, method, value, options);
 
         public static GameObject Find(string name)
         {
@@ -112,7 +107,6 @@ namespace UnityEngine
             var all = FindGameObjectsWithTag(tag);
             return all.Length > 0 ? all[0] : null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var l = new List<GameObject>();
@@ -130,16 +124,12 @@ namespace UnityEngine
         public Transform transform => m_gameObject?.transform;
         public override string name { get => m_gameObject != null ? m_gameObject.name : base.name; set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
         public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-        public bool CompareTag(string t) => m_gameObject.tag == t;
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => m_gameObject.GetComponent(t);
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessage(method, value, options);
         public void SendMessage(string method, SendMessageOptions options) => m_gameObject.SendMessage(method, null, options);
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.BroadcastMessage(method, value, options);
     }
 
     public class Behaviour : Component

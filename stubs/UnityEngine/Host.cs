@@ -111,16 +111,14 @@ namespace UnityEngine
             return result;
         }
 
-        internal static void Send(GameObject go, string method, object arg, SendMessageOptions options, bool children)
+        internal static void Send(GameObject go, string method, object arg, SendMessageOptions options)
         {
             bool found = false;
-            var targets = children ? go.GetComponentsInChildren<MonoBehaviour>(true) : go.GetComponents<MonoBehaviour>();
-            foreach (var mb in targets)
+            foreach (var mb in go.GetComponents<MonoBehaviour>())
             {
-                var m = Find(mb.GetType(), method);
-                if (m == null) continue;
+                if (Find(mb.GetType(), method) == null) continue;
                 found = true;
-                Guard(() => m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg }));
+                Call(mb, method, arg);
             }
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
         }

@@ -28,20 +28,12 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> m_predicate;
         public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
         public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 
     /// <summary>A running coroutine: a stack of enumerators and what the top one waits for.</summary>
@@ -62,8 +54,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
         internal readonly List<(string method, float time, float repeat)> m_invokes = new List<(string, float, float)>();
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) return null;
@@ -74,21 +64,15 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string method) => StartCoroutine((IEnumerator)Host.Call(this, method));
-
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var co in m_coroutines) if (co.m_routine == routine) co.m_done = true;
         }
-        public void StopCoroutine(Coroutine co) { if (co != null) co.m_done = true; }
         public void StopAllCoroutines() { foreach (var co in m_coroutines) co.m_done = true; }
 
         public void Invoke(string method, float time) => m_invokes.Add((method, Time.time + time, -1));
-        public void InvokeRepeating(string method, float time, float repeat) => m_invokes.Add((method, Time.time + time, repeat));
         public void CancelInvoke() => m_invokes.Clear();
         public void CancelInvoke(string method) => m_invokes.RemoveAll(i => i.method == method);
-        public bool IsInvoking(string method) => m_invokes.Exists(i => i.method == method);
-        public bool IsInvoking() => m_invokes.Count > 0;
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool m_destroyed;
 
         public virtual string name { get => m_name; set => m_name = value ?? ""; }
-        public int GetInstanceID() => m_id;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
@@ -33,17 +32,10 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var o = (T)Cloner.Clone(original, null, false, true, position, rotation);
-            return o;
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Cloner.Clone(original, parent, false, true, position, rotation);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)Cloner.Clone(original, null, true, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -65,7 +57,7 @@ namespace UnityEngine
     /// <summary>Copies a hierarchy as Unity's Instantiate does: serialized fields only, references inside the copy remapped.</summary>
     static class Cloner
     {
-        public static Object Clone(Object original, Transform parent, bool worldStays, bool place = false, Vector3 pos = default, Quaternion rot = default)
+        public static Object Clone(Object original, Transform parent, bool place = false, Vector3 pos = default, Quaternion rot = default)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
@@ -81,7 +73,7 @@ namespace UnityEngine
                 if (kv.Key is Component sc) CopyFields(sc, (Component)kv.Value, map);
             rootCopy.name = srcGo.name + "(Clone)";
             var t = rootCopy.transform;
-            if (parent != null) t.SetParentInternal(parent, worldStays);
+            if (parent != null) t.SetParentInternal(parent, false);
             if (place) { t.position = pos; t.rotation = rot; }
             Host.AddToScene(rootCopy);
             return original is GameObject ? rootCopy : (Object)map[original];
@@ -89,7 +81,7 @@ namespace UnityEngine
 
         static GameObject Shell(GameObject src, Dictionary<object, object> map)
         {
-            var go = new GameObject(src.name, src.transform.GetType() == typeof(RectTransform), true);
+            var go = new GameObject(src.name, src.transform.GetType() == typeof(RectTransform));
             map[src] = go;
             go.m_active = src.m_active;
             go.tag = src.tag;

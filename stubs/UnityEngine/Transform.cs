@@ -27,11 +27,7 @@ namespace UnityEngine
             get => m_parent != null ? m_parent.rotation * m_localRotation : m_localRotation;
             set => m_localRotation = m_parent != null ? Quaternion.Inverse(m_parent.rotation) * value : value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -44,13 +40,8 @@ namespace UnityEngine
             q = Quaternion.Inverse(m_localRotation) * (q - m_localPosition);
             return new Vector3(Div(q.x, m_localScale.x), Div(q.y, m_localScale.y), Div(q.z, m_localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-        public void Translate(Vector3 d) => position += d;
-        public void Rotate(Vector3 euler) => m_localRotation = m_localRotation * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
         public Transform root => m_parent != null ? m_parent.root : this;
@@ -91,9 +82,7 @@ namespace UnityEngine
             m_parent.m_children.Insert(Mathf.Clamp(i, 0, m_parent.m_children.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null); }
 
         public Transform Find(string path)
         {
@@ -107,7 +96,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) => Find(path);
 
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 
@@ -147,7 +135,6 @@ namespace UnityEngine
         [SerializeField] internal Vector2 m_anchorMax = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition { get => new Vector2(m_localPosition.x, m_localPosition.y); set => m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); }
-        public Vector3 anchoredPosition3D { get => m_localPosition; set => m_localPosition = value; }
         public Vector2 sizeDelta { get => m_sizeDelta; set => m_sizeDelta = value; }
         public Vector2 pivot { get => m_pivot; set => m_pivot = value; }
         public Vector2 anchorMin { get => m_anchorMin; set => m_anchorMin = value; }
@@ -162,15 +149,6 @@ namespace UnityEngine
         {
             get => anchoredPosition + Vector2.Scale(m_sizeDelta, Vector2.one - m_pivot);
             set { var min = offsetMin; m_sizeDelta = value - min; anchoredPosition = min + Vector2.Scale(m_sizeDelta, m_pivot); }
-        }
-        public void SetSizeWithCurrentAnchors(int axis, float size) { if (axis == 0) m_sizeDelta.x = size; else m_sizeDelta.y = size; }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
     }
 }
