@@ -130,8 +130,7 @@ namespace UnityEngine
             {
                 var inv = mb.m_invokes[i];
                 if (inv.time > Time.time) continue;
-                if (inv.repeat < 0) { mb.m_invokes.RemoveAt(i--); }
-                else mb.m_invokes[i] = (inv.method, inv.time + Math.Max(inv.repeat, FrameTime), inv.repeat);
+                mb.m_invokes.RemoveAt(i--);
                 Call(mb, inv.method);
                 if (mb.m_destroyed) return;
             }

@@ -52,7 +52,7 @@ namespace UnityEngine
     {
         internal bool m_awoken, m_started, m_enabledCalled;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
-        internal readonly List<(string method, float time, float repeat)> m_invokes = new List<(string, float, float)>();
+        internal readonly List<(string method, float time)> m_invokes = new List<(string, float)>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -70,7 +70,7 @@ namespace UnityEngine
         }
         public void StopAllCoroutines() { foreach (var co in m_coroutines) co.m_done = true; }
 
-        public void Invoke(string method, float time) => m_invokes.Add((method, Time.time + time, -1));
+        public void Invoke(string method, float time) => m_invokes.Add((method, Time.time + time));
         public void CancelInvoke() => m_invokes.Clear();
         public void CancelInvoke(string method) => m_invokes.RemoveAll(i => i.method == method);
 
