@@ -108,9 +108,8 @@ namespace UnityEngine
         /// [Serializable] classes are never null.</summary>
         internal static void InitSerialized(Component c)
         {
-            for (var t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialized(f) && f.GetValue(c) == null) f.SetValue(c, Fresh(f.FieldType));
+            foreach (var f in SerializedFields(c.GetType()))
+                if (f.GetValue(c) == null) f.SetValue(c, Fresh(f.FieldType));
         }
 
         static object Fresh(Type type)
@@ -123,15 +122,19 @@ namespace UnityEngine
             return null;
         }
 
-        static bool Serialized(FieldInfo f) =>
-            !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+        // The fields Unity serializes, declared by the component's type and its bases below Component/Behaviour/MonoBehaviour.
+        static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (var t = type; t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+                        && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                        yield return f;
+        }
 
         static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
         {
-            for (var t = src.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialized(f)) f.SetValue(dst, Copy(f.GetValue(src), map));
+            foreach (var f in SerializedFields(src.GetType())) f.SetValue(dst, Copy(f.GetValue(src), map));
             if (src is Behaviour b) ((Behaviour)dst).m_enabled = b.m_enabled;
         }
 
@@ -140,7 +143,7 @@ namespace UnityEngine
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
             var type = v.GetType();
-            if (type.IsPrimitive || type.IsEnum || v is string || type.IsValueType) return v;
+            if (v is string || type.IsValueType) return v;
             if (v is Delegate d) return Retarget(d, map);
             if (map.TryGetValue(v, out var done)) return done;
             if (v is Array a)
@@ -163,7 +166,7 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in (IDictionary)v) nd[e.Key] = Copy(e.Value, map);
                 return nd;
             }
-            if (type.IsSerializable || type.IsDefined(typeof(SerializableAttribute), false)) return CopyPlain(v, map);
+            if (type.IsDefined(typeof(SerializableAttribute), false)) return CopyPlain(v, map);
             return v;
         }
 
