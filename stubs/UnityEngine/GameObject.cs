@@ -56,11 +56,11 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null)
-                    {
-                        if (t == typeof(RectTransform)) UseRectTransform(); else if (!t.IsAbstract) AddComponent(t);
-                    }
+            {
+                var t = req.m_Type0;
+                if (GetComponent(t) != null) continue;
+                if (t == typeof(RectTransform)) UseRectTransform(); else if (!t.IsAbstract) AddComponent(t);
+            }
             if (Type.GetType("UnityEngine.EventSystems.UIBehaviour") is Type ui && ui.IsAssignableFrom(type)) UseRectTransform();
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;

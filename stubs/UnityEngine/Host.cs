@@ -160,7 +160,6 @@ namespace UnityEngine
                 {
                     case null: co.m_wait = y; return;
                     case WaitForSeconds w: co.m_wait = w; co.m_until = Time.time + w.m_Seconds; return;
-                    case WaitForSecondsRealtime w: co.m_wait = w; co.m_until = Time.realtimeSinceStartup + w.m_Seconds; return;
                     case Coroutine c: co.m_wait = c; return;
                     case CustomYieldInstruction c: co.m_wait = c; if (c.keepWaiting) return; co.m_wait = null; continue;
                     case IEnumerator e: co.m_stack.Push(e); continue;
@@ -175,7 +174,6 @@ namespace UnityEngine
             {
                 case null: return co.m_frame < Time.frameCount;
                 case WaitForSeconds _: return Time.time >= co.m_until - 1e-5f;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= co.m_until - 1e-5f;
                 case Coroutine c: return c.m_done;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case WaitForEndOfFrame _: return false;

@@ -10,24 +10,19 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
+        public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame()
         {
             frameCount++;
-            unscaledDeltaTime = Host.FrameTime;
             deltaTime = Host.FrameTime * timeScale;
-            unscaledTime += unscaledDeltaTime;
+            realtimeSinceStartup += Host.FrameTime;
             time += deltaTime;
         }
-        internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void Reset() { time = realtimeSinceStartup = deltaTime = 0; timeScale = 1; frameCount = 0; }
     }
 
     /// <summary>Input as the host sets it: the pointer, its button and keys for the coming frame.</summary>
@@ -37,7 +32,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
-        public static int touchCount => 0;
 
         /// <summary>Host side: moves the pointer and presses or releases the button.</summary>
         public static void SetMouse(Vector3 position, bool pressed)
@@ -54,8 +48,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && s_down;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_up;
         public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => s_keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
 
         internal static void EndFrame() { s_down = s_up = false; s_keysDown.Clear(); }
         internal static void Reset() { EndFrame(); s_pressed = false; mousePosition = Vector3.zero; }
@@ -75,8 +67,6 @@ namespace UnityEngine
         static readonly string s_root = Path.Combine(Path.GetTempPath(), "game-host-" + Environment.ProcessId);
         /// <summary>A desktop player; the host may set a device to run the game's device-only branches.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath => Dir("Data");
         public static string persistentDataPath => Dir("Persistent");
@@ -86,7 +76,6 @@ namespace UnityEngine
         /// <summary>Every URL the game asked to open.</summary>
         public static readonly List<string> openedUrls = new List<string>();
         public static void OpenURL(string url) => openedUrls.Add(url);
-        public static void Quit() { }
 
         static string Dir(string name) { var d = Path.Combine(s_root, name); Directory.CreateDirectory(d); return d; }
         internal static void Reset()
@@ -121,13 +110,10 @@ namespace UnityEngine
             }
         }
         public static int GetInt(string key, int def = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : def;
-        public static float GetFloat(string key, float def = 0) => Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : def;
         public static string GetString(string key, string def = "") => Values.TryGetValue(key, out var v) ? v : def;
         public static void SetInt(string key, int v) => Values[key] = v.ToString();
-        public static void SetFloat(string key, float v) => Values[key] = v.ToString(System.Globalization.CultureInfo.InvariantCulture);
         public static void SetString(string key, string v) => Values[key] = v ?? "";
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(kv => Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value)));
         internal static void Reset() { s_values = new Dictionary<string, string>(); if (File.Exists(FilePath)) File.Delete(FilePath); }
@@ -135,34 +121,24 @@ namespace UnityEngine
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
-    /// <summary>Debug output: kept in a list; echoed to the console when the host asks for it.</summary>
+    /// <summary>Debug output: kept in a list.</summary>
     public static class Debug
     {
-        public static bool echo;
         public static readonly List<(LogType type, string message)> logs = new List<(LogType, string)>();
-        static void Add(LogType t, object m)
-        {
-            logs.Add((t, m?.ToString()));
-            if (echo) Console.WriteLine((t == LogType.Log ? "" : t + ": ") + m);
-        }
+        static void Add(LogType t, object m) => logs.Add((t, m?.ToString()));
         public static void Log(object m) => Add(LogType.Log, m);
-        public static void Log(object m, Object context) => Add(LogType.Log, m);
         public static void LogWarning(object m) => Add(LogType.Warning, m);
-        public static void LogWarning(object m, Object context) => Add(LogType.Warning, m);
         public static void LogError(object m) => Add(LogType.Error, m);
-        public static void LogError(object m, Object context) => Add(LogType.Error, m);
         public static void LogException(Exception e) => Add(LogType.Exception, e);
         public static void LogFormat(string f, params object[] a) => Add(LogType.Log, string.Format(f, a));
         public static void LogWarningFormat(string f, params object[] a) => Add(LogType.Warning, string.Format(f, a));
         public static void LogErrorFormat(string f, params object[] a) => Add(LogType.Error, string.Format(f, a));
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
         internal static void Reset() => logs.Clear();
     }
 
     public static class AudioListener
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -174,7 +150,6 @@ namespace UnityEngine
         static Resources() { Host.OnReset += () => s_placeholders.Clear(); }
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (Host.s_assets.TryGetValue(path, out var a))
@@ -193,7 +168,6 @@ namespace UnityEngine
             return p;
         }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load(path, typeof(T)));
-        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(Load(path, type));
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
         public static Object[] LoadAll(string path, Type type)
         {
@@ -201,14 +175,12 @@ namespace UnityEngine
             return Host.s_assets.Where(kv => (kv.Key == path || kv.Key.StartsWith(prefix)) && type.IsInstanceOfType(kv.Value))
                 .OrderBy(kv => kv.Key, StringComparer.Ordinal).Select(kv => kv.Value).ToArray();
         }
-        public static void UnloadAsset(Object o) { }
     }
 
     public class AsyncOperation : CustomYieldInstruction
     {
         readonly int m_frame = Time.frameCount;
         public bool isDone => Time.frameCount > m_frame;
-        public float progress => isDone ? 1f : 0f;
         public override bool keepWaiting => !isDone;
     }
 
@@ -234,33 +206,21 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
-        public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Mouse0 = 323
+        Escape = 27, A = 97, B = 98
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public bool isLoaded => true;
-    }
-
     public static class SceneManager
     {
         /// <summary>Unloads what is not kept across loads and runs the builder the host registered for the scene.</summary>
         public static void LoadScene(string sceneName) => Host.LoadScene(sceneName);
-        public static Scene GetActiveScene() => new Scene { name = Host.ActiveScene };
     }
 }
