@@ -61,7 +61,7 @@ namespace UnityEngine
                 if (GetComponent(t) != null) continue;
                 if (t == typeof(RectTransform)) UseRectTransform(); else if (!t.IsAbstract) AddComponent(t);
             }
-            if (Type.GetType("UnityEngine.EventSystems.UIBehaviour") is Type ui && ui.IsAssignableFrom(type)) UseRectTransform();
+            if (typeof(EventSystems.UIBehaviour).IsAssignableFrom(type)) UseRectTransform();
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
             Cloner.InitSerialized(c);
@@ -95,25 +95,16 @@ namespace UnityEngine
 
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Host.Send(this, method, value, options);
 
-        public static GameObject Find(string name)
+        public static GameObject Find(string name) => FindFirst(go => go.name == name);
+        public static GameObject FindGameObjectWithTag(string tag) => FindFirst(go => go.tag == tag);
+
+        // The first active object in the scene, roots in order, each depth first.
+        static GameObject FindFirst(Func<GameObject, bool> match)
         {
             foreach (var root in Host.Roots())
                 foreach (var t in root.GetComponentsInChildren<Transform>())
-                    if (t.name == name) return t.gameObject;
+                    if (match(t.gameObject)) return t.gameObject;
             return null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            var all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (var root in Host.Roots())
-                foreach (var t in root.GetComponentsInChildren<Transform>())
-                    if (t.gameObject.tag == tag) l.Add(t.gameObject);
-            return l.ToArray();
         }
     }
 
