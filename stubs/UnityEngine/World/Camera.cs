@@ -1,22 +1,13 @@
 // Stand-in for UnityEngine.Camera and GUILayer: screen <-> world mapping for a camera looking down +z
-// (its rotation is ignored), orthographic by default. Render() only clears the target texture: nothing is drawn.
+// (its rotation is ignored), orthographic by default. Render() only clears the target texture to black: nothing is drawn.
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public float depth;
-        public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = Color.black;
         public RenderTexture targetTexture;
-
-        /// <summary>How many times Render() ran (for tests).</summary>
-        public int renderCount { get; private set; }
 
         /// <summary>The enabled camera on an active object tagged "MainCamera", else the first enabled camera.</summary>
         public static Camera main
@@ -65,14 +56,9 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 s) =>
             ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z));
 
-        public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
-        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-
         public void Render()
         {
-            renderCount++;
-            if (targetTexture != null && (clearFlags == CameraClearFlags.SolidColor || clearFlags == CameraClearFlags.Skybox))
-                targetTexture.Fill(backgroundColor);
+            if (targetTexture != null) targetTexture.Fill(Color.black);
         }
     }
 

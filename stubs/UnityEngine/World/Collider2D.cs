@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Collider2D, BoxCollider2D, CircleCollider2D and PolygonCollider2D: shapes in the
-// object's local space (offset, size, radius, points), tested against world points through the Transform.
+// Stand-in for UnityEngine.Collider2D, BoxCollider2D and CircleCollider2D: shapes in the object's local space
+// (offset, size, radius), tested against world points through the Transform.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
 
         /// <summary>True when the world point lies inside the shape (the object's enabled state is not checked).</summary>
         public abstract bool OverlapPoint(Vector2 point);
@@ -27,17 +26,6 @@ namespace UnityEngine
         {
             var sr = GetComponent<SpriteRenderer>();
             return sr != null ? sr.sprite : null;
-        }
-
-        internal static bool InPolygon(List<Vector2> poly, Vector2 p)
-        {
-            bool inside = false;
-            for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
-            {
-                Vector2 a = poly[i], b = poly[j];
-                if ((a.y > p.y) != (b.y > p.y) && p.x < (b.x - a.x) * (p.y - a.y) / (b.y - a.y) + a.x) inside = !inside;
-            }
-            return inside;
         }
     }
 
@@ -89,35 +77,5 @@ namespace UnityEngine
 
         public override bool OverlapPoint(Vector2 point) => (point - worldCenter).sqrMagnitude <= worldRadius * worldRadius;
         internal override List<Vector2> WorldPolygon() => null;
-    }
-
-    public class PolygonCollider2D : Collider2D
-    {
-        [SerializeField] Vector2[] m_Points;
-
-        /// <summary>Local points; a polygon never given any is the sprite's rectangle (else a unit square).</summary>
-        public Vector2[] points
-        {
-            get
-            {
-                if (m_Points == null)
-                {
-                    var sp = FitSprite();
-                    Vector2 c = sp != null ? sp.localCenter : Vector2.zero, h = (sp != null ? sp.localSize : Vector2.one) / 2;
-                    m_Points = new[] { c - h, c + new Vector2(h.x, -h.y), c + h, c + new Vector2(-h.x, h.y) };
-                }
-                return m_Points;
-            }
-            set => m_Points = value;
-        }
-
-        public override bool OverlapPoint(Vector2 point) => InPolygon(WorldPolygon(), point);
-
-        internal override List<Vector2> WorldPolygon()
-        {
-            var list = new List<Vector2>();
-            foreach (var p in points) list.Add(World(offset + p));
-            return list;
-        }
     }
 }

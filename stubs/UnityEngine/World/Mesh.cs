@@ -9,9 +9,5 @@ namespace UnityEngine
 
         /// <summary>Blank placeholder: an empty mesh.</summary>
         public Mesh() { }
-
-        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
-        public void RecalculateBounds() { }   // no bounds are kept
-        public void RecalculateNormals() { }  // no lighting headless
     }
 }

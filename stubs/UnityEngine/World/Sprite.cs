@@ -34,8 +34,6 @@ namespace UnityEngine
         public Rect rect => m_Rect;
         public Rect textureRect => m_Rect;     // never packed into an atlas
         public bool packed => false;
-        public Vector2 pivot => m_Pivot;
-        public float pixelsPerUnit => m_PixelsPerUnit;
 
         // Local-space size and centre in units, the pivot at the origin (what a collider added at run time fits to).
         internal Vector2 localSize => new Vector2(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit);

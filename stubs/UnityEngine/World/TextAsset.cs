@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.TextAsset: text (or bytes) held as loaded.
-using System.Text;
-
+// Stand-in for UnityEngine.TextAsset: text held as loaded.
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -12,7 +10,6 @@ namespace UnityEngine
         public TextAsset(string text) { m_Text = text ?? ""; }
 
         public string text => m_Text;
-        public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
         public override string ToString() => m_Text;
     }
 }

@@ -53,7 +53,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         [SerializeField] TextureFormat m_Format = TextureFormat.RGBA32;
-        public TextureFormat format => m_Format;
 
         /// <summary>Blank placeholder (what Resources.Load gives for art no one registered).</summary>
         public Texture2D() : this(2, 2) { }
@@ -73,21 +72,12 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) => Read(x, y);
-        public Color GetPixelBilinear(float u, float v) => Sample(u, v);
         public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            var result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = Read(x + i, y + j);
-            return result;
-        }
         public void SetPixel(int x, int y, Color color) => Write(x, y, color);
-        public void SetPixels(Color[] colors) => SetPixels(0, 0, m_Width, m_Height, colors);
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        public void SetPixels(Color[] colors)
         {
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) Write(x + i, y + j, colors[j * blockWidth + i]);
+            for (int y = 0; y < m_Height; y++)
+                for (int x = 0; x < m_Width; x++) Write(x, y, colors[y * m_Width + x]);
         }
         /// <summary>Unity uploads to the GPU here; the pixels are already live.</summary>
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }

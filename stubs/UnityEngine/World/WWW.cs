@@ -2,7 +2,6 @@
 // It is done from the frame after it was made (a coroutine yielding it waits one frame); a missing file sets error.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -30,13 +29,11 @@ namespace UnityEngine
 
         public bool isDone => Time.frameCount > m_Frame;
         public override bool keepWaiting => !isDone;
-        public float progress => isDone ? 1f : 0f;
 
         /// <summary>Null on success (and until done), else the reason.</summary>
         public string error => isDone ? m_Error : null;
 
         public byte[] bytes => isDone && m_Bytes != null ? m_Bytes : new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes);
 
         /// <summary>A new texture decoded from the bytes each time (a blank 2x2 one when they are not an image).</summary>
         public Texture2D texture
