@@ -2,10 +2,10 @@
 // referenced assembly shows a namespace only if it holds a type. No gesture is used.
 namespace TouchScript.Gestures
 {
-    public class Gesture : UnityEngine.MonoBehaviour { }
+    public class Gesture { }
 }
 
 namespace TouchScript.Gestures.TransformGestures
 {
-    public class TransformGesture : TouchScript.Gestures.Gesture { }
+    public class TransformGesture { }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         /// <summary>Current pointer position, in screen pixels.</summary>
@@ -24,6 +22,5 @@ namespace UnityEngine.EventSystems
         public bool dragging { get; set; }
         /// <summary>The object that received the press.</summary>
         public GameObject pointerPress { get; set; }
-        public InputButton button { get; set; }
     }
 }

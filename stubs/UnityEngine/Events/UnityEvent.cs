@@ -16,12 +16,6 @@ namespace UnityEngine.Events
 
         protected void Add(Delegate call) { if (call != null) m_Calls.Add(call); }
 
-        protected void Remove(Delegate call)
-        {
-            int i = m_Calls.LastIndexOf(call);
-            if (i >= 0) m_Calls.RemoveAt(i);
-        }
-
         public void RemoveAllListeners() => m_Calls.Clear();
 
         /// <summary>The listeners as they stand when Invoke starts (one added or removed meanwhile does not change this call).</summary>
@@ -32,7 +26,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -44,7 +37,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

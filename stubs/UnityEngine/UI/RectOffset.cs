@@ -1,11 +1,8 @@
-// Stand-in for UnityEngine.RectOffset: padding in pixels on each side (a layout group's padding).
+// Stand-in for UnityEngine.RectOffset: a layout group's padding. The scripts only hand one on, so it holds no sides.
 using System;
 
 namespace UnityEngine
 {
     [Serializable]
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
-    }
+    public class RectOffset { }
 }
