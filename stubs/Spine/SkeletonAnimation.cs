@@ -6,30 +6,21 @@ namespace Spine.Unity
 {
     public class SkeletonRenderer : MonoBehaviour
     {
-        Skeleton m_skeleton; // made per instance: a copy gets its own
-        public Skeleton skeleton => m_skeleton ?? (m_skeleton = new Skeleton());
+        public Skeleton skeleton { get; } = new Skeleton();
     }
 
     public class SkeletonAnimation : SkeletonRenderer
     {
         /// <summary>Speed of this skeleton's animation (times the state's own TimeScale).</summary>
         public float timeScale = 1f;
-        /// <summary>Whether an animation set through AnimationName loops.</summary>
-        public bool loop;
 
-        AnimationState m_state; // made per instance: a copy gets its own
-        public AnimationState state => m_state ?? (m_state = new AnimationState());
+        public AnimationState state { get; } = new AnimationState(); // made per instance: a copy gets its own
 
-        /// <summary>The animation on track 0; setting it plays that one (or clears the track for an empty name).</summary>
+        /// <summary>The animation on track 0; setting another name plays it once.</summary>
         public string AnimationName
         {
             get => state.GetCurrent(0)?.Animation.Name;
-            set
-            {
-                if (value == AnimationName) return;
-                if (string.IsNullOrEmpty(value)) state.ClearTrack(0);
-                else state.SetAnimation(0, value, loop);
-            }
+            set { if (value != AnimationName) state.SetAnimation(0, value, false); }
         }
 
         void Update() => state.Update(Time.deltaTime * timeScale);
