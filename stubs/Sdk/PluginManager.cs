@@ -106,16 +106,20 @@ public class PluginManager
     // The store's answer to a request: always unpaid.
     internal void AnswerPurchase(string id)
     {
-        if (OnStartIapEvent != null) OnStartIapEvent();
-        if (OnPurchaseFailedEvent != null) OnPurchaseFailedEvent(id);
-        if (OnEndIapEvent != null) OnEndIapEvent();
+        Answer(() => OnPurchaseFailedEvent?.Invoke(id));
     }
 
     // The store's answer to a restore: nothing was bought.
     internal void AnswerRestore()
     {
+        Answer(() => OnRestoreQuerySuccessEvent?.Invoke(new string[0]));
+    }
+
+    // Every answer of the store comes between OnStartIapEvent and OnEndIapEvent.
+    void Answer(Action answer)
+    {
         if (OnStartIapEvent != null) OnStartIapEvent();
-        if (OnRestoreQuerySuccessEvent != null) OnRestoreQuerySuccessEvent(new string[0]);
+        answer();
         if (OnEndIapEvent != null) OnEndIapEvent();
     }
 
@@ -124,17 +128,13 @@ public class PluginManager
     // The store reports that `id` was paid for.
     public void TestPurchaseSucceeds(string id)
     {
-        if (OnStartIapEvent != null) OnStartIapEvent();
-        if (OnPurchaseSuccessEvent != null) OnPurchaseSuccessEvent(id);
-        if (OnEndIapEvent != null) OnEndIapEvent();
+        Answer(() => OnPurchaseSuccessEvent?.Invoke(id));
     }
 
     // The store reports that these products were bought before.
     public void TestRestore(params string[] ids)
     {
-        if (OnStartIapEvent != null) OnStartIapEvent();
-        if (OnRestoreQuerySuccessEvent != null) OnRestoreQuerySuccessEvent(ids);
-        if (OnEndIapEvent != null) OnEndIapEvent();
+        Answer(() => OnRestoreQuerySuccessEvent?.Invoke(ids));
     }
 
     // The next ShowRewardAdOrShowCrossIfRewardNotReady shows a reward video.
@@ -143,14 +143,13 @@ public class PluginManager
         adReady = true;
     }
 
-    // The showing reward video ends: rewarded (OnAdsRewardHandler) unless `rewarded` is false, then closed
-    // (OnAdsRemoveHandler(Video)).
-    public void TestRewardVideo(bool rewarded = true)
+    // The showing reward video ends: rewarded (OnAdsRewardHandler), then closed (OnAdsRemoveHandler(Video)).
+    public void TestRewardVideo()
     {
         if (!videoShowing)
             throw new InvalidOperationException("No reward video is showing: call TestMakeAdReady before the game asks for one.");
         videoShowing = false;
-        if (rewarded && OnAdsRewardHandler != null)
+        if (OnAdsRewardHandler != null)
             OnAdsRewardHandler("reward", 1, false);
         if (OnAdsRemoveHandler != null)
             OnAdsRemoveHandler(AdType.Video);
