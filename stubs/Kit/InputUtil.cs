@@ -1,13 +1,6 @@
 // Stands in for the helper library's InputUtil: whether the pointer is over a UGUI element.
-// Headless there is no UI raycast, so the host says so: it sets InputUtil.pointerOverUI (false by default and after Host.Reset).
-using UnityEngine;
-
+// Headless there is no UI raycast and no host sets one, so the pointer is never over UI.
 public static class InputUtil
 {
-    /// <summary>Host side: true while the pointer is over a UGUI element.</summary>
-    public static bool pointerOverUI;
-
-    static InputUtil() { Host.OnReset += () => pointerOverUI = false; }
-
-    public static bool CheckMouseOnUI() => pointerOverUI;
+    public static bool CheckMouseOnUI() => false;
 }
