@@ -10,10 +10,8 @@ public class AudioManager : MonoBehaviour
     public class Sound
     {
         public string path;     // Resources path, or the clip's name
-        public float volume;
-        public float delay;     // effects only
-        public bool isLoop;     // music only
-        public string guid;     // music only
+        internal bool isLoop;   // music only
+        internal string guid;   // music only
         internal float end;     // when a music that does not loop ends (unscaled time)
     }
 
@@ -50,7 +48,7 @@ public class AudioManager : MonoBehaviour
 
     public void PlaySoundEffect(string path, float volume = 1f, float delay = 0f)
     {
-        effects.Add(new Sound { path = path, volume = volume, delay = delay });
+        effects.Add(new Sound { path = path });
     }
 
     public void PlaySoundEffect(AudioClip clip, float volume = 1f, float delay = 0f)
@@ -62,17 +60,17 @@ public class AudioManager : MonoBehaviour
     public string PlayMusic(string path, float volume = 1f, bool isLoop = false, bool dontDestroy = false)
     {
         AudioClip clip = string.IsNullOrEmpty(path) ? null : Resources.Load<AudioClip>(path);
-        return Play(path, clip, volume, isLoop);
+        return Play(path, clip, isLoop);
     }
 
     public string PlayMusic(AudioClip clip, float volume = 1f, bool isLoop = false, bool dontDestroy = false)
     {
-        return Play(clip.name, clip, volume, isLoop);
+        return Play(clip.name, clip, isLoop);
     }
 
-    string Play(string path, AudioClip clip, float volume, bool isLoop)
+    string Play(string path, AudioClip clip, bool isLoop)
     {
-        Sound s = new Sound { path = path, volume = volume, isLoop = isLoop, guid = Guid.NewGuid().ToString() };
+        Sound s = new Sound { path = path, isLoop = isLoop, guid = Guid.NewGuid().ToString() };
         s.end = Time.realtimeSinceStartup + (clip != null ? clip.length : 0f);
         musics.Add(s);
         playing.Add(s);
