@@ -9,8 +9,7 @@ public class PaintCompleteChecker : MonoBehaviour
     const int Grid = 20;
     readonly bool[] m_covered = new bool[Grid * Grid];
     int m_count;
-    bool m_hasLast;
-    Vector2 m_last;   // last stroke point, in canvas uv
+    Vector2? m_last;   // the stroke's last point, in canvas pixels; null between strokes
 
     public float Progress => (float)m_count / m_covered.Length;
 
@@ -21,21 +20,12 @@ public class PaintCompleteChecker : MonoBehaviour
         if (painter == null) painter = GetComponentInChildren<RenderTexturePainter>();
         if (painter == null || !painter.isInited || !painter.ScreenToCanvas(screenPos, cam, out var px)) return;
         var rt = painter.renderTexture;
-        var uv = new Vector2(px.x / rt.width, px.y / rt.height);
         var size = RenderTexturePainter.PenSize(painter.penTex, painter.brushScale);
         var half = new Vector2(size.x / rt.width / 2, size.y / rt.height / 2);
-        if (m_hasLast)
-        {
-            float step = Mathf.Max(1e-4f, Mathf.Min(half.x, half.y) / 2);
-            int n = Mathf.Max(1, Mathf.CeilToInt((uv - m_last).magnitude / step));
-            for (int i = 1; i <= n; i++) Cover(Vector2.Lerp(m_last, uv, (float)i / n), half);
-        }
-        else Cover(uv, half);
-        m_last = uv;
-        m_hasLast = true;
+        RenderTexturePainter.StrokeTo(ref m_last, px, size, c => Cover(new Vector2(c.x / rt.width, c.y / rt.height), half));
     }
 
-    public void EndDraw() => m_hasLast = false;
+    public void EndDraw() => m_last = null;
 
     void Cover(Vector2 c, Vector2 half)
     {

@@ -36,8 +36,7 @@ public class RenderTexturePainter : MonoBehaviour
 
     const float PixelsPerUnit = 100f;
     const float RoundBrushSize = 32f;
-    bool m_hasLast;
-    Vector2 m_last;
+    Vector2? m_last;   // the stroke's last point, in canvas pixels; null between strokes
 
     public bool isInited { get; private set; }
     public Material penMat { get; private set; }
@@ -91,7 +90,7 @@ public class RenderTexturePainter : MonoBehaviour
         mr.sortingLayerName = m_SortingLayerName;
         mr.sortingOrder = m_SortingOrder;
 
-        m_hasLast = false;
+        m_last = null;
         isInited = true;
     }
 
@@ -99,23 +98,15 @@ public class RenderTexturePainter : MonoBehaviour
     {
         if (!isInited || !ScreenToCanvas(screenPos, cam, out var p)) return;
         var size = PenSize(penTex, brushScale);
-        if (m_hasLast)
-        {
-            float step = Mathf.Max(1f, Mathf.Min(size.x, size.y) / 4f);
-            int n = Mathf.Max(1, Mathf.CeilToInt((p - m_last).magnitude / step));
-            for (int i = 1; i <= n; i++) Stamp(Vector2.Lerp(m_last, p, (float)i / n), penTex, size);
-        }
-        else Stamp(p, penTex, size);
-        m_last = p;
-        m_hasLast = true;
+        StrokeTo(ref m_last, p, size, c => Stamp(c, penTex, size));
     }
 
-    public void EndDraw() => m_hasLast = false;
+    public void EndDraw() => m_last = null;
 
     public void ClearCanvas()
     {
         if (renderTexture != null) renderTexture.Fill(Color.clear);
-        m_hasLast = false;
+        m_last = null;
     }
 
     /// <summary>Stamps pen once (penScale x its pixel size) centred at the screen point; mat's blend is not modelled.</summary>
@@ -139,6 +130,20 @@ public class RenderTexturePainter : MonoBehaviour
         if (maxX <= minX || maxY <= minY) return false;
         pixel = new Vector2((local.x - minX) / (maxX - minX) * renderTexture.width, (local.y - minY) / (maxY - minY) * renderTexture.height);
         return true;
+    }
+
+    /// <summary>Calls stamp at p (canvas pixels) and, when the stroke has a last point, along the way from it, at
+    /// most a quarter of the pen (at least a pixel) apart, so that a stroke leaves no gaps; p becomes the last point.</summary>
+    internal static void StrokeTo(ref Vector2? last, Vector2 p, Vector2 penSize, System.Action<Vector2> stamp)
+    {
+        if (last is Vector2 from)
+        {
+            float step = Mathf.Max(1f, Mathf.Min(penSize.x, penSize.y) / 4f);
+            int n = Mathf.Max(1, Mathf.CeilToInt((p - from).magnitude / step));
+            for (int i = 1; i <= n; i++) stamp(Vector2.Lerp(from, p, (float)i / n));
+        }
+        else stamp(p);
+        last = p;
     }
 
     /// <summary>Size in canvas pixels of a stamp of pen at scale (a round brush without a pen).</summary>
