@@ -16,8 +16,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal Object target;          // null for sequences and callbacks
-        internal bool hasTarget;
+        internal readonly Object target; // null for sequences and callbacks
         internal float duration, delay;
         internal int loops = 1;
         internal LoopType loopType = LoopType.Restart;
@@ -31,9 +30,12 @@ namespace DG.Tweening
 
         protected Tween(Object target, float duration)
         {
-            this.target = target; hasTarget = !ReferenceEquals(target, null); this.duration = Math.Max(0f, duration);
+            this.target = target; this.duration = Math.Max(0f, duration);
             DOTween.Add(this);
         }
+
+        /// <summary>It had a target, since destroyed (Unity's null).</summary>
+        protected bool TargetGone => !ReferenceEquals(target, null) && target == null;
 
         internal float FullLength => delay + duration * Math.Max(1, loops);
 
@@ -46,7 +48,7 @@ namespace DG.Tweening
         internal void Goto(float t)
         {
             if (!active || done) return;
-            if (hasTarget && target == null) { active = false; return; } // target destroyed: stop silently
+            if (TargetGone) { active = false; return; } // stop silently
             if (t < delay) return;
             if (!started)
             {
@@ -136,14 +138,14 @@ namespace DG.Tweening
 
         protected override void Evaluate(int loop, float time)
         {
-            if (hasTarget && target == null) { active = false; return; }
+            if (TargetGone) { active = false; return; }
             float r = duration > 0 ? Math.Min(1f, time / duration) : 1f;
             if (loopType == LoopType.Yoyo && loop % 2 == 1) r = 1 - r;
             m_apply?.Invoke(r, r <= 0 ? 0 : r >= 1 ? 1 : Eased(ease, r));
         }
 
         /// <summary>Shows the start value again (a sequence rewinding for its next loop).</summary>
-        internal void Rewind() { if (started && (!hasTarget || target != null)) m_apply?.Invoke(0, 0); }
+        internal void Rewind() { if (started && !TargetGone) m_apply?.Invoke(0, 0); }
     }
 
     /// <summary>Tweens, callbacks and intervals laid on a timeline and played in order.</summary>
@@ -225,7 +227,7 @@ namespace DG.Tweening
         {
             int n = 0;
             foreach (var t in s_tweens.ToArray())
-                if (t.active && t.hasTarget && ReferenceEquals(t.target, target)) { t.DoKill(complete); n++; }
+                if (t.active && target != null && ReferenceEquals(t.target, target)) { t.DoKill(complete); n++; }
             s_tweens.RemoveAll(t => !t.active);
             return n;
         }
@@ -237,11 +239,11 @@ namespace DG.Tweening
         {
             foreach (var t in s_tweens.ToArray())
             {
-                if (!t.active || t.parent != null) continue;
+                if (!t.active || t.parent != null) continue; // killed, or put in a sequence, during this tick
                 t.elapsed += Time.deltaTime;
                 t.Goto(t.elapsed);
             }
-            s_tweens.RemoveAll(t => !t.active || t.parent != null);
+            s_tweens.RemoveAll(t => !t.active);
         }
     }
 
