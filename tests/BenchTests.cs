@@ -14,16 +14,6 @@ public class BenchTests : GameTest
 	static BenchTool Tool(string name, Transform panel, System.Action<BenchTool> setup = null) =>
 		Make.Build<BenchTool>(name, panel, t => { t.gameObject.AddComponent<Image>(); setup?.Invoke(t); }, 1);
 
-	static GameObject Bench(string name, Transform parent)
-	{
-		var bench = Make.Build<BenchKit>(name, parent, b => {
-			var panel = Make.Go("toolPanel", b.transform, true);
-			panel.AddComponent<ActionKit>();
-			Set(b, "toolPanel", panel);
-		}, 0);
-		return bench.gameObject;
-	}
-
 	/// <summary>Level 1 (Makeup) as its scene holds it; its first bench has ToolHair and either ToolShoe or the sidebar tool ToolEyes.</summary>
 	internal static void MakeupScene(bool sidebarTool)
 	{
@@ -34,8 +24,8 @@ public class BenchTests : GameTest
 			var view = Make.Build<MakeupViewController>("View", canvas);
 			var ui = Make.Build<MakeupUIController>("UI", canvas, u => {
 				u.menuKit = Make.Build<MenuKit>("Menu", canvas, null, 0);
-				u.benchFirst = u.layerBench = Bench("BenchFirst", u.transform);
-				u.benchSecond = Bench("BenchSecond", u.transform);
+				u.benchFirst = u.layerBench = Bench("BenchFirst", u.transform, out _).gameObject;
+				u.benchSecond = Bench("BenchSecond", u.transform, out _).gameObject;
 				u.layerModel = model;
 				u.layerSidebar = Make.Add<ActionKit>("layerSidebar", u.transform).gameObject;
 				u.sidebarKit = Make.Build<SidebarKit>("Sidebar", u.layerSidebar.transform,
@@ -77,8 +67,8 @@ public class BenchTests : GameTest
 				});
 			}
 			var story = Make.Build<MakeupStoryController>("Story", canvas, s => {
-				Lv.Story(s);
-				s.talkPlayer = Lv.Talker("talkPlayer", s.transform);
+				Answers(s);
+				s.talkPlayer = Talker(s.transform, "talkPlayer");
 			});
 			Make.Build<MakeupManager>("Manager", null, m => {
 				m.storyController = story;
@@ -135,8 +125,7 @@ public class BenchTests : GameTest
 			"lv1/eyes/1.png", "lv1/eyes/2.png", "lv1/eyes/3.png");
 		Host.Step(1.5f);
 		var eyes = ui.benchFirst.transform.Find("toolPanel/ToolEyes");
-		Lv.Drag(eyes, new Vector3(0, 2, 0));
-		eyes.GetComponent<UGUIDrag>().OnEndDrag(new PointerEventData(EventSystem.current));
+		Drag(eyes, 1, eyes.GetComponent<CollisionTriggerTool>().colliders);
 		var node = eyes.GetComponent<SidebarData>().targetNode;
 		StepUntil(() => ui.sidebarKit.GetComponentsInChildren<ToolIconButton>().Length == 4);
 		Host.Step(1f);

@@ -42,7 +42,7 @@ public class BusyDayTests : GameTest
 
 	// ---- the host's part: the few objects of SceneLevel3 the level touches ----
 	class Level { public BusyDayStoryController story; public BusyDayViewController view; public BenchKit bench;
-		public System.Collections.Generic.Dictionary<string, UGUIDrag> tools = new(); public System.Collections.Generic.Dictionary<string, Collider2D[]> spots = new(); }
+		public System.Collections.Generic.Dictionary<string, BenchTool> tools = new(); public System.Collections.Generic.Dictionary<string, Collider2D[]> spots = new(); }
 
 	static Level Scene()
 	{
@@ -53,7 +53,7 @@ public class BusyDayTests : GameTest
 		Make.Prefab<WireLinkPopupController>("WireLinkPopup");
 		Make.Prefab<FixBagPopupController>("FixBagPopup");
 		s.story = Make.Build<BusyDayStoryController>("Story", canvas, c => {
-			c.talkPlayer = Talk(c.transform); c.talkMaya = Talk(c.transform);
+			c.talkPlayer = Talker(c.transform); c.talkMaya = Talker(c.transform);
 			c.kitComics = new[] { Make.Add<ActionKit>(), Make.Add<ActionKit>(), Make.Add<ActionKit>(), Make.Add<ActionKit>() };
 		});
 		s.view = Make.Build<BusyDayViewController>("View", null);
@@ -65,12 +65,13 @@ public class BusyDayTests : GameTest
 		foreach (var c in s.spots["fire"]) Make.Add<ParticleSystem>("smoke", c.transform);
 		var v = s.view;
 		var ui = Make.Build<BusyDayUIController>("UI", canvas, u => {
-			s.bench = Bench(u, "LayerBench", out var panel);
-			s.tools["ToolMaBu"] = Tool(panel, "ToolMaBu", v.OnHoverToolMabu, s.spots["rag"]);
-			s.tools["ToolTuoBa"] = Tool(panel, "ToolTuoBa", v.OnHoverToolTuoba, s.spots["mop"]);
-			s.tools["ToolMieHuoQi"] = Tool(panel, "ToolMieHuoQi", v.OnHoverToolMieHuoQi, s.spots["fire"]);
-			s.tools["ToolLuoSiDao"] = Tool(panel, "ToolLuoSiDao", v.OnHoverToolLuosidao, s.spots["camera_collider"][0], s.spots["bulb_collider"][0]);
-			s.tools["ToolZhenXian"] = Tool(panel, "ToolZhenXian", v.OnHoverToolZhenxian, s.spots["bag"]);
+			s.bench = Bench("LayerBench", u.transform, out var panel);
+			u.layerBench = s.bench.gameObject;
+			s.tools["ToolMaBu"] = Tool(panel, "ToolMaBu", false, v.OnHoverToolMabu, s.spots["rag"]);
+			s.tools["ToolTuoBa"] = Tool(panel, "ToolTuoBa", false, v.OnHoverToolTuoba, s.spots["mop"]);
+			s.tools["ToolMieHuoQi"] = Tool(panel, "ToolMieHuoQi", false, v.OnHoverToolMieHuoQi, s.spots["fire"]);
+			s.tools["ToolLuoSiDao"] = Tool(panel, "ToolLuoSiDao", false, v.OnHoverToolLuosidao, s.spots["camera_collider"][0], s.spots["bulb_collider"][0]);
+			s.tools["ToolZhenXian"] = Tool(panel, "ToolZhenXian", false, v.OnHoverToolZhenxian, s.spots["bag"]);
 		});
 		Make.Build<BusyDayManager>("Manager", null, m => { m.storyController = s.story; m.viewController = v; m.uiController = ui; });
 		return s;
@@ -96,80 +97,14 @@ public class BusyDayTests : GameTest
 		PlayerPrefs.SetInt(scene, 1);
 	}
 
-	internal static TalkingKit Talk(Transform p) =>
-		Make.Build<TalkingKit>("talk", p, t => Make.Add<LabelKit>("label", (t.kitPanel = Make.Add<ActionKit>("panel", t.transform)).transform));
-
-	/// <summary>A story answer card: a tappable image with its label.</summary>
-	internal static ActionKit Answer(Transform p)
-	{
-		var go = Make.Go("answer", p, true);
-		go.AddComponent<Image>();
-		go.AddComponent<UITouch>().onTouchClick = new UnityEngine.Events.UnityEvent();
-		Make.Add<LabelKit>("label", go.transform);
-		return go.AddComponent<ActionKit>();
-	}
-
-	/// <summary>A bench layer whose tools are done at once (no done animation), as the level's bench holds them.</summary>
-	internal static BenchKit Bench(BaseLayerWidget ui, string name, out Transform panel)
-	{
-		var go = Make.Go(name, ui.transform, true);
-		go.AddComponent<ActionKit>();
-		var kit = go.AddComponent<BenchKit>();
-		panel = Make.Go("toolPanel", go.transform, true).transform;
-		Set(kit, "toolPanel", panel.gameObject);
-		ui.layerBench = go;
-		return kit;
-	}
-
-	internal static UGUIDrag Tool(Transform panel, string name, Action<CollisionTriggerTool> hover, params Collider2D[] targets)
-	{
-		var drag = Part(panel, name, hover, targets);
-		var bt = drag.gameObject.AddComponent<BenchTool>();
-		Set(bt, "doneItemTemplate", Make.Go("done", drag.transform));
-		Set(bt, "doneItemAnim", false);
-		return drag;
-	}
-
-	/// <summary>A draggable image whose hover over its targets reaches the view's handler (the scene's UnityEvent).</summary>
-	internal static UGUIDrag Part(Transform panel, string name, Action<CollisionTriggerTool> hover, params Collider2D[] targets)
-	{
-		var go = Make.Go(name, panel, true);
-		go.AddComponent<Image>();
-		var drag = go.AddComponent<UGUIDrag>();
-		var t = go.AddComponent<CollisionTriggerTool>();
-		t.colliders = targets;
-		t.onHoverCollisionsEvt.AddListener(() => hover(t));
-		return drag;
-	}
-
 	internal static Collider2D[] Spots(string name, int n, float y)
 	{
 		var r = new Collider2D[n];
 		for (int i = 0; i < n; i++) {
-			var go = Make.Go(name);
-			go.transform.position = new Vector3(-4 + 2.5f * i, y, 0);
-			go.AddComponent<SpriteRenderer>();
-			var box = go.AddComponent<BoxCollider2D>();
-			box.size = Vector2.one;
-			r[i] = box;
+			r[i] = Spot(name, null, new Vector2(-4 + 2.5f * i, y));
+			r[i].gameObject.AddComponent<SpriteRenderer>();
+			((BoxCollider2D)r[i]).size = Vector2.one;
 		}
 		return r;
-	}
-
-	/// <summary>A finger drags the tool upward, then over each target for some frames, then lets go.</summary>
-	internal static void Drag(UGUIDrag d, int frames, params Collider2D[] over)
-	{
-		var cam = UnityEngine.Camera.main;
-		Vector2 at = cam.WorldToScreenPoint(d.transform.position);
-		var e = new PointerEventData(null) { pressPosition = at - Vector2.up * 20, position = at, delta = Vector2.up * 20, dragging = true };
-		d.OnBeginDrag(e);
-		foreach (var c in over)
-			for (int i = 0; i < frames; i++) {
-				e.position = cam.WorldToScreenPoint(c.transform.position);
-				d.OnDrag(e);
-				Host.Frame();
-			}
-		if (d) d.OnEndDrag(e);   // a part used up is gone
-		Host.Step(0.5f);
 	}
 }

@@ -10,7 +10,6 @@ using static Make;
 
 public class DinnerTests : GameTest
 {
-	Camera cam;
 	DinnerViewController view;
 	DinnerUIController ui;
 	DinnerStoryController story;
@@ -87,7 +86,7 @@ public class DinnerTests : GameTest
 	void Scene()
 	{
 		PlayerPrefs.SetInt("SceneLevel2", 1);   // opened by a video in an earlier session
-		cam = Make.Camera();
+		Make.Camera();
 		var canvas = Make.Canvas();
 		Png("storyboard/text.png");
 		Png("comm/button/reset_item.png");
@@ -127,14 +126,9 @@ public class DinnerTests : GameTest
 			vd.template = icon.transform;
 			vd.targetNode.iconFormat = "vase/icon/{0}.png";
 			vd.targetNode.imageFormat = "vase/{0}.png";
-			var candle = Make.Go("ToolLazhu", panel, true);
+			var candle = Part(panel, "ToolLazhu", view.OnHoverLazhu, candleAt);
 			candle.transform.localPosition = new Vector3(-3, -3);
-			candle.AddComponent<Image>();
-			candle.AddComponent<UGUIDrag>();
-			var ct = candle.AddComponent<CollisionTriggerTool>();
-			ct.colliders = new[] { candleAt };
-			ct.onHoverCollisionsEvt.AddListener(() => view.OnHoverLazhu(ct));
-			Node(candle, "candleNode", world);
+			Node(candle.gameObject, "candleNode", world);
 			var lighter = Tool("ToolDahuoji", panel, new Vector2(-3, -3), candleAt, t => view.OnHoverDaHuoJi(t));
 			Node(lighter.gameObject, "fire", world);
 			lighter.gameObject.SetActive(false);
@@ -162,10 +156,10 @@ public class DinnerTests : GameTest
 		Host.Step(1);
 		var pop = Find<JuicePopupController>();
 		WireJuice(pop);
-		var cup = pop.transform.Find("cupCollider").position;
+		var cup = pop.transform.Find("cupCollider");
 		foreach (var tool in new Component[] { pop.transform.Find("red"), pop.transform.Find("blue"), pop.spoon, pop.ice }) {
-			Drag(cam, tool, cup);
-			Host.Step(4);
+			Drag(tool, 2, cup);
+			Host.Step(3.5f);
 		}
 		return pop;
 	}
@@ -180,8 +174,8 @@ public class DinnerTests : GameTest
 		Host.Step(2);
 		Assert.Equal(BaseStoryView.EStoryStep.SECOND, story.nextStep);
 		// vase: onto the table, a sidebar of vases, one picked, Done
-		Drag(cam, bench.GetTool("ToolHuaping"), vaseAt.transform.position);
-		Host.Step(3);
+		Drag(bench.GetTool("ToolHuaping"), 2, vaseAt);
+		Host.Step(2.5f);
 		Assert.True(ui.layerSidebar.activeSelf);
 		Array.Find(ui.sidebarKit.GetComponentsInChildren<ToolIconButton>(), b => b.name == "Item_1").OnPointerClick(new PointerEventData(null));
 		Host.Step(1);
@@ -190,21 +184,21 @@ public class DinnerTests : GameTest
 		Assert.True(bench.IsToolDone("ToolHuaping"));
 		Assert.Equal("vase/1.png", bench.GetTool("ToolHuaping").GetComponent<SidebarData>().targetNode.GetComponent<SpriteRenderer>().sprite.texture.name);
 		// candle onto the table, then the lighter that takes its place
-		Drag(cam, ((Transform)bench.transform.Find("toolPanel")).Find("ToolLazhu"), candleAt.transform.position);
-		Host.Step(1);
+		Drag(((Transform)bench.transform.Find("toolPanel")).Find("ToolLazhu"), 2, candleAt);
+		Host.Step(0.5f);
 		Assert.True(view.toolDahuoji.activeSelf);
-		Drag(cam, view.toolDahuoji.transform, candleAt.transform.position);
-		Host.Step(1);
+		Drag(view.toolDahuoji.transform, 2, candleAt);
+		Host.Step(0.5f);
 		Assert.True(bench.IsToolDone("ToolDahuoji"));
 		Assert.True(bench.GetTool("ToolDahuoji").GetComponent<SidebarData>().targetNode.gameObject.activeSelf);
 		// juice mixed, then poured into both glasses
 		MixJuice();
 		Host.Step(4);
 		Assert.True(view.toolBeizi.activeSelf);
-		Drag(cam, view.toolBeizi.transform, glass1.transform.position);
-		Host.Step(3);
-		Drag(cam, view.toolBeizi.transform, glass2.transform.position);
-		Host.Step(4);
+		Drag(view.toolBeizi.transform, 2, glass1);
+		Host.Step(2.5f);
+		Drag(view.toolBeizi.transform, 2, glass2);
+		Host.Step(3.5f);
 		Assert.True(bench.IsToolDone("ToolBeizi"));
 		Assert.Equal(1f, view.colorGuozhi2.color.a);
 		// phone: its popup hides the bench; finished, the bench is back and the level goes on to story two

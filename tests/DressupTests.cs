@@ -42,7 +42,7 @@ public class DressupTests : GameTest
 	}
 
 	class Level { public DressupStoryController story; public DressupViewController view; public BenchKit bench;
-		public System.Collections.Generic.Dictionary<string, UGUIDrag> tools = new(); public System.Collections.Generic.Dictionary<string, Collider2D[]> spots = new(); }
+		public System.Collections.Generic.Dictionary<string, BenchTool> tools = new(); public System.Collections.Generic.Dictionary<string, Collider2D[]> spots = new(); }
 
 	static Level Scene()
 	{
@@ -50,8 +50,8 @@ public class DressupTests : GameTest
 		Opened("SceneLevel4");
 		var s = new Level();
 		s.story = Make.Build<DressupStoryController>("Story", canvas, c => {
-			c.talkPlayer = Talk(c.transform); c.talkLucas = Talk(c.transform);
-			c.kitQA = Answer(c.transform); c.kitQB = Answer(c.transform);
+			c.talkPlayer = Talker(c.transform); c.talkLucas = Talker(c.transform);
+			Answers(c);
 			c.tranContent = Make.Go("content", c.transform).transform;
 			for (int i = 0; i < 2; i++) {
 				var msg = Make.Go("msg" + i, c.tranContent, true);
@@ -59,7 +59,6 @@ public class DressupTests : GameTest
 				msg.SetActive(false);
 			}
 		});
-		s.story.kitHandTips.SetActive(false);
 		s.view = Make.Build<DressupViewController>("View", null, v => {
 			v.layerModel = Make.Add<ActionKit>("model", v.transform).gameObject;
 			v.hairs = new[] { Make.Go("hair0", v.transform).transform, Make.Go("hair1", v.transform).transform };
@@ -69,12 +68,13 @@ public class DressupTests : GameTest
 		s.spots["dress"] = Spots("body", 1, -3); s.spots["shoe"] = Spots("feet", 1, -5);
 		var v = s.view;
 		var ui = Make.Build<DressupUIController>("UI", canvas, u => {
-			s.bench = Bench(u, "LayerBench", out var panel);
-			s.tools["ToolTowel"] = Tool(panel, "ToolTowel", v.OnHoverToolMabu, s.spots["towel"]);
-			s.tools["ToolHair"] = Tool(panel, "ToolHair", v.OnHoverHair, s.spots["hair"]);
-			s.tools["ToolDress"] = Tool(panel, "ToolDress", v.OnHoverDress, s.spots["dress"]);
-			s.tools["ToolShoe"] = Tool(panel, "ToolShoe", v.OnHoverShoe, s.spots["shoe"]);
-			s.tools["ToolBag"] = Tool(panel, "ToolBag", null);
+			s.bench = Bench("LayerBench", u.transform, out var panel);
+			u.layerBench = s.bench.gameObject;
+			s.tools["ToolTowel"] = Tool(panel, "ToolTowel", false, v.OnHoverToolMabu, s.spots["towel"]);
+			s.tools["ToolHair"] = Tool(panel, "ToolHair", false, v.OnHoverHair, s.spots["hair"]);
+			s.tools["ToolDress"] = Tool(panel, "ToolDress", false, v.OnHoverDress, s.spots["dress"]);
+			s.tools["ToolShoe"] = Tool(panel, "ToolShoe", false, v.OnHoverShoe, s.spots["shoe"]);
+			s.tools["ToolBag"] = Tool(panel, "ToolBag", false, null);
 			s.tools["ToolBag"].GetComponent<BaseTool>().onToolClick.AddListener(v.OnUpdateBagActive);
 		});
 		Make.Build<DressupManager>("Manager", null, m => { m.storyController = s.story; m.viewController = v; m.uiController = ui; });

@@ -39,28 +39,6 @@ static class Lv
 		}, 1);
 	}
 
-	public static TalkingKit Talker(string name, Transform parent) =>
-		Make.Build<TalkingKit>(name, parent, t => {
-			t.kitPanel = Make.Add<ActionKit>("panel", t.transform);
-			Make.Add<LabelKit>("label", t.kitPanel.transform);
-		});
-
-	/// <summary>An answer button of a story question: ActionKit, Image, UITouch and a LabelKit child.</summary>
-	public static ActionKit Answer(string name, Transform parent) =>
-		Make.Build<ActionKit>(name, parent, k => {
-			Make.Add<LabelKit>("label", k.transform);
-			k.gameObject.AddComponent<Image>();
-			k.gameObject.AddComponent<UITouch>();
-		}, 0);
-
-	public static void Story(BaseStoryView s)
-	{
-		s.kitQA = Answer("QA", s.transform);
-		s.kitQB = Answer("QB", s.transform);
-		s.kitHandTips = Make.Add<ActionKit>("handTips", s.transform);
-		s.kitHandTips.gameObject.SetActive(false);
-	}
-
 	public static string Said(TalkingKit t) => t.kitPanel.GetComponentInChildren<LabelKit>(true).text;
 
 	/// <summary>Waits for the story's question and taps answer A (1) or B (2).</summary>
@@ -68,18 +46,6 @@ static class Lv
 	{
 		stepUntil(() => s.kitHandTips.gameObject.activeSelf, 60f);
 		Tap(pick == 1 ? s.kitQA : s.kitQB);
-	}
-
-	/// <summary>A drag from the tool to a world point, as the EventSystem sends it to the tool's UGUIDrag.</summary>
-	public static void Drag(Component tool, Vector3 to)
-	{
-		var cam = UnityEngine.Camera.main;
-		Vector2 a = cam.WorldToScreenPoint(tool.transform.position), b = cam.WorldToScreenPoint(to);
-		var drag = tool.GetComponent<UGUIDrag>();
-		var e = new PointerEventData(EventSystem.current) { pressPosition = a, position = a + Vector2.up * 5, delta = Vector2.up * 5 };
-		drag.OnBeginDrag(e);
-		e.position = b; e.delta = b - a;
-		drag.OnDrag(e);
 	}
 
 	/// <summary>Level 6 (Sorting) as its scene holds it: manager, story, view with 8 parts and their slots, UI.</summary>
@@ -95,17 +61,12 @@ static class Lv
 				var slot = Make.Add<BoxCollider2D>("slot" + i, view.viewPanel.transform);
 				slot.transform.position = new Vector3(i - 3.5f, 2f, 0f);
 				slot.gameObject.AddComponent<Image>().enabled = false;
-				var part = Make.Build<CollisionTriggerTool>("part" + i, view.viewPanel.transform, t => {
-					t.gameObject.AddComponent<UGUIDrag>();
-					t.colliders = new Collider2D[] { slot };
-				}, 0);
-				part.transform.position = new Vector3(i - 3.5f, -2f, 0f);
-				part.onHoverCollisionsEvt.AddListener(() => view.OnPartHover(part));
+				Part(view.viewPanel.transform, "part" + i, view.OnPartHover, slot).transform.position = new Vector3(i - 3.5f, -2f, 0f);
 			}
 			var story = Make.Build<SortingStoryController>("Story", canvas, s => {
-				Story(s);
-				s.talkPlayer = Talker("talkPlayer", s.transform);
-				s.talkFarkle = Talker("talkFarkle", s.transform);
+				Answers(s);
+				s.talkPlayer = Talker(s.transform, "talkPlayer");
+				s.talkFarkle = Talker(s.transform, "talkFarkle");
 			});
 			Make.Build<SortingManager>("Manager", null, m => {
 				m.storyController = story;
@@ -209,7 +170,7 @@ public class LevelFlowTests : GameTest
 		Host.Frame();
 		var slots = m.viewController.viewPanel.GetComponentsInChildren<BoxCollider2D>();
 		foreach (var part in m.viewController.viewPanel.GetComponentsInChildren<CollisionTriggerTool>())
-			Lv.Drag(part, part.colliders[0].transform.position);
+			Drag(part, 1, part.colliders[0]);
 		StepUntil(() => s.storyPanel.activeSelf);
 		Assert.All(slots, c => Assert.True(c.GetComponent<Image>().enabled));
 		for (int q = 0; q < 2; q++) Lv.Answer(s, 2, StepUntil);

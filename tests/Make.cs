@@ -4,6 +4,8 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using GalneTor;
 
 /// <summary>Builds what a scene or a prefab holds.</summary>
 public static class Make
@@ -39,10 +41,10 @@ public static class Make
 	}
 
 	/// <summary>Registers a prefab for Resources.Load(path): built off-scene, so no lifecycle runs on it.</summary>
-	public static T Prefab<T>(string path, Action<T> setup = null, int depth = 0) where T : Component
+	public static T Prefab<T>(string path, Action<T> setup = null, int depth = 0, bool ui = false) where T : Component
 	{
 		T c = null;
-		Host.Prefab(path, () => { c = Build(path, null, setup, depth); return c.gameObject; });
+		Host.Prefab(path, () => { c = Build(path, null, setup, depth, ui); return c.gameObject; });
 		return c;
 	}
 
@@ -50,9 +52,9 @@ public static class Make
 	/// A component on a new object, with its setup run and its still-empty references filled with blank objects
 	/// (children of their own, as a scene holds them) down to the given depth, before Awake runs.
 	/// </summary>
-	public static T Build<T>(string name = null, Transform parent = null, Action<T> setup = null, int depth = 1) where T : Component
+	public static T Build<T>(string name = null, Transform parent = null, Action<T> setup = null, int depth = 1, bool ui = false) where T : Component
 	{
-		var go = Go(name ?? typeof(T).Name, parent);
+		var go = Go(name ?? typeof(T).Name, parent, ui);
 		go.SetActive(false);
 		var c = go.AddComponent<T>();
 		setup?.Invoke(c);
@@ -114,4 +116,77 @@ public static class Make
 
 	/// <summary>A tap on a UITouch button, as the EventSystem sends it.</summary>
 	public static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(EventSystem.current));
+
+	/// <summary>A story talker whose panel (an ActionKit) holds the label it speaks into.</summary>
+	public static TalkingKit Talker(Transform parent, string name = "talk") =>
+		Build<TalkingKit>(name, parent, t => Add<LabelKit>("label", (t.kitPanel = Add<ActionKit>("panel", t.transform)).transform));
+
+	/// <summary>A story's two answer cards (a tappable image with its label) and its hand tip, hidden.</summary>
+	public static void Answers(BaseStoryView s)
+	{
+		ActionKit Card(string name) => Build<ActionKit>(name, s.transform, k => {
+			Add<LabelKit>("label", k.transform);
+			k.gameObject.AddComponent<Image>();
+			k.gameObject.AddComponent<UITouch>();
+		}, 0);
+		s.kitQA = Card("QA");
+		s.kitQB = Card("QB");
+		s.kitHandTips = Add<ActionKit>("handTips", s.transform);
+		s.kitHandTips.gameObject.SetActive(false);
+	}
+
+	/// <summary>A bench layer with its tool panel, both stepped in by their ActionKits.</summary>
+	public static BenchKit Bench(string name, Transform parent, out Transform panel)
+	{
+		var kit = Go(name, parent, true).AddComponent<BenchKit>();
+		panel = Go("toolPanel", kit.transform, true).AddComponent<ActionKit>().transform;
+		return Set(kit, "toolPanel", panel.gameObject);
+	}
+
+	/// <summary>A draggable image whose hover over its targets reaches the view's handler (the scene's UnityEvent).</summary>
+	public static CollisionTriggerTool Part(Transform panel, string name, Action<CollisionTriggerTool> hover, params Collider2D[] targets)
+	{
+		var go = Go(name, panel, true);
+		go.AddComponent<Image>();
+		go.AddComponent<UGUIDrag>();
+		var t = go.AddComponent<CollisionTriggerTool>();
+		t.colliders = targets;
+		t.onHoverCollisionsEvt.AddListener(() => hover(t));
+		return t;
+	}
+
+	/// <summary>A bench tool: a part with its done mark (a hidden template), animated in or done at once.</summary>
+	public static BenchTool Tool(Transform panel, string name, bool markAnim, Action<CollisionTriggerTool> hover, params Collider2D[] targets)
+	{
+		var go = Part(panel, name, hover, targets).gameObject;
+		var mark = Go("done", go.transform, true);
+		mark.SetActive(false);
+		return Set(Set(go.AddComponent<BenchTool>(), "doneItemTemplate", mark), "doneItemAnim", markAnim);
+	}
+
+	/// <summary>A box collider at a world point.</summary>
+	public static Collider2D Spot(string name, Transform parent, Vector2 at)
+	{
+		var c = Add<BoxCollider2D>(name, parent);
+		c.transform.position = at;
+		return c;
+	}
+
+	/// <summary>A finger pulls the tool upward, stays over each place the frames, lets go, and the tool settles.</summary>
+	public static void Drag(Component tool, int frames, params Component[] over)
+	{
+		var cam = UnityEngine.Camera.main;
+		var d = tool.GetComponent<UGUIDrag>();
+		Vector2 at = cam.WorldToScreenPoint(d.transform.position);
+		var e = new PointerEventData(null) { pressPosition = at - Vector2.up * 20, position = at, delta = Vector2.up * 20, dragging = true };
+		d.OnBeginDrag(e);
+		foreach (var c in over)
+			for (int i = 0; i < frames; i++) {
+				e.position = cam.WorldToScreenPoint(c.transform.position);
+				d.OnDrag(e);
+				Host.Frame();
+			}
+		if (d) d.OnEndDrag(e);   // a part used up is gone
+		Host.Step(0.5f);
+	}
 }

@@ -11,23 +11,11 @@ using static Make;
 
 public class MakeupTests : GameTest
 {
-	Camera cam;
 	MakeupViewController view;
 	MakeupUIController ui;
 	Collider2D hairAt, mouthAt, dressAt, shoeAt, neckAt;
 
 	// ---- the scene (private helpers of this file) ----
-
-	/// <summary>A bench with its tool panel (UI objects), as a level's bench layer holds it.</summary>
-	internal static BenchKit Bench(string name, Transform parent, out Transform panel)
-	{
-		var go = Make.Go(name, parent, true);
-		go.AddComponent<ActionKit>();
-		var kit = go.AddComponent<BenchKit>();
-		panel = Make.Go("toolPanel", go.transform, true).transform;
-		Set(kit, "toolPanel", panel.gameObject);
-		return kit;
-	}
 
 	/// <summary>A bench tool whose done mark plays at once.</summary>
 	internal static BenchTool BenchItem(string name, Transform panel, Vector2 at, bool markAtOnce = true)
@@ -42,35 +30,12 @@ public class MakeupTests : GameTest
 		return bt;
 	}
 
-	/// <summary>A dragged bench tool: its hover UnityEvent wired to the view's handler over the target collider.</summary>
+	/// <summary>A dragged bench tool at a panel point: its hover UnityEvent wired to the view's handler over the target collider.</summary>
 	internal static CollisionTriggerTool Tool(string name, Transform panel, Vector2 at, Collider2D target, Action<CollisionTriggerTool> onHover, bool markAtOnce = true)
 	{
-		var go = BenchItem(name, panel, at, markAtOnce).gameObject;
-		go.AddComponent<Image>();
-		go.AddComponent<UGUIDrag>();
-		var t = go.AddComponent<CollisionTriggerTool>();
-		t.colliders = new[] { target };
-		t.onHoverCollisionsEvt.AddListener(() => onHover(t));
-		return t;
-	}
-
-	internal static Collider2D Spot(string name, Transform parent, Vector2 at)
-	{
-		var c = Make.Add<BoxCollider2D>(name, parent);
-		c.transform.position = at;
-		return c;
-	}
-
-	/// <summary>The player's drag: press on the tool, move up onto the point, stay there the frames, let go.</summary>
-	internal static void Drag(Camera cam, Component tool, Vector3 to, int frames = 2)
-	{
-		var d = tool.GetComponent<UGUIDrag>();
-		Vector2 from = cam.WorldToScreenPoint(d.dragTarget.position), end = cam.WorldToScreenPoint(to);
-		var e = new PointerEventData(null) { pressPosition = from - Vector2.up * 20, position = from, delta = Vector2.up * 20, dragging = true };
-		d.OnBeginDrag(e);
-		e.position = end;
-		for (int i = 0; i < frames; i++) { d.OnDrag(e); Host.Frame(); }
-		d.OnEndDrag(e);
+		var t = Set(Make.Tool(panel, name, true, onHover, target), "doneAnimImmediately", markAtOnce);
+		t.transform.localPosition = at;
+		return t.GetComponent<CollisionTriggerTool>();
 	}
 
 	/// <summary>A sidebar's data: its target node (a sprite) and an icon template, with icon 1 and image 1 shipped.</summary>
@@ -112,7 +77,7 @@ public class MakeupTests : GameTest
 
 	void Scene()
 	{
-		cam = Make.Camera();
+		Make.Camera();
 		var canvas = Make.Canvas();
 		Png("storyboard/text.png");
 		Make.Prefab<StoryBoardPopup>("StoryBoardPopup", null, 1);
@@ -169,13 +134,13 @@ public class MakeupTests : GameTest
 		StepUntil(() => ui.benchFirst.activeSelf, 40);
 		Host.Step(2);
 		// comb: three hair stages on one long hover, then back
-		Drag(cam, ui.benchFirst.GetComponent<BenchKit>().GetTool("ToolHair"), hairAt.transform.position, 160);
+		Drag(ui.benchFirst.GetComponent<BenchKit>().GetTool("ToolHair"), 160, hairAt);
 		Assert.True(view.hairs[2].gameObject.activeSelf);
 		Assert.Equal(1f, view.proBar.progress);
 		Host.Step(1);
 		Assert.True(ui.IsToolDone("ToolHair"));
 		// lipstick: onto the mouth, the popup opens; its close leaves the lips on the face
-		Drag(cam, view.toolLipstick, mouthAt.transform.position);
+		Drag(view.toolLipstick, 2, mouthAt);
 		Host.Step(2);
 		var mouth = UnityEngine.Object.FindObjectOfType<LisptickPopupController>();
 		mouth.Close();
@@ -187,9 +152,9 @@ public class MakeupTests : GameTest
 		Assert.Same(ui.benchSecond, ui.layerBench);
 		Assert.True(ui.benchSecond.activeSelf);
 		var kit = ui.benchSecond.GetComponent<BenchKit>();
-		Drag(cam, kit.GetTool("ToolDress"), dressAt.transform.position);
-		Drag(cam, kit.GetTool("ToolShoe"), shoeAt.transform.position);
-		Drag(cam, kit.GetTool("ToolNecklace"), neckAt.transform.position);
+		Drag(kit.GetTool("ToolDress"), 2, dressAt);
+		Drag(kit.GetTool("ToolShoe"), 2, shoeAt);
+		Drag(kit.GetTool("ToolNecklace"), 2, neckAt);
 		Host.Step(3);
 		Assert.True(view.dressClone.gameObject.activeSelf && view.shoeClone.gameObject.activeSelf);
 		Assert.True(view.itemNecklaces[1].activeSelf);
@@ -230,7 +195,7 @@ public class MakeupTests : GameTest
 		Scene();
 		StepUntil(() => ui.benchFirst.activeSelf, 40);
 		Host.Step(2);
-		Drag(cam, view.toolLipstick, mouthAt.transform.position);
+		Drag(view.toolLipstick, 2, mouthAt);
 		Host.Step(1.5f);
 		var pop = UnityEngine.Object.FindObjectOfType<LisptickPopupController>();
 		ClickIcon(pop, null);       // the first sidebar: lipstick colour 1

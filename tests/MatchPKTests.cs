@@ -51,7 +51,7 @@ public class MatchPKTests : GameTest
 		}
 	}
 
-	class Level { public MatchPKStoryController story; public MatchPKViewController view; public MatchPKUIController ui; public MatchPKLayer layer; public BenchKit bench; public UGUIDrag top; public MatchPKItem voted; }
+	class Level { public MatchPKStoryController story; public MatchPKViewController view; public MatchPKUIController ui; public MatchPKLayer layer; public BenchKit bench; public BenchTool top; public MatchPKItem voted; }
 
 	static Level Scene()
 	{
@@ -68,7 +68,7 @@ public class MatchPKTests : GameTest
 		}, 1);
 		var s = new Level();
 		s.story = Make.Build<MatchPKStoryController>("Story", canvas, c => {
-			c.talkPlayer = Talk(c.transform); c.talkAmanda = Talk(c.transform); c.talkMaya = Talk(c.transform); c.talkAmandaPK = Talk(c.transform);
+			c.talkPlayer = Talker(c.transform); c.talkAmanda = Talker(c.transform); c.talkMaya = Talker(c.transform); c.talkAmandaPK = Talker(c.transform);
 			c.numResult = Kits(c.transform, 3);
 		});
 		s.view = Make.Build<MatchPKViewController>("View", null, v => {
@@ -78,9 +78,9 @@ public class MatchPKTests : GameTest
 		});
 		var v = s.view;
 		s.ui = Make.Build<MatchPKUIController>("UI", canvas, u => {
-			s.bench = Bench(u, "LayerBench", out var panel);
-			s.top = Tool(panel, "ToolTop", null);
-			Set(s.top.GetComponent<BenchTool>(), "doneItemAnim", true);   // its done mark flies in once back on the bench
+			s.bench = Bench("LayerBench", u.transform, out var panel);
+			u.layerBench = s.bench.gameObject;
+			s.top = Tool(panel, "ToolTop", true, null);   // its done mark flies in once back on the bench
 			var data = s.top.gameObject.AddComponent<SidebarData>();
 			data.pathResetIcon = null;
 			data.targetNode = Make.Add<TargetNode>("top", v.transform);

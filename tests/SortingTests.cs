@@ -13,14 +13,13 @@ public class SortingTests : GameTest
 		var canvas = Make.Canvas();
 		Opened("SceneLevel6");
 		var story = Make.Build<SortingStoryController>("Story", canvas, c => {
-			c.talkPlayer = Talk(c.transform); c.talkFarkle = Talk(c.transform);
-			c.kitQA = Answer(c.transform); c.kitQB = Answer(c.transform);
+			c.talkPlayer = Talker(c.transform); c.talkFarkle = Talker(c.transform);
+			Answers(c);
 		});
-		story.kitHandTips.SetActive(false);
 		var view = Make.Build<SortingViewController>("View", canvas);
 		var slots = new System.Collections.Generic.List<Collider2D>(Spots("slot", 4, 2));
 		slots.AddRange(Spots("bag_", 4, -2));
-		var parts = new UGUIDrag[8];
+		var parts = new CollisionTriggerTool[8];
 		for (int i = 0; i < 8; i++) {
 			slots[i].gameObject.AddComponent<Image>().enabled = false;
 			parts[i] = Part(view.viewPanel.transform, "part" + i, view.OnPartHover, slots[i]);
