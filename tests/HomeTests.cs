@@ -9,8 +9,6 @@ using Xunit;
 /// <summary>Test helper (this file): the home and story scenes, menus and the confirm prefab, as the scenes hold them.</summary>
 static class SceneBuild
 {
-	public static Transform Canvas() => GameObject.FindGameObjectWithTag("Canvas")?.transform ?? Make.Canvas();
-
 	/// <summary>A menu item as the scenes wire it: its UITouch click calls MenuKit.OnClickItem(item).</summary>
 	public static MenuItem Item(MenuKit kit, MenuType type, Vector2 offset = default)
 	{
@@ -51,7 +49,7 @@ static class SceneBuild
 
 	public static HomeManager Home(Action<HomeManager> setup = null)
 	{
-		var canvas = Canvas();
+		var canvas = Make.Canvas();
 		return Make.Build<HomeManager>("HomeManager", null, h => {
 			h.uiController = Make.Build<HomeUIController>("HomeUI", canvas, ui => {
 				ui.menuKit = Menu(ui.transform, MenuType.SHOP, MenuType.PRIVACY);
@@ -72,7 +70,7 @@ static class SceneBuild
 
 	public static StoryManager Story()
 	{
-		var canvas = Canvas();
+		var canvas = Make.Canvas();
 		return Make.Build<StoryManager>("StoryManager", null, m => {
 			m.uiController = Make.Build<StoryUIController>("StoryUI", canvas, null, 0);
 			m.viewController = Make.Build<StoryViewController>("StoryView", null, v => {
@@ -91,6 +89,11 @@ static class SceneBuild
 			});
 		});
 	}
+
+	/// <summary>The "RateUsPopUp" prefab: its four images in its preload list.</summary>
+	public static RateUsPopUp RatePrefab() => Make.Prefab<RateUsPopUp>("RateUsPopUp", r => r.preLoadTextures =
+		new[] { "RateBg", "BtnRate", "BtnNotNow", "BtnClose" }.Select(n => new BasePageManager.Asset {
+			path = "comm/rate/" + n + ".png", type = BasePageManager.AssetType.Sprite, folder = BasePageManager.AssetPath.Resources }).ToArray(), 1);
 
 	/// <summary>The "ConfirmPopUp" prefab (a UI root with mask, container, text and a button).</summary>
 	public static void ConfirmPrefab() => Make.Prefab<ConfirmPopUpController>("ConfirmPopUp", c => {

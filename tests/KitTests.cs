@@ -9,29 +9,11 @@ using UnityEngine.UI;
 using Xunit;
 using static Make;
 
-/// <summary>The host's part shared by KitTests and SceneKitTests.</summary>
-static class KitHost
-{
-
-	/// <summary>A component on a new UI object (RectTransform), set up before its Awake.</summary>
-	public static T Ui<T>(string name, Transform parent, Action<T> setup = null) where T : Component
-	{
-		var go = Make.Go(name, parent, true);
-		go.SetActive(false);
-		var c = go.AddComponent<T>();
-		setup?.Invoke(c);
-		go.SetActive(true);
-		return c;
-	}
-
-	public static RectTransform Rect(string name, Transform parent) => (RectTransform)Make.Go(name, parent, true).transform;
-
-	public static Vector2 Size(Image i) => i.sprite.rect.size;
-}
-
 public class KitTests : GameTest
 {
 	static AudioManager Audio => AudioManager.Instance;
+
+	static RectTransform Rect(string name, Transform parent) => (RectTransform)Make.Go(name, parent, true).transform;
 
 	[Fact]
 	public void Talk_ui_opens_left_then_right_bubble_with_voice_and_next_fires_once()
@@ -39,8 +21,8 @@ public class KitTests : GameTest
 		Png("talk/l.png", 40, 20);
 		Png("talk/r.png", 30, 10);
 		var ui = Make.Build<TalkUIController>("Talk", null, t => {
-			t.leftBg = KitHost.Rect("leftBg", t.transform); Make.Add<Image>("img", t.leftBg);
-			t.rightBg = KitHost.Rect("rightBg", t.transform); Make.Add<Image>("img", t.rightBg);
+			t.leftBg = Rect("leftBg", t.transform); Make.Add<Image>("img", t.leftBg);
+			t.rightBg = Rect("rightBg", t.transform); Make.Add<Image>("img", t.rightBg);
 		});
 		Assert.False(ui.btnNext.gameObject.activeSelf);
 
@@ -87,7 +69,7 @@ public class KitTests : GameTest
 	{
 		Png("talk/l.png", 40, 20);
 		var ui = Make.Build<TalkUIController>("Talk", null, t => {
-			t.leftBg = KitHost.Rect("leftBg", t.transform); Make.Add<Image>("img", t.leftBg);
+			t.leftBg = Rect("leftBg", t.transform); Make.Add<Image>("img", t.leftBg);
 		});
 		ui.ShowLeft("talk/l.png", "voice/1");
 		ui.gameObject.SetActive(false);
@@ -101,8 +83,8 @@ public class KitTests : GameTest
 	[Fact]
 	public void Scroll_buttons_move_the_list_a_tenth_and_stop_at_the_end()
 	{
-		var view = KitHost.Rect("View", null);
-		var content = KitHost.Rect("Content", view);
+		var view = Rect("View", null);
+		var content = Rect("Content", view);
 		content.sizeDelta = new Vector2(1100, 100);
 		content.localPosition = new Vector3(500, 0, 0);
 		var scroll = view.gameObject.AddComponent<ScrollRect>();
@@ -162,10 +144,10 @@ public class KitTests : GameTest
 	[Fact]
 	public void Action_kit_moves_and_scales_in_and_out_once_per_action()
 	{
-		var kit = KitHost.Ui<ActionKit>("Panel", Make.Canvas(), k => {
+		var kit = Make.Build<ActionKit>("Panel", Make.Canvas(), k => {
 			((RectTransform)k.transform).anchoredPosition = new Vector2(10, 20);
 			k.offsetMove = new Vector2(0, -300);
-		});
+		}, 0, true);
 		var rt = (RectTransform)kit.transform;
 		Assert.Equal(new Vector2(10, -280), rt.anchoredPosition);   // waits off its place
 
@@ -205,9 +187,9 @@ public class KitTests : GameTest
 			Png($"model/hair/{i}.png", 8 * i, 4 * i);
 			Png($"model/back/{i}.png", 6 * i, 3 * i);
 		}
-		var back = KitHost.Ui<Image>("HairBack", null).gameObject.AddComponent<TargetNodeBinding>();
+		var back = Make.Build<Image>("HairBack", null, null, 0, true).gameObject.AddComponent<TargetNodeBinding>();
 		back.imageFormat = "model/back/{0}.png";
-		var node = KitHost.Ui<Image>("Hair", null).gameObject.AddComponent<TargetNode>();
+		var node = Make.Build<Image>("Hair", null, null, 0, true).gameObject.AddComponent<TargetNode>();
 		node.imageFormat = "model/hair/{0}.png";
 		node.keyIndex = ModelInfo.ITEMKEY.DRESS;
 		node.bindingNodes = new[] { back };
@@ -218,9 +200,9 @@ public class KitTests : GameTest
 
 		node.UpdateIndex(2);
 		Host.Step(0.1f);
-		Assert.Equal(new Vector2(16, 8), KitHost.Size(Img(node)));
+		Assert.Equal(new Vector2(16, 8), Img(node).sprite.rect.size);
 		Assert.Equal(new Vector2(16, 8), Img(node).rectTransform.sizeDelta);
-		Assert.Equal(new Vector2(12, 6), KitHost.Size(Img(back)));
+		Assert.Equal(new Vector2(12, 6), Img(back).sprite.rect.size);
 		Assert.Equal(2, ModelInfo.Instance.GetInfoInt(ModelInfo.ITEMKEY.DRESS));
 		Assert.Equal(1, updated);
 
@@ -233,7 +215,7 @@ public class KitTests : GameTest
 		node.ResetState();
 		Host.Step(0.1f);
 		Assert.True(node.gameObject.activeSelf && back.gameObject.activeSelf);
-		Assert.Equal(new Vector2(8, 4), KitHost.Size(Img(node)));
+		Assert.Equal(new Vector2(8, 4), Img(node).sprite.rect.size);
 		Assert.Equal(1, ModelInfo.Instance.GetInfoInt(ModelInfo.ITEMKEY.DRESS));
 		Assert.Equal((3, 1), (updated, reset));
 		Assert.Empty(Host.Exceptions);
@@ -288,7 +270,7 @@ public class KitTests : GameTest
 		Assert.Equal(new Vector3(2 + 5f * 1024 / 768, 6, 0), corner.transform.position);
 		Assert.Equal(new Vector3(0, -5, 0), bottom.transform.position);   // placed once
 
-		var rt = KitHost.Rect("Badge", null);
+		var rt = Rect("Badge", null);
 		rt.sizeDelta = new Vector2(200, 100);
 		Assert.Equal(new Vector2(-100, -50), AnchorPoint.GetOffset(rt, Location.TOP_RIGHT));
 	}

@@ -20,9 +20,11 @@ public static class Make
 	public static T Add<T>(string name = null, Transform parent = null) where T : Component =>
 		Go(name ?? typeof(T).Name, parent).AddComponent<T>();
 
-	/// <summary>The UI root: tagged "Canvas", rendered by the main camera so UI and world share one space.</summary>
+	/// <summary>The UI root (the scene's one, else a new one): tagged "Canvas", rendered by the main camera so UI and world share one space.</summary>
 	public static Transform Canvas()
 	{
+		var found = GameObject.FindGameObjectWithTag("Canvas");
+		if (found) return found.transform;
 		var cam = UnityEngine.Camera.main ?? Camera();
 		var canvas = Add<Canvas>("Canvas");
 		canvas.tag = "Canvas";

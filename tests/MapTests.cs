@@ -11,7 +11,7 @@ public class MapTests : GameTest
 	/// <summary>The map scene: nodes "L1".."L4" (sprite, collider, colour child) 2 units apart, the click picker, the menu.</summary>
 	static MapManager Map()
 	{
-		var canvas = SceneBuild.Canvas();
+		var canvas = Make.Canvas();
 		return Make.Build<MapManager>("MapManager", null, m => {
 			m.viewController = Make.Build<MapViewController>("MapView", m.transform, v => {
 				v.roadLvs = Make.Go("roadLvs", v.transform).transform;
@@ -70,10 +70,6 @@ public class MapTests : GameTest
 		Assert.Empty(Host.Exceptions);
 	}
 
-	static RateUsPopUp RatePrefab() => Make.Prefab<RateUsPopUp>("RateUsPopUp", r => r.preLoadTextures =
-		new[] { "RateBg", "BtnRate", "BtnNotNow", "BtnClose" }.Select(n => new BasePageManager.Asset {
-			path = "comm/rate/" + n + ".png", type = BasePageManager.AssetType.Sprite, folder = BasePageManager.AssetPath.Resources }).ToArray(), 1);
-
 	[Theory]
 	[InlineData(3, false, true)]
 	[InlineData(4, false, false)]
@@ -83,7 +79,7 @@ public class MapTests : GameTest
 	{
 		PlayerPrefs.SetInt("lv_complete_count", count);
 		if (rated) PlayerPrefs.SetInt("rate_us", 1);
-		RatePrefab();
+		SceneBuild.RatePrefab();
 		var map = Map();
 		Host.Step(1.5f);
 		var popup = Object.FindObjectOfType<RateUsPopUp>();

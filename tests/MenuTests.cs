@@ -5,7 +5,7 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-	static MenuKit Menu() => SceneBuild.Menu(SceneBuild.Canvas(), MenuType.HOME, MenuType.MAP, MenuType.SHOP,
+	static MenuKit Menu() => SceneBuild.Menu(Make.Canvas(), MenuType.HOME, MenuType.MAP, MenuType.SHOP,
 		MenuType.PRIVACY, MenuType.FACEBOOK, MenuType.MOREGAME);
 
 	static void Press(MenuKit kit, MenuType t)
@@ -103,7 +103,7 @@ public class MenuTests : GameTest
 		PlayerPrefs.SetInt("audio", 0);
 		Menu();
 		Assert.Equal(0f, AudioListener.volume);
-		var music = SceneBuild.Music(SceneBuild.Canvas());
+		var music = SceneBuild.Music(Make.Canvas());
 		var toggle = music.GetComponent<Toggle>();
 		Host.Frame();
 		Assert.True(toggle.isOn);   // on = muted

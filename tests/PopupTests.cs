@@ -7,18 +7,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Private helper of ShopTests and PopupTests: a UI prefab (RectTransform root) for Resources.Load(path).</summary>
-static class UiPrefab
-{
-	public static T Make<T>(string path, Action<T> setup = null, int depth = 1) where T : Component =>
-		Host.Prefab(path, () => {
-			var c = global::Make.Go(path, null, true).AddComponent<T>();
-			setup?.Invoke(c);
-			global::Make.Fill(c, depth);
-			return c.gameObject;
-		}).GetComponent<T>();
-}
-
 public class PopupTests : GameTest
 {
 	static PluginManager Sdk => PluginManager.Instance;
@@ -29,11 +17,11 @@ public class PopupTests : GameTest
 	{
 		Application.platform = RuntimePlatform.Android;
 		var canvas = Make.Canvas();
-		UiPrefab.Make<PhotoPopUp>("PhotoPopUp", p => {
+		Make.Prefab<PhotoPopUp>("PhotoPopUp", p => {
 			var pic = Make.Go("pic", p.transform, true);
 			p.pic = pic.AddComponent<RawImage>();
 			pic.AddComponent<AspectRatioFitter>();
-		});
+		}, 1, true);
 		var zone = Make.Go("zone");
 		zone.tag = "CameraZone";
 		Make.Go("topLeft", zone.transform).transform.position = new Vector3(-2, 1, 0);
@@ -76,7 +64,7 @@ public class PopupTests : GameTest
 	public void Confirm_shows_its_text_and_yes_or_no_reaches_the_callback_as_the_popup_goes()
 	{
 		Make.Canvas();
-		UiPrefab.Make<ConfirmPopUpController>("ConfirmPopUp");
+		Make.Prefab<ConfirmPopUpController>("ConfirmPopUp", null, 1, true);
 		foreach (var yes in new[] { true, false }) {
 			bool? answer = null;
 			var confirm = ConfirmPopUpController.CreateAlert();
@@ -99,7 +87,7 @@ public class PopupTests : GameTest
 	public void Tip_shows_its_text_and_closing_calls_back_as_the_popup_goes()
 	{
 		Make.Canvas();
-		UiPrefab.Make<GameTipPopUpController>("GameTipAlertPop");
+		Make.Prefab<GameTipPopUpController>("GameTipAlertPop", null, 1, true);
 		int called = 0;
 		var tip = GameTipPopUpController.CreateAlert();
 		tip.Show("Drag the comb", () => called++);
@@ -120,7 +108,7 @@ public class PopupTests : GameTest
 	{
 		Make.Canvas();
 		Make.Png("comm/openBook.png");
-		UiPrefab.Make<CheckListPopup>("CheckListPopup");
+		Make.Prefab<CheckListPopup>("CheckListPopup", null, 1, true);
 		var page = Make.Build<ZeroManager>("Page", null, null, 0);
 		page.STEP_1 = page.STEP_3 = true;
 		Host.Frame();
@@ -138,12 +126,12 @@ public class PopupTests : GameTest
 	public void Acne_tapping_the_glass_squeezes_then_closes_with_its_callback()
 	{
 		var canvas = Make.Canvas();
-		UiPrefab.Make<AcnePopup>("AcnePopup", a => {
+		Make.Prefab<AcnePopup>("AcnePopup", a => {
 			a.glass = Make.Go("glass", a.transform, true).transform;
 			a.glass.gameObject.AddComponent<UITouchScale>();
 			a.hand = Make.Go("hand", a.transform, true).transform;
 			Make.Go("open", a.hand); Make.Go("pinch", a.hand);
-		});
+		}, 1, true);
 		var spot = Make.Go("spot", canvas).transform;
 		spot.position = new Vector3(2, 1, 0);
 		var acne = BasePopUp.Show<AcnePopup>("AcnePopup", spot);

@@ -63,7 +63,7 @@ public class SceneKitTests : GameTest
 		Host.RegisterAsset("icons/star", icon);
 		var root = Make.Go("Layer");
 		PreloadKit Kit<T>(string name, string path) where T : Component {
-			var k = KitHost.Ui<T>(name, root.transform).gameObject.AddComponent<PreloadKit>();
+			var k = Make.Build<T>(name, root.transform, null, 0, true).gameObject.AddComponent<PreloadKit>();
 			k.assetPath = path;
 			return k;
 		}
@@ -96,7 +96,7 @@ public class SceneKitTests : GameTest
 		File.WriteAllText(folder + "layout.json",
 			"{\"bed\":{\"x\":10,\"y\":-20,\"z\":0,\"width\":64,\"height\":32},\"old lamp\":{\"x\":1,\"y\":2,\"z\":0,\"width\":8,\"height\":8}}");
 		Png("bed.png", 64, 32, folder + "images");
-		var kit = KitHost.Ui<ModelKit>("Room", Make.Canvas(), k => Set(k, "folderPrefix", "room/"));
+		var kit = Make.Build<ModelKit>("Room", Make.Canvas(), k => Set(k, "folderPrefix", "room/"), 0, true);
 		var cwd = Directory.GetCurrentDirectory();
 		Directory.SetCurrentDirectory(project);   // the editor runs from the project folder
 		try {
@@ -168,7 +168,7 @@ public class SceneKitTests : GameTest
 	public void Talking_kit_plays_a_sorting_story_line_panel_voice_wait_then_idle()
 	{
 		TalkingKit Talk(string name, Transform parent) => Make.Build<TalkingKit>(name, parent, t => {
-			t.kitPanel = KitHost.Ui<ActionKit>("Panel", t.transform, p => p.offsetMove = new Vector2(0, -200));
+			t.kitPanel = Make.Build<ActionKit>("Panel", t.transform, p => p.offsetMove = new Vector2(0, -200), 0, true);
 			Make.Add<LabelKit>("Label", t.kitPanel.transform);
 			t.kitPanel.gameObject.SetActive(false);
 		}, 2);

@@ -167,7 +167,7 @@ public class ShopTests : GameTest
 		var canvas = Make.Canvas();
 		ShopPrefab("MiniIapPopup");
 		Host.Prefab("IconParticle", () => new GameObject("IconParticle"));
-		UiPrefab.Make<ScenLockedController>("SceneLocked", l => l.lockBtn = Make.Go("lock", l.transform, true).AddComponent<Button>().transform);
+		Make.Prefab<ScenLockedController>("SceneLocked", l => l.lockBtn = Make.Go("lock", l.transform, true).AddComponent<Button>().transform, 1, true);
 		bool sceneLockRemoved = false;
 		var page = Make.Build<ZeroManager>("Page", null, null, 0);
 		Host.Frame();
@@ -215,8 +215,7 @@ public class ShopTests : GameTest
 	{
 		var canvas = Make.Canvas();
 		PlayerPrefs.SetInt("lv_complete_count", 3);
-		Make.Prefab<RateUsPopUp>("RateUsPopUp", r => r.preLoadTextures = new[] { "RateBg", "BtnRate", "BtnNotNow", "BtnClose" }
-			.Select(n => new BasePageManager.Asset { path = "comm/rate/" + n + ".png", folder = BasePageManager.AssetPath.Resources }).ToArray(), 1);
+		SceneBuild.RatePrefab();
 		var menu = Make.Build<MenuKit>("Menu", canvas, null, 0);
 		var item = Make.Add<MenuItem>("Rate", menu.transform);
 		item.menuType = MenuType.RATEUS;

@@ -74,8 +74,7 @@ public class ToolTests : GameTest
 	// A tool in the bag under the canvas: its graphic, its UGUIDrag, its tool script set up as the scene holds it.
 	static T Tool<T>(Action<T> setup = null) where T : BaseTool
 	{
-		var canvas = GameObject.FindGameObjectWithTag("Canvas")?.transform ?? Make.Canvas();
-		return Make.Build<T>(typeof(T).Name, canvas, t => {
+		return Make.Build<T>(typeof(T).Name, Make.Canvas(), t => {
 			t.gameObject.AddComponent<Image>();
 			t.gameObject.AddComponent<UGUIDrag>();
 			setup?.Invoke(t);
