@@ -115,8 +115,6 @@ public class BenchTests : GameTest
 		Assert.Empty(Host.Exceptions);
 	}
 
-	static void Click(Transform item) => item.GetComponent<ToolIconButton>().OnPointerClick(new PointerEventData(EventSystem.current));
-
 	[Fact]
 	public void Sidebar_loads_until_the_first_missing_icon_picks_resets_unlocks_by_own_video_and_returns_to_the_bench()
 	{
@@ -135,15 +133,15 @@ public class BenchTests : GameTest
 		Assert.Null(items[1].transform.Find("lockImg"));
 		Assert.NotNull(items[2].transform.Find("lockImg"));
 
-		Click(items[1].transform);
+		Tap(items[1]);
 		Host.Step(0.5f);
 		Assert.True(node.gameObject.activeSelf);
 		Assert.Equal("lv1/eyes/1.png", node.GetComponent<Image>().sprite.texture.name);
-		Click(items[0].transform);
+		Tap(items[0]);
 		Host.Step(0.5f);
 		Assert.False(node.gameObject.activeSelf);
 
-		Click(items[2].transform);
+		Tap(items[2]);
 		Host.Step(0.5f);
 		var shop = GameObject.Find("MiniIapPopup(Clone)").GetComponent<IapPopUp>();
 		shop.OnClickVideo();                    // no ad is ready on the stand-in
@@ -156,7 +154,7 @@ public class BenchTests : GameTest
 		Host.Step(1f);
 		Assert.Null(items[2].transform.Find("lockImg"));
 		Assert.True(PlayerPrefs.HasKey("lv1eyes_Item_2"));
-		Click(items[2].transform);
+		Tap(items[2]);
 		Host.Step(0.5f);
 		Assert.Equal("lv1/eyes/2.png", node.GetComponent<Image>().sprite.texture.name);
 

@@ -18,7 +18,6 @@ static class SceneBuild
 		var item = go.AddComponent<MenuItem>();
 		item.menuType = type;
 		((RectTransform)go.transform).sizeDelta = new Vector2(100, 100);
-		touch.onTouchClick = new UnityEngine.Events.UnityEvent();
 		touch.onTouchClick.AddListener(() => kit.OnClickItem(item));
 		return item;
 	}
@@ -40,10 +39,6 @@ static class SceneBuild
 		k.listVertical = new MenuItem[0];
 		k.listStepItems = new MenuItem[0];
 	}, 0);
-
-	/// <summary>A press on a UI object: the EventSystem hands the click to its handler.</summary>
-	public static void Click(Component c) =>
-		c.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(null) { pointerPress = c.gameObject });
 
 	public static MenuItem Find(MenuKit kit, MenuType t) => kit.listHorizontal.Concat(new[] { kit.btnMenu }).First(i => i.menuType == t);
 

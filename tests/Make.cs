@@ -116,8 +116,9 @@ public static class Make
 		File.WriteAllBytes(path, t.EncodeToPNG());
 	}
 
-	/// <summary>A tap on a UITouch button, as the EventSystem sends it.</summary>
-	public static void Tap(Component c) => c.GetComponent<UITouch>().OnPointerClick(new PointerEventData(EventSystem.current));
+	/// <summary>A tap on a click handler (else on the object's UITouch), as the EventSystem sends it.</summary>
+	public static void Tap(Component c) =>
+		(c as IPointerClickHandler ?? c.GetComponent<UITouch>()).OnPointerClick(new PointerEventData(EventSystem.current) { pointerPress = c.gameObject });
 
 	/// <summary>A story talker whose panel (an ActionKit) holds the label it speaks into.</summary>
 	public static TalkingKit Talker(Transform parent, string name = "talk") =>

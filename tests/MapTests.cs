@@ -133,7 +133,7 @@ public class MapTests : GameTest
 		foreach (var key in new[] { "full_version", "SceneLevel2", "rate_us" }) PlayerPrefs.SetInt(key, 1);
 		var map = Map();
 		Host.Step(1.5f);
-		SceneBuild.Click(SceneBuild.Find(map.uiController.menuKit, MenuType.RESET).GetComponent<UITouch>());
+		Make.Tap(SceneBuild.Find(map.uiController.menuKit, MenuType.RESET).GetComponent<UITouch>());
 		Host.Step(0.5f);
 		var confirm = ConfirmPopUpController.instance;
 		Assert.Equal(4, PlayerPrefs.GetInt("UnlockMapLevel"));

@@ -11,7 +11,7 @@ public class MenuTests : GameTest
 	static void Press(MenuKit kit, MenuType t)
 	{
 		Host.Step(0.6f);   // past the touch interval and the menu's own lock
-		SceneBuild.Click(SceneBuild.Find(kit, t).GetComponent<UITouch>());
+		Make.Tap(SceneBuild.Find(kit, t).GetComponent<UITouch>());
 	}
 
 	[Fact]
@@ -107,11 +107,11 @@ public class MenuTests : GameTest
 		var toggle = music.GetComponent<Toggle>();
 		Host.Frame();
 		Assert.True(toggle.isOn);   // on = muted
-		SceneBuild.Click(toggle);
+		Make.Tap(toggle);
 		Assert.Equal(1, PlayerPrefs.GetInt("audio"));
 		Assert.Equal(1f, AudioListener.volume);
 		Assert.Contains(AudioManager.Instance.effects, e => e.path == "UI/button_common");
-		SceneBuild.Click(toggle);
+		Make.Tap(toggle);
 		Assert.Equal(0, PlayerPrefs.GetInt("audio"));
 		Assert.Equal(0f, AudioListener.volume);
 	}

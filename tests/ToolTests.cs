@@ -295,7 +295,6 @@ public class ToolTests : GameTest
 			t.painterCanvas = new[] { painter };
 			t.check = check;
 			t.penScale = 2;
-			t.OnCheckComplete = new UnityEngine.Events.UnityEvent();
 			t.OnCheckComplete.AddListener(() => done++);
 		});
 		Host.Frame();
@@ -334,14 +333,12 @@ public class ToolTests : GameTest
 			t.checkData = data;
 			t.foamPrefab = bubble;
 			t.foamAddContainer = zone;
-			t.onAddComplete = new UnityEngine.Events.UnityEvent();
 			t.onAddComplete.AddListener(() => added++);
 			t.GetComponent<UGUIDrag>().triggerPos = Make.Go("nozzle", t.transform).transform;
 		});
 		soap.onAddingFoam += p => progress = p;
 		var shower = Tool<FoamCleanTool>(t => {
 			t.foamTools = new[] { soap };
-			t.onCleanComplete = new UnityEngine.Events.UnityEvent();
 			t.onCleanComplete.AddListener(() => rinsed++);
 			t.GetComponent<UGUIDrag>().triggerPos = Make.Go("head", t.transform).transform;
 			t.GetComponent<UGUIDrag>().triggerRadius = 0.6f;

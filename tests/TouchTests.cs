@@ -14,12 +14,9 @@ public class TouchTests : GameTest
 		int clicks = 0, downs = 0, scaled = 0;
 		var touch = Make.Build<UITouch>("play", canvas, t => {
 			t.gameObject.AddComponent<Button>();
-			t.onTouchClick = new UnityEngine.Events.UnityEvent();
 			t.onTouchClick.AddListener(() => clicks++);
 		}, 0);
 		var scale = Make.Build<UITouchScale>("next", canvas, t => {
-			t.onTouchDown = new UnityEngine.Events.UnityEvent();
-			t.onTouchClick = new UnityEngine.Events.UnityEvent();
 			t.onTouchDown.AddListener(() => downs++);
 			t.onTouchClick.AddListener(() => scaled++);
 		}, 0);
@@ -62,7 +59,6 @@ public class TouchTests : GameTest
 			var bt = t.gameObject.AddComponent<BaseTool>();
 			bt.lockType = BaseTool.LockType.Video;
 			bt.adUnlockSprite = new Sprite();
-			t.onTouchClick = new UnityEngine.Events.UnityEvent();
 			t.onTouchClick.AddListener(() => clicks++);
 		}, 0);
 		Host.Step(0.5f);
