@@ -10,7 +10,6 @@ using Xunit;
 public class PopupTests : GameTest
 {
 	static PluginManager Sdk => PluginManager.Instance;
-	static readonly PointerEventData Tap = new PointerEventData(null);
 
 	[Fact]
 	public void Photo_from_the_menu_writes_a_jpg_saves_with_permission_and_shares_the_file()
@@ -143,7 +142,7 @@ public class PopupTests : GameTest
 		Assert.Equal(spot.position, acne.acne.position);
 		Assert.True(acne.hand.GetChild(1).gameObject.activeSelf || acne.hand.GetChild(0).gameObject.activeSelf);
 
-		acne.glass.GetComponent<UITouchScale>().OnPointerClick(Tap);
+		Make.Tap(acne.glass.GetComponent<UITouchScale>());
 		Assert.Contains(AudioManager.Instance.effects, e => e.path == "effect/pimple_squezz");
 		Assert.True(acne.animAcne.gameObject.activeSelf);
 		Assert.Null(closed);

@@ -9,7 +9,6 @@ using Xunit;
 public class ShopTests : GameTest
 {
 	static PluginManager Sdk => PluginManager.Instance;
-	static readonly PointerEventData Tap = new PointerEventData(null);
 
 	// Private helper: the shop prefab as the scene's Resources hold it (each button carries its Image).
 	static void ShopPrefab(string path) => Make.Prefab<IapPopUp>(path, p => {
@@ -65,7 +64,7 @@ public class ShopTests : GameTest
 		}, 0);
 		Host.Frame();
 		Assert.True(tool.IsLocked);
-		tool.OnPointerClick(Tap);
+		Make.Tap(tool);
 		shop = OpenedShop();
 		Assert.Equal("IapPopUp(Clone)", shop.name);
 		Assert.Equal(canvas, shop.transform.parent);
@@ -177,12 +176,12 @@ public class ShopTests : GameTest
 			("tool_Brush", () => {
 				var t = Make.Build<BaseTool>("Brush", canvas, b => { b.lockType = BaseTool.LockType.Video; b.adUnlockSprite = new Sprite(); }, 0);
 				Host.Frame();
-				t.OnPointerClick(Tap);
+				Make.Tap(t);
 			}),
 			("icon_3", () => {
 				var i = Make.Build<ToolIconButton>("Icon", canvas, b => { b.lockType = ToolIconButton.LockType.Video; b.id = "icon_3"; }, 0);
 				Host.Frame();
-				i.OnPointerClick(Tap);
+				Make.Tap(i);
 			}),
 		};
 		foreach (var (key, open) in openers) {
