@@ -54,6 +54,7 @@ public class BlockLayer : MonoBehaviour
 
 	void Hide ()
 	{
+		current = null;
 		Destroy (gameObject);
 	}
 }

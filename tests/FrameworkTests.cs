@@ -70,4 +70,16 @@ public class FrameworkTests : GameTest
 		Messenger.DispatchEvent("event_unlock_content");
 		Assert.Single(Debug.logs, l => l.message == "OnUnlockContents");
 	}
+
+	[Fact]
+	public void Block_layer_shown_again_in_the_frame_its_remove_ran_stays_up()
+	{
+		Make.Canvas();
+		BlockLayer.Show("BlockLayer2");
+		BlockLayer.Remove();
+		System.Collections.IEnumerator Again() { yield return null; BlockLayer.Show("BlockLayer2"); }
+		Make.Add<GalneTor.ActionKit>().StartCoroutine(Again());   // coroutines run after the frame's Invoke
+		Host.Frame();
+		Assert.NotNull(GameObject.Find("BlockLayer2"));
+	}
 }
