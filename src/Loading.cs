@@ -42,8 +42,7 @@ public class Loading : MonoBehaviour
 
 	IEnumerator Start()
 	{
-		yield return new WaitForSeconds(delay);
-		yield return new WaitForSeconds(m_wait);
+		yield return new WaitForSeconds(delay + m_wait);
 		SceneManager.LoadScene(m_sceneName);
 	}
 
