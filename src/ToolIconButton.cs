@@ -30,9 +30,7 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
             m_lockImg = new GameObject("lockImg").AddComponent<Image>();
             m_lockImg.raycastTarget = false;
             m_lockImg.sprite = adUnlockSprite;
-            m_lockImg.rectTransform.SetParent(transform);
-            m_lockImg.transform.localPosition = Vector3.zero;
-            m_lockImg.transform.localScale = Vector3.one;
+            m_lockImg.rectTransform.SetParent(transform, false);
             m_lockImg.SetNativeSize();
         }
     }
