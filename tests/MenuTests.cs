@@ -5,13 +5,13 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-	static MenuKit Menu() => SceneBuild.Menu(SceneBuild.Canvas(), MenuType.HOME, MenuType.MAP, MenuType.SHOP,
+	static MenuKit Menu() => SceneBuild.Menu(Make.Canvas(), MenuType.HOME, MenuType.MAP, MenuType.SHOP,
 		MenuType.PRIVACY, MenuType.FACEBOOK, MenuType.MOREGAME);
 
 	static void Press(MenuKit kit, MenuType t)
 	{
 		Host.Step(0.6f);   // past the touch interval and the menu's own lock
-		SceneBuild.Click(SceneBuild.Find(kit, t).GetComponent<UITouch>());
+		Make.Tap(SceneBuild.Find(kit, t).GetComponent<UITouch>());
 	}
 
 	[Fact]
@@ -103,15 +103,15 @@ public class MenuTests : GameTest
 		PlayerPrefs.SetInt("audio", 0);
 		Menu();
 		Assert.Equal(0f, AudioListener.volume);
-		var music = SceneBuild.Music(SceneBuild.Canvas());
+		var music = SceneBuild.Music(Make.Canvas());
 		var toggle = music.GetComponent<Toggle>();
 		Host.Frame();
 		Assert.True(toggle.isOn);   // on = muted
-		SceneBuild.Click(toggle);
+		Make.Tap(toggle);
 		Assert.Equal(1, PlayerPrefs.GetInt("audio"));
 		Assert.Equal(1f, AudioListener.volume);
 		Assert.Contains(AudioManager.Instance.effects, e => e.path == "UI/button_common");
-		SceneBuild.Click(toggle);
+		Make.Tap(toggle);
 		Assert.Equal(0, PlayerPrefs.GetInt("audio"));
 		Assert.Equal(0f, AudioListener.volume);
 	}

@@ -9,7 +9,6 @@ using Xunit;
 public class ShopTests : GameTest
 {
 	static PluginManager Sdk => PluginManager.Instance;
-	static readonly PointerEventData Tap = new PointerEventData(null);
 
 	// Private helper: the shop prefab as the scene's Resources hold it (each button carries its Image).
 	static void ShopPrefab(string path) => Make.Prefab<IapPopUp>(path, p => {
@@ -65,7 +64,7 @@ public class ShopTests : GameTest
 		}, 0);
 		Host.Frame();
 		Assert.True(tool.IsLocked);
-		tool.OnPointerClick(Tap);
+		Make.Tap(tool);
 		shop = OpenedShop();
 		Assert.Equal("IapPopUp(Clone)", shop.name);
 		Assert.Equal(canvas, shop.transform.parent);
@@ -167,7 +166,7 @@ public class ShopTests : GameTest
 		var canvas = Make.Canvas();
 		ShopPrefab("MiniIapPopup");
 		Host.Prefab("IconParticle", () => new GameObject("IconParticle"));
-		UiPrefab.Make<ScenLockedController>("SceneLocked", l => l.lockBtn = Make.Go("lock", l.transform, true).AddComponent<Button>().transform);
+		Make.Prefab<ScenLockedController>("SceneLocked", l => l.lockBtn = Make.Go("lock", l.transform, true).AddComponent<Button>().transform, 1, true);
 		bool sceneLockRemoved = false;
 		var page = Make.Build<ZeroManager>("Page", null, null, 0);
 		Host.Frame();
@@ -177,12 +176,12 @@ public class ShopTests : GameTest
 			("tool_Brush", () => {
 				var t = Make.Build<BaseTool>("Brush", canvas, b => { b.lockType = BaseTool.LockType.Video; b.adUnlockSprite = new Sprite(); }, 0);
 				Host.Frame();
-				t.OnPointerClick(Tap);
+				Make.Tap(t);
 			}),
 			("icon_3", () => {
 				var i = Make.Build<ToolIconButton>("Icon", canvas, b => { b.lockType = ToolIconButton.LockType.Video; b.id = "icon_3"; }, 0);
 				Host.Frame();
-				i.OnPointerClick(Tap);
+				Make.Tap(i);
 			}),
 		};
 		foreach (var (key, open) in openers) {
@@ -215,8 +214,7 @@ public class ShopTests : GameTest
 	{
 		var canvas = Make.Canvas();
 		PlayerPrefs.SetInt("lv_complete_count", 3);
-		Make.Prefab<RateUsPopUp>("RateUsPopUp", r => r.preLoadTextures = new[] { "RateBg", "BtnRate", "BtnNotNow", "BtnClose" }
-			.Select(n => new BasePageManager.Asset { path = "comm/rate/" + n + ".png", folder = BasePageManager.AssetPath.Resources }).ToArray(), 1);
+		SceneBuild.RatePrefab();
 		var menu = Make.Build<MenuKit>("Menu", canvas, null, 0);
 		var item = Make.Add<MenuItem>("Rate", menu.transform);
 		item.menuType = MenuType.RATEUS;
