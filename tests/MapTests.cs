@@ -31,12 +31,12 @@ public class MapTests : GameTest
 
 	static Transform Node(MapManager m, int n) => m.viewController.roadLvs.GetChild(n - 1);
 
-	static void Tap(Transform node)
+	static void Tap(Transform node, bool overUI = false)
 	{
 		var p = Camera.main.WorldToScreenPoint(node.position);
-		Input.SetMouse(p, true);
+		Input.SetMouse(p, true, overUI);
 		Host.Frame();
-		Input.SetMouse(p, false);
+		Input.SetMouse(p, false, overUI);
 		Host.Frame();
 	}
 
@@ -96,7 +96,7 @@ public class MapTests : GameTest
 	}
 
 	[Fact]
-	public void A_tap_on_an_open_node_saves_the_level_and_loads_it_a_grey_node_does_nothing()
+	public void A_tap_on_an_open_node_saves_the_level_and_loads_it_a_grey_node_or_one_under_UI_does_nothing()
 	{
 		PlayerPrefs.SetInt("UnlockMapLevel", 3);
 		int level3 = 0;
@@ -104,6 +104,7 @@ public class MapTests : GameTest
 		var map = Map();
 		Host.Step(1.5f);
 		Tap(Node(map, 4));
+		Tap(Node(map, 3), true);
 		Host.Step(0.5f);
 		Assert.DoesNotContain(AudioManager.Instance.effects, e => e.path == "UI/hd_fx_sys_itemplus");
 		Assert.False(Loading.current);

@@ -30,4 +30,21 @@ public class StartTests : GameTest
 		Assert.Equal(2f, Loading.current.nextDelay);
 		Assert.Null(GameObject.Find("Launch"));
 	}
+
+	[Theory]
+	[InlineData(32, "gp")]
+	[InlineData(null, "amazon")]
+	public void On_Android_the_store_platform_code_picks_the_Google_Play_or_Amazon_ids(int? platformCode, string ids)
+	{
+		Application.platform = RuntimePlatform.Android;
+		if (platformCode != null) AndroidHelper.getIapManagerAndroidObject().statics["platformCode"] = platformCode.Value;
+		Make.Build<LaunchManager>("Launch", null, l => {
+			(l.ios_full_version, l.ios_no_ads) = ("ios_fv", "ios_na");
+			(l.gp_full_version, l.gp_no_ads) = ("gp_fv", "gp_na");
+			(l.amazon_full_version, l.amazon_no_ads) = ("amazon_fv", "amazon_na");
+		});
+		Host.Frame();
+		Assert.Equal(ids + "_fv", UnlockManager.full_version);
+		Assert.Equal(ids + "_na", UnlockManager.no_ads);
+	}
 }

@@ -180,9 +180,9 @@ public class TouchTests : GameTest
 		wheel.transform.position = new Vector3(2, 0, 0);
 		wheel.gameObject.AddComponent<CircleCollider2D>().radius = 1;
 		Host.Frame();
-		void Press(float x0, float y0, float x1, float y1)
+		void Press(float x0, float y0, float x1, float y1, bool overUI = false)
 		{
-			Input.SetMouse(Finger.Screen(x0, y0), true);
+			Input.SetMouse(Finger.Screen(x0, y0), true, overUI);
 			Host.Frame();
 			Input.SetMouse(Finger.Screen(x1, y1), true);
 			Host.Frame();
@@ -190,6 +190,8 @@ public class TouchTests : GameTest
 			Host.Frame();
 		}
 
+		Press(-1.5f, 0, -1, 0, true);   // over UI: not the sticker's
+		Assert.Equal(1f, sticker.transform.localScale.x, 3);
 		Press(-1.5f, 0, -1, 0);
 		Assert.InRange(sticker.transform.localScale.x, 1.95f, 2.05f);
 		Assert.Equal(sticker.transform.localScale.x, sticker.transform.localScale.y);

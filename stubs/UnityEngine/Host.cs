@@ -1,5 +1,5 @@
 // The host loop that stands in for Unity's player: it steps frames headless and drives the lifecycle,
-// coroutines, Invoke, Destroy, scene loads and the per-frame work of the other stand-ins (OnTick).
+// FixedUpdate, OnGUI, coroutines, Invoke, Destroy, scene loads and the per-frame work of the other stand-ins (OnTick).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,6 +54,7 @@ namespace UnityEngine
                     var r = Call(mb, "Start");
                     if (r is IEnumerator e) mb.StartCoroutine(e);
                 }
+            foreach (var mb in s_behaviours.ToArray()) if (mb.m_started && Live(mb)) Call(mb, "FixedUpdate");
             foreach (var mb in s_behaviours.ToArray()) if (mb.m_started && Live(mb)) Call(mb, "Update");
             foreach (var mb in s_behaviours.ToArray()) RunInvokes(mb);
             foreach (var mb in s_behaviours.ToArray())
@@ -61,6 +62,7 @@ namespace UnityEngine
                     if (!(co.m_wait is WaitForEndOfFrame) && co.m_frame < Time.frameCount) Advance(co);
             Guard(() => OnTick?.Invoke());
             foreach (var mb in s_behaviours.ToArray()) if (mb.m_started && Live(mb)) Call(mb, "LateUpdate");
+            foreach (var mb in s_behaviours.ToArray()) if (mb.m_started && Live(mb)) Call(mb, "OnGUI");
             foreach (var mb in s_behaviours.ToArray())
                 foreach (var co in mb.m_coroutines.ToArray())
                     if (co.m_wait is WaitForEndOfFrame) { co.m_wait = null; co.m_frame = -1; Advance(co); }

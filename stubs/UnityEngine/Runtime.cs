@@ -29,14 +29,16 @@ namespace UnityEngine
     public static class Input
     {
         static bool s_pressed, s_down, s_up;
+        internal static bool s_overUI;
         static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
 
-        /// <summary>Host side: moves the pointer and presses or releases the button.</summary>
-        public static void SetMouse(Vector3 position, bool pressed)
+        /// <summary>Host side: moves the pointer, presses or releases the button, and says whether the pointer is over UI.</summary>
+        public static void SetMouse(Vector3 position, bool pressed, bool overUI = false)
         {
             mousePosition = position;
+            s_overUI = overUI;
             if (pressed && !s_pressed) s_down = true;
             if (!pressed && s_pressed) s_up = true;
             s_pressed = pressed;
@@ -50,7 +52,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => s_keysDown.Contains(key);
 
         internal static void EndFrame() { s_down = s_up = false; s_keysDown.Clear(); }
-        internal static void Reset() { EndFrame(); s_pressed = false; mousePosition = Vector3.zero; }
+        internal static void Reset() { EndFrame(); s_pressed = s_overUI = false; mousePosition = Vector3.zero; }
     }
 
     public static class Screen
