@@ -131,9 +131,8 @@ public class SceneKitTests : GameTest
 		Make.Build<TestManager>("Manager", null, m => { m.uiController = ui; m.viewController = view; }, 0);
 		Host.Step(1.2f);
 		Assert.Equal(new Vector3(3, 2, 0), view.picture.transform.position);   // OnEnter moved the picture to the head
-		var calls = Debug.logs.Select(l => l.message).ToList();
-		Assert.Equal(new[] { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnGUI", "FixedUpdate" },
-			calls.Where(new[] { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnGUI" }.Contains).Take(8));
+		var order = new[] { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnGUI" };
+		Assert.Equal(order.Append("FixedUpdate"), Debug.logs.Select(l => l.message).Where(order.Contains).Take(8));
 		Assert.Equal("1", view.anim.AnimationName);
 
 		Input.PressKey(KeyCode.A);
