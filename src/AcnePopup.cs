@@ -76,10 +76,11 @@ public class AcnePopup : BasePopUp
             });
         }
         yield return new WaitForSeconds(0.5f);
-        yield return DoHandAnimate();
+        yield return StartCoroutine(handAnimate = DoHandAnimate());
     }
 
     Sequence seq;
+    IEnumerator handAnimate;
     IEnumerator DoHandAnimate(float delay = 0)
     {
         if(null != seq)
@@ -119,11 +120,14 @@ public class AcnePopup : BasePopUp
         });
 
         yield return seq.Play().WaitForCompletion();
-        yield return StartCoroutine(DoHandAnimate(5));
+        yield return StartCoroutine(handAnimate = DoHandAnimate(5));
     }
     void StopHandAnimate()
     {
-        StopCoroutine(DoHandAnimate());
+        if(null != handAnimate)
+        {
+            StopCoroutine(handAnimate);
+        }
         if(null != seq)
         {
             seq.Kill();

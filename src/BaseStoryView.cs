@@ -60,7 +60,7 @@ public abstract class BaseStoryView : BaseView
 
     protected IEnumerator StartAnim()
     {
-        OnPreStartAnim();
+        yield return StartCoroutine(OnPreStartAnim());
         yield return new WaitForEndOfFrame();
 
         switch (nextStep)

@@ -648,7 +648,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
             {
                 if (!clickSoundPlayed)
                 {
-                    clickSoundPlayed = true;
+                    clickSoundPlayed = !this.enabled;   // held only while the jump anim runs
                     AudioManager.Instance.PlayMusic(clickToolSoundPath);
                 }
             }
@@ -730,11 +730,11 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
         this.enabled = false;
         Sequence seq = DOTween.Sequence();
         float height = m_cacheDefaultPos.y;
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(height + jumpHeight, 0.1f));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(height, 0.1f));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(height + jumpHeight / 2, 0.1f));
-        seq.Append(tool_default_Image.rectTransform.DOLocalMoveY(height, 0.1f));
-        seq.OnComplete(() => { if (m_drag) { m_drag.enabled = true; } this.enabled = true; });
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(height + jumpHeight, 0.1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(height, 0.1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(height + jumpHeight / 2, 0.1f));
+        seq.Append(tool_default_Image.rectTransform.DOAnchorPosY(height, 0.1f));
+        seq.OnComplete(() => { if (m_drag) { m_drag.enabled = true; } this.enabled = true; clickSoundPlayed = false; });
         seq.Play();
 
         if (tool_bottom_img)

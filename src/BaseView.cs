@@ -118,7 +118,10 @@ public class BaseView : MonoBehaviour
                         {
                             loadedSprite[asset.path + "/" + sprites[i].name] = sprites[i];
                         }
-                        loadedTexture2D[asset.path] = sprites[0].texture;
+                        if (sprites.Length > 0)
+                        {
+                            loadedTexture2D[asset.path] = sprites[0].texture;
+                        }
                     }
                     break;
             }
@@ -241,6 +244,15 @@ public class BaseView : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
+        foreach (BasePageManager.Asset asset in preLoadTextures)
+        {
+            //Resources中的资源不能销毁
+            if (asset.folder == BasePageManager.AssetPath.Resources)
+            {
+                loadedSprite.Remove(asset.path);
+                loadedTexture2D.Remove(asset.path);
+            }
+        }
         foreach (Sprite s in loadedSprite.Values)
         {
             if (s != null

@@ -104,6 +104,7 @@ public class FoamTool : BaseTool
             }
             //clear data
             this.ClearFoamData();
+            this.m_isComplete = false;
         }
     }
 

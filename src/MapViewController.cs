@@ -90,6 +90,7 @@ public class MapViewController : MonoBehaviour
 
         if (m_HaveUnlockMap == true)
         {
+            m_HaveUnlockMap = false;
             Transform nextMap = roadLvs.GetChild(m_CurrentUnlockMap - 1);
             nextMap.GetComponent<SpriteRenderer>().sprite = mapStatusUnlocked;
             nextMap.GetComponent<Collider2D>().enabled = true;

@@ -109,6 +109,7 @@ public class PhotoPopUp : MonoBehaviour {
 
     public void OnClickDown() {
         AudioManager.Instance.PlaySoundEffect("UI/button_common");
+        if (null == m_bytes) return;
 
         PluginManager.Instance.OnPermissionAction = (bool value) => {
             if (value) {
@@ -149,11 +150,11 @@ public class PhotoPopUp : MonoBehaviour {
     private string SaveToLocal() {
         if (null != m_bytes && m_bytes.Length > 0) {
             if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor) {
-                string ext = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.png";
+                string ext = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.jpg";
                 File.WriteAllBytes(ext, m_bytes);
                 return ext;
             } else {
-                string ext = Application.persistentDataPath + "/screenshot.png";
+                string ext = Application.persistentDataPath + "/screenshot.jpg";
                 File.WriteAllBytes(ext, m_bytes);
                 return ext;
             }

@@ -19,6 +19,7 @@ public class Screenshots : MonoBehaviour
     private Canvas _canvas;
 
     private Camera _camera;
+    private Sprite _sprite;
 
     /// <summary> 主函数 </summary>
     public void Click()
@@ -34,7 +35,12 @@ public class Screenshots : MonoBehaviour
         
         Rect mRect = new Rect(0, 0, Screen.width / 2 + 150, Screen.height / 2 + 300);
         Texture2D mTexture2D = CaptureByCamera(_camera, mRect);
-        Sprite mSprite = Sprite.Create(mTexture2D, mRect, new Vector2(0.5f, 0.5f));
+        if (_sprite != null)
+        {
+            Destroy(_sprite.texture);
+            Destroy(_sprite);
+        }
+        Sprite mSprite = _sprite = Sprite.Create(mTexture2D, mRect, new Vector2(0.5f, 0.5f));
 
         Picture.sprite = mSprite;
         Picture.SetNativeSize();
@@ -46,7 +52,7 @@ public class Screenshots : MonoBehaviour
             DestroyObject(_camera.GetComponent<GUILayer>());
         }
 
-        DestroyObject(_camera);            
+        DestroyObject(_camera.gameObject);            
     }
 
     private Texture2D CaptureByCamera(Camera mCamera, Rect mRect)  

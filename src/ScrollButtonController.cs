@@ -35,13 +35,13 @@ public class ScrollButtonController : MonoBehaviour
                 }
             }
             else if(direction == Direction.TopBtn) {
-                if(scrollRect.verticalNormalizedPosition > 0) {
-                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition - 0.1f, 0.4f);
+                if(scrollRect.verticalNormalizedPosition < 1.0f) {
+                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition + 0.1f, 0.4f);
                 }
             }
             else if(direction == Direction.DownBtn) {
-                if(scrollRect.verticalNormalizedPosition < 1.0f) {
-                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition + 0.1f, 0.4f);
+                if(scrollRect.verticalNormalizedPosition > 0) {
+                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition - 0.1f, 0.4f);
                 }
             }
         }

@@ -105,6 +105,12 @@ public class BenchTests : GameTest
 		Assert.Equal(Vector3.one, hair.Find("[done]").localScale);
 		Assert.False(ui.IsToolDone("ToolShoe"));
 		Assert.Equal("BenchFirst", ui.layerBench.name);
+		var shoe = ui.benchFirst.transform.Find("toolPanel/ToolShoe").GetComponent<BenchTool>();
+		Assert.False(hair.GetComponent<BenchTool>().CheckPreDoneTool(shoe));   // not done: it shakes
+		Host.Step(0.1f);
+		Assert.True(shoe.transform.localScale.x > 1.05f);
+		Assert.True(shoe.CheckPreDoneTool(hair.GetComponent<BenchTool>()));
+		Host.Step(1f);
 
 		ui.SetToolDone("ToolShoe");
 		Host.Step(3f);
@@ -112,6 +118,11 @@ public class BenchTests : GameTest
 		Assert.False(ui.benchFirst.activeSelf);
 		Assert.True(ui.benchSecond.activeSelf);
 		Assert.Equal(0.95f, ui.layerModel.transform.localScale.x, 3);
+		var spare = Bench("BenchSpare", ui.transform, out _);
+		spare.gameObject.SetActive(false);   // as an auto-hiding move out leaves it
+		spare.ShowUI();
+		Host.Step(1f);
+		Assert.True(spare.gameObject.activeSelf);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -123,6 +134,7 @@ public class BenchTests : GameTest
 			"lv1/eyes/1.png", "lv1/eyes/2.png", "lv1/eyes/3.png");
 		Host.Step(1.5f);
 		var eyes = ui.benchFirst.transform.Find("toolPanel/ToolEyes");
+		eyes.GetComponent<SidebarData>().maxIconWidth = 8;
 		Drag(eyes, 1, eyes.GetComponent<CollisionTriggerTool>().colliders);
 		var node = eyes.GetComponent<SidebarData>().targetNode;
 		StepUntil(() => ui.sidebarKit.GetComponentsInChildren<ToolIconButton>().Length == 4);
@@ -131,6 +143,8 @@ public class BenchTests : GameTest
 		var items = ui.sidebarKit.GetComponentsInChildren<ToolIconButton>();
 		Assert.Equal(new[] { "Item_1024", "Item_1", "Item_2", "Item_3" }, System.Array.ConvertAll(items, i => i.name));
 		Assert.Null(items[1].transform.Find("lockImg"));
+		foreach (var icon in new[] { "Icon", "SelectedIcon" })
+			Assert.Equal(new Vector2(8, 8), ((RectTransform)items[1].transform.Find(icon)).sizeDelta);
 		Assert.NotNull(items[2].transform.Find("lockImg"));
 
 		Tap(items[1]);

@@ -85,8 +85,8 @@ public class KitTests : GameTest
 	{
 		var view = Rect("View", null);
 		var content = Rect("Content", view);
-		content.sizeDelta = new Vector2(1100, 100);
-		content.localPosition = new Vector3(500, 0, 0);
+		content.sizeDelta = new Vector2(1100, 1100);
+		content.localPosition = new Vector3(500, -500, 0);   // left and top edges in view
 		var scroll = view.gameObject.AddComponent<ScrollRect>();
 		scroll.content = content;
 		ScrollButtonController Btn(ScrollButtonController.Direction d) => Make.Build<ScrollButtonController>(d.ToString(), null, b => {
@@ -104,7 +104,16 @@ public class KitTests : GameTest
 		Host.Step(0.5f);
 		Assert.Equal(0.1f, scroll.horizontalNormalizedPosition, 3);
 		Assert.Equal(400f, content.localPosition.x, 2);
-		Assert.Equal(2, Audio.effects.FindAll(e => e.path == "UI/button_common").Count);
+		var top = Btn(ScrollButtonController.Direction.TopBtn);
+		var down = Btn(ScrollButtonController.Direction.DownBtn);
+		Host.Frame();
+		Click(top);   // already at the top
+		Host.Step(0.5f);
+		Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
+		Click(down);
+		Host.Step(0.5f);
+		Assert.Equal(0.9f, scroll.verticalNormalizedPosition, 3);
+		Assert.Equal(4, Audio.effects.FindAll(e => e.path == "UI/button_common").Count);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -254,6 +263,21 @@ public class KitTests : GameTest
 		// data-only helper: the answer highlight colour of the story questions
 		Assert.Equal(new Color32(255, 219, 79, 255), Helper.GetInstance().HexToColor("FFDB4FFF"));
 		Assert.Empty(Host.Exceptions);
+	}
+
+	class Slow { Slow() { System.Threading.Thread.Sleep(100); } }
+
+	[Fact]
+	public void A_singleton_asked_by_two_threads_at_once_is_made_once()
+	{
+		Slow a = null, b = null;
+		var first = new System.Threading.Thread(() => a = Singleton<Slow>.GetInstance());
+		var second = new System.Threading.Thread(() => b = Singleton<Slow>.GetInstance());
+		first.Start();
+		second.Start();
+		first.Join();
+		second.Join();
+		Assert.Same(a, b);
 	}
 
 	[Fact]

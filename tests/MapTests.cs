@@ -132,6 +132,7 @@ public class MapTests : GameTest
 		UnlockManager.currentLv = 3;
 		PlayerPrefs.SetInt("lv_complete_count", 2);
 		foreach (var key in new[] { "full_version", "SceneLevel2", "rate_us" }) PlayerPrefs.SetInt(key, 1);
+		GameData.SharedData["UnlockedMap"] = 4;   // level 4 was just unlocked
 		var map = Map();
 		Host.Step(1.5f);
 		Make.Tap(SceneBuild.Find(map.uiController.menuKit, MenuType.RESET).GetComponent<UITouch>());
@@ -140,12 +141,18 @@ public class MapTests : GameTest
 		Assert.Equal(4, PlayerPrefs.GetInt("UnlockMapLevel"));
 		confirm.OnClickYES();
 		StepUntil(() => !confirm, 3);
+		Host.Step(1f);
 		Assert.Equal(1, PlayerPrefs.GetInt("UnlockMapLevel"));
 		Assert.Equal(1, PlayerPrefs.GetInt("CurrentLv"));
 		Assert.Equal(0, PlayerPrefs.GetInt("lv_complete_count"));
 		Assert.All(new[] { "full_version", "SceneLevel2", "rate_us" }, k => Assert.Equal(1, PlayerPrefs.GetInt(k)));
 		Assert.False(Node(map, 2).GetComponent<Collider2D>().enabled);
+		Assert.False(Node(map, 4).GetComponent<Collider2D>().enabled);
 		Assert.Same(current, Node(map, 1).GetComponent<SpriteRenderer>().sprite);
+		UnlockManager.currentLv = 2;
+		UnlockManager.instance.ResetMapLevel();   // on its own it keeps the reset too
+		UnlockManager.instance.Init();
+		Assert.Equal(1, UnlockManager.currentLv);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -33,7 +33,7 @@ public class PopupTests : GameTest
 		menu.OnClickItem(cam);
 		Assert.Contains(AudioManager.Instance.effects, e => e.path == GameSound.COMMON.CAMERA);
 		var photo = canvas.GetComponentInChildren<PhotoPopUp>();
-		string file = Path.Combine(Application.persistentDataPath, "screenshot.png");
+		string file = Path.Combine(Application.persistentDataPath, "screenshot.jpg");
 		File.Delete(file);
 		StepUntil(() => File.Exists(file), 2);
 		var shot = new Texture2D(2, 2);

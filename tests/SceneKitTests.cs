@@ -34,8 +34,15 @@ public class SceneKitTests : GameTest
 		Assert.Equal(Vector3.one * 1024, clone.transform.position);
 		Assert.Equal(4, ModelInfo.Instance.GetInfoInt(ModelInfo.ITEMKEY.DRESS));
 
+		data.RetainObject(lipstick, ModelInfo.CLONE_LAYER_LIPSTICK);   // the same object again: it stays
+		Assert.True(lipstick);
+		Assert.Same(lipstick, data.GetObject(ModelInfo.CLONE_LAYER_LIPSTICK));
 		data.RemoveObject(ModelInfo.CLONE_LAYER_LIPSTICK);
 		Assert.True(lipstick == null);
+		data.RemoveAllObject(false);
+		Assert.True(clone);
+		Assert.Null(data.GetObject(ModelInfo.CLONE_MATCHPK_MODEL));
+		data.RetainObject(clone, ModelInfo.CLONE_MATCHPK_MODEL);
 		data.RemoveAllObject();
 		Assert.True(clone == null);
 		Assert.Null(data.GetObject(ModelInfo.CLONE_MATCHPK_MODEL));
@@ -71,7 +78,8 @@ public class SceneKitTests : GameTest
 		var paper = Kit<RawImage>("Paper", "ui/paper.png");
 		var view = Make.Build<BaseView>("View", null, v => {
 			v.preLoadObjects = new[] { root.transform };
-			v.preLoadTextures = new[] { new BasePageManager.Asset { path = "icons/star", folder = BasePageManager.AssetPath.Resources } };
+			v.preLoadTextures = new[] { new BasePageManager.Asset { path = "icons/star", folder = BasePageManager.AssetPath.Resources },
+				new BasePageManager.Asset { path = "icons/none", type = BasePageManager.AssetType.Sprites, folder = BasePageManager.AssetPath.Resources } };
 		});
 		int reported = 0;
 		view.OnPreloaded += () => reported++;
@@ -164,6 +172,12 @@ public class SceneKitTests : GameTest
 		Assert.Empty(Host.Exceptions);
 	}
 
+	class PreStory : SortingStoryController
+	{
+		public bool pre;
+		protected override System.Collections.IEnumerator OnPreStartAnim() { pre = true; yield break; }
+	}
+
 	[Fact]
 	public void Talking_kit_plays_a_sorting_story_line_panel_voice_wait_then_idle()
 	{
@@ -172,7 +186,7 @@ public class SceneKitTests : GameTest
 			Make.Add<LabelKit>("Label", t.kitPanel.transform);
 			t.kitPanel.gameObject.SetActive(false);
 		}, 2);
-		var story = Make.Build<SortingStoryController>("Story", Make.Canvas(), s => {
+		var story = Make.Build<PreStory>("Story", Make.Canvas(), s => {
 			s.talkPlayer = Talk("Player", s.transform);
 			s.talkFarkle = Talk("Farkle", s.transform);
 		});
@@ -183,6 +197,7 @@ public class SceneKitTests : GameTest
 		var label = player.kitPanel.GetComponentInChildren<Text>(true);
 
 		story.OnEnter();
+		Assert.True(story.pre);
 		StepUntil(() => label.text == "Oh no!!", 5);
 		float shown = Time.time;
 		Assert.True(player.kitPanel.gameObject.activeSelf);

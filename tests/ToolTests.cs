@@ -359,6 +359,10 @@ public class ToolTests : GameTest
 		Assert.Equal(0, soap.foamCount);
 		Assert.Equal(1, rinsed);
 		Assert.Equal(0, zone.childCount);
+
+		soap.ResetStatus();   // a new round completes again
+		Stroke(soap, new Vector2(-1, -1), new Vector2(1, -1), new Vector2(1, 0), new Vector2(-1, 0), new Vector2(-1, 1), new Vector2(1, 1));
+		Assert.Equal(2, added);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -210,7 +210,7 @@ namespace GalneTor
             transform.localScale = Vector3.one * scaleMax;
             RunAction(() =>
             {
-                PlayEffect(true);
+                PlayEffect(false);
                 if (gameObject.activeSelf)
                 {
                     transform.DOScale(scaleMin, duration).SetEase(easeOut).OnComplete(() =>
@@ -279,7 +279,7 @@ namespace GalneTor
                 else
                 {
                     mActionSeq.Append(transform.DOScale(toScale, d));
-                    if (isLocalMovel) mActionSeq.Join(transform.DOLocalMove(new Vector3(toPosition.x, toPosition.y, transform.position.z), d));
+                    if (isLocalMovel) mActionSeq.Join(transform.DOLocalMove(new Vector3(toPosition.x, toPosition.y, transform.localPosition.z), d));
                     else mActionSeq.Join(transform.DOMove(new Vector3(toPosition.x, toPosition.y, transform.position.z), d));
                     mActionSeq.OnComplete(() =>
                     {

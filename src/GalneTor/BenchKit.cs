@@ -16,6 +16,7 @@ namespace GalneTor
         {
             if (uiShowed) return;
             uiShowed = true;
+            gameObject.SetActive(true);
             StartCoroutine(StartStepIn());
         }
 

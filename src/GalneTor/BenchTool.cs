@@ -125,12 +125,11 @@ namespace GalneTor
                 var dt = 0.2f;
                 float duration = 0.4f;
 
-                if (null == mActionSeq)
+                if (null != mActionSeq)
                 {
-                    mActionSeq = DOTween.Sequence();
+                    mActionSeq.Kill(false);
                 }
-
-                mActionSeq.Kill(false);
+                mActionSeq = DOTween.Sequence();
                 iconTrans.DOKill(false);
 
                 mActionSeq.Append(iconTrans.DOScale(originScale * (1 + dt), duration / 2f));
@@ -144,7 +143,7 @@ namespace GalneTor
                 mActionSeq.Play();
             }
 
-            return false;
+            return preCheckTool.IsDone;
         }
 
         private void AddItemDone()

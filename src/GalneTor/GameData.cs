@@ -87,7 +87,7 @@ namespace GalneTor
             {
                 Debug.LogWarningFormat("Already Contains Object [{0}]", key);
 
-                RemoveObject(key, true);
+                RemoveObject(key, retains[key] != go);
             }
 
             retains[key] = go;
@@ -149,7 +149,10 @@ namespace GalneTor
 
             while (enumer.MoveNext())
             {
-                GameObject.DestroyImmediate(enumer.Current);
+                if (delete)
+                {
+                    GameObject.DestroyImmediate(enumer.Current);
+                }
             }
             retains.Clear();
         }

@@ -51,12 +51,12 @@ namespace GalneTor
         /// <param name="hex">Hex.</param>
         public Color32 HexToColor(string hex)
         {
+            hex = hex.Replace("#", string.Empty);
+
             if (hex.Length < 6)
             {
                 return Color.magenta;
             }
-
-            hex = hex.Replace("#", string.Empty);
 
             byte r, g, b, a = 255;
             r = byte.Parse(hex.Substring(0, 2), NumberStyles.HexNumber);

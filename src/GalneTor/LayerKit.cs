@@ -16,7 +16,8 @@ namespace GalneTor
         {
             get
             {
-                return _debugLayer;
+                Transform di = GetDebugLayer();
+                return null != di && di.gameObject.activeSelf;
             }
             set
             {
@@ -39,7 +40,7 @@ namespace GalneTor
         void Start()
         {
             _rtTran = gameObject.GetComponent<RectTransform>();
-            if (debugLayer)
+            if (_debugLayer)
             {
                 addDebugLayer();
             }
@@ -63,6 +64,7 @@ namespace GalneTor
             Transform di = GetDebugLayer();
             if (null != di)
             {
+                di.gameObject.SetActive(true);
                 return;
             }
             if (GameKit.isEdior)

@@ -21,6 +21,7 @@ namespace GalneTor
         private float durationTime = 0f;
         private ToolIconButton button;
         private bool inited = false;
+        private int reloadCount = 0;
         public ToolIconButton selectedButton { get { return button; } set { button = value; } }
 
         void Awake()
@@ -125,6 +126,7 @@ namespace GalneTor
         void AddItem(SidebarData data, int index, ClickItemHandler clickCallback = null, System.Action finishCallback = null)
         {
             string asset = string.Format(data.targetNode.iconFormat, index);
+            int reload = reloadCount;
 
             if (index == SIDEBAR_RESET_INDEX)
             {
@@ -133,6 +135,7 @@ namespace GalneTor
 
             AssetKit.Instance.StartCoroutine(AssetKit.LoadSpriteAsync(asset, (sprite) =>
             {
+                if (reload != reloadCount) return;
                 Transform item = null;
                 if (null != sprite)
                 {
@@ -141,12 +144,13 @@ namespace GalneTor
                     Image icon = item.Find(data.iconName).GetComponent<Image>();
                     icon.sprite = sprite;
                     icon.SetNativeSize();
+                    Image selectIcon = null;
                     if (!string.IsNullOrEmpty(data.selectIcon)
                         && item.Find(data.selectIcon) != null)
                     {
-                        icon = item.Find(data.selectIcon).GetComponent<Image>();
-                        icon.sprite = sprite;
-                        icon.SetNativeSize();
+                        selectIcon = item.Find(data.selectIcon).GetComponent<Image>();
+                        selectIcon.sprite = sprite;
+                        selectIcon.SetNativeSize();
                     }
                     if (data.maxIconWidth > 0 && data.maxIconHeight > 0)
                     {
@@ -164,6 +168,10 @@ namespace GalneTor
                         RectTransform rectIcon = icon.GetComponent<RectTransform>();
                         float temp = (float)data.maxIconHeight / (float)rectIcon.sizeDelta.y;
                         rectIcon.sizeDelta = new Vector2(rectIcon.sizeDelta.x * temp, data.maxIconHeight);
+                    }
+                    if (null != selectIcon)
+                    {
+                        selectIcon.rectTransform.sizeDelta = icon.rectTransform.sizeDelta;
                     }
 
                     item.SetParent(layoutGroup.transform);
@@ -288,6 +296,7 @@ namespace GalneTor
                 return;
             }
 
+            reloadCount++;
             InitContent();
             ClearContent();
             UpdateLayoutGroup(data);
@@ -298,7 +307,9 @@ namespace GalneTor
 
         IEnumerator ReloadData(SidebarData data, ClickItemHandler clickCallback = null, System.Action finishCallback = null)
         {
+            int reload = reloadCount;
             yield return new WaitForEndOfFrame();
+            if (reload != reloadCount) yield break;
 
             TargetNode node = data.targetNode;
             int index = string.IsNullOrEmpty(data.pathResetIcon) ? node.startIndex : SIDEBAR_RESET_INDEX;

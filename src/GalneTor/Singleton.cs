@@ -22,6 +22,10 @@ namespace GalneTor
             {
                 lock (_lock)
                 {
+                    if (_instance != null)
+                    {
+                        return _instance;
+                    }
                     ConstructorInfo ci = null;
                     Type type = typeof(T);
                     try

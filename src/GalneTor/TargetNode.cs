@@ -41,6 +41,7 @@ namespace GalneTor {
         private int _index;
         private bool _resetting;
         private bool _updating;
+        private string _url;
         #endregion
 
         #region Public filelds
@@ -106,18 +107,24 @@ namespace GalneTor {
 
         private void SetSprite(int index) {
             if (string.IsNullOrEmpty(imageFormat)) {
+                _updating = false;
                 return;
             }
 
             if (null != template && transform.childCount > SUB_NODE_MAX_COUNT) {    //subnode
                 Debug.LogWarning("Too many sub node!");
+                _updating = false;
                 return;
             }
             /*****************************************************************************************************
             //load the sprite async
             *****************************************************************************************************/
             string url = string.Format(imageFormat, index);         //get the url
+            _url = url;
             AssetKit.Instance.StartCoroutine(AssetKit.LoadSpriteAsync(url, sprite => {
+                if (this == null || (null == template && url != _url)) {     //destroyed, or a later index is loading
+                    return;
+                }
                 Debug.LogFormat("[{0}]\t UpdateImage : {1}", this.name, url);
                 SpriteRenderer sr = null;
                 UnityEngine.UI.Image img = null;

@@ -12,6 +12,7 @@ namespace GalneTor {
     public class TargetNodeBinding : MonoBehaviour {
         
         public string imageFormat;
+        private string _url;
 
         public void UpdateIndex(int index) {
             if (string.IsNullOrEmpty(imageFormat)) {
@@ -19,7 +20,11 @@ namespace GalneTor {
             }
 
             string url = string.Format(imageFormat, index);         //get the url
+            _url = url;
             AssetKit.Instance.StartCoroutine(AssetKit.LoadSpriteAsync(url, newSprite => {
+                if (this == null || url != _url) {       //destroyed, or a later index is loading
+                    return;
+                }
                 if (null == newSprite) {
                     this.gameObject.SetActive(false);
                 } else {
