@@ -251,6 +251,13 @@ public class BaseView : MonoBehaviour
             {
                 loadedSprite.Remove(asset.path);
                 loadedTexture2D.Remove(asset.path);
+                if (asset.type == BasePageManager.AssetType.Sprites)
+                {
+                    foreach (Sprite s in Resources.LoadAll<Sprite>(asset.path))
+                    {
+                        loadedSprite.Remove(asset.path + "/" + s.name);
+                    }
+                }
             }
         }
         foreach (Sprite s in loadedSprite.Values)
