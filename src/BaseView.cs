@@ -294,7 +294,8 @@ public class BaseView : MonoBehaviour
 
             if (sr)
             {
-                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
+                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture
+                    && !loadedSprite.ContainsValue(sr.sprite) && !loadedTexture2D.ContainsValue(sr.sprite.texture))
                 {
                     DestroyImmediate(sr.sprite.texture, false);
                     DestroyImmediate(sr.sprite, false);

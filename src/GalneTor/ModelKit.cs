@@ -141,6 +141,7 @@ namespace GalneTor
                 sp = go.AddComponent<Image>();
             }
             sp.raycastTarget = false;
+            if (null != sp.sprite) { DestroyImmediate(sp.sprite.texture); DestroyImmediate(sp.sprite); }
             sp.sprite = LoadSprite(item);
 
             if (null == sp.sprite)
@@ -162,6 +163,7 @@ namespace GalneTor
                 sr = go.AddComponent<SpriteRenderer>();
             }
 
+            if (null != sr.sprite) { DestroyImmediate(sr.sprite.texture); DestroyImmediate(sr.sprite); }
             sr.sprite = LoadSprite(item);
             if (null == sr.sprite)
             {
