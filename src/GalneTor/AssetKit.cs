@@ -33,8 +33,7 @@ namespace GalneTor
 
         public static Sprite[] LoadSprites(string atlasPath)
         {
-            Sprite[] sprites = Resources.LoadAll<Sprite>(atlasPath);
-            return sprites;
+            return Resources.LoadAll<Sprite>(atlasPath);
         }
 
         public static Sprite GetSprite(Sprite[] sprites, string name)
@@ -52,8 +51,7 @@ namespace GalneTor
 
         public static Texture2D[] LoadTextures(string atlasPath)
         {
-            Texture2D[] sprites = Resources.LoadAll(atlasPath, typeof(Texture2D)).Cast<Texture2D>().ToArray();
-            return sprites;
+            return Resources.LoadAll(atlasPath, typeof(Texture2D)).Cast<Texture2D>().ToArray();
         }
 
         public static Texture2D GetTexture(Texture2D[] textures, string name)

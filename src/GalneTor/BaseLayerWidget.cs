@@ -132,8 +132,7 @@ namespace GalneTor
             sidebarKit.ReloadSidebar(data, 
             (GameObject item, int index) =>
                 {
-                    bool ret = OnClickIconCallback(data, item, index);
-                    return ret;
+                    return OnClickIconCallback(data, item, index);
                 },
               () =>
               {

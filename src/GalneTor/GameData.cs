@@ -64,8 +64,7 @@ namespace GalneTor
 
         public string GetModuleName(string moduleName)
         {
-            var ret = frame.Name + frame.Version + "_" + moduleName;
-            return ret;
+            return frame.Name + frame.Version + "_" + moduleName;
         }
 
         public GameObject GetObject(string key)

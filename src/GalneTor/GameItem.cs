@@ -31,24 +31,22 @@ namespace GalneTor
             defaultShow = show;
         }
 
-        public string GetImage(int index = -1)
+        public string GetImage(int index = INDEX_UNSET)
         {
             if (index == GameItem.INDEX_UNSET)
             {
                 index = this.index;
             }
-            string text = string.Format(this.imgFormat, index);
-            return text;
+            return string.Format(this.imgFormat, index);
         }
 
-        public string GetIcon(int index = -1)
+        public string GetIcon(int index = INDEX_UNSET)
         {
             if (index == GameItem.INDEX_UNSET)
             {
                 index = this.index;
             }
-            string text = string.Format(this.iconFormat, index);
-            return text;
+            return string.Format(this.iconFormat, index);
         }
 
         public void Setup(int index)

@@ -82,8 +82,7 @@ namespace GalneTor
 
         Transform GetDebugLayer()
         {
-            Transform di = transform.Find(NAMEDEBUG);
-            return di;
+            return transform.Find(NAMEDEBUG);
         }
     }
 }

@@ -642,7 +642,7 @@ namespace GalneTor
 
         public void GotoMap()
         {
-            var loading = Loading.Create("SceneMap");
+            Loading.Create("SceneMap");
         }
 
         void OnShop()

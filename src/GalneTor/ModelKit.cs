@@ -245,8 +245,7 @@ namespace GalneTor
             {
                 get
                 {
-                    string str = name.Trim().Replace(' ', '_');
-                    return str;
+                    return name.Trim().Replace(' ', '_');
                 }
             }
         }

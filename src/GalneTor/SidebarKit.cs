@@ -139,7 +139,7 @@ namespace GalneTor
                 Transform item = null;
                 if (null != sprite)
                 {
-                    item = (Transform)Instantiate(data.template);
+                    item = Instantiate(data.template);
                     item.name = "Item_" + index;
                     Image icon = item.Find(data.iconName).GetComponent<Image>();
                     icon.sprite = sprite;
@@ -160,13 +160,13 @@ namespace GalneTor
                     else if (data.maxIconWidth > 0)
                     {
                         RectTransform rectIcon = icon.GetComponent<RectTransform>();
-                        float temp = (float)data.maxIconWidth / (float)rectIcon.sizeDelta.x;
+                        float temp = (float)data.maxIconWidth / rectIcon.sizeDelta.x;
                         rectIcon.sizeDelta = new Vector2(data.maxIconWidth, rectIcon.sizeDelta.y * temp);
                     }
                     else if (data.maxIconHeight > 0)
                     {
                         RectTransform rectIcon = icon.GetComponent<RectTransform>();
-                        float temp = (float)data.maxIconHeight / (float)rectIcon.sizeDelta.y;
+                        float temp = (float)data.maxIconHeight / rectIcon.sizeDelta.y;
                         rectIcon.sizeDelta = new Vector2(rectIcon.sizeDelta.x * temp, data.maxIconHeight);
                     }
                     if (null != selectIcon)
@@ -373,8 +373,8 @@ namespace GalneTor
                 float threshold = 20f;
                 if (GameKit.isEdior) threshold = 10f;
 
-                Vector2 angle = eventData.position - eventData.pressPosition;
-                if (Vector2.Distance(Vector2.zero, angle) < threshold)
+                Vector2 dragOffset = eventData.position - eventData.pressPosition;
+                if (Vector2.Distance(Vector2.zero, dragOffset) < threshold)
                 {
                     click = true;
                 }
@@ -383,12 +383,12 @@ namespace GalneTor
                 {
                     if (isVertical)
                     {
-                        if (Mathf.Abs(angle.x) < (threshold * 2.5f))
+                        if (Mathf.Abs(dragOffset.x) < (threshold * 2.5f))
                         {
                             click = true;
                         }
                     }
-                    else if (Mathf.Abs(angle.y) < (threshold * 2.5f))
+                    else if (Mathf.Abs(dragOffset.y) < (threshold * 2.5f))
                     {
                         click = true;
                     }
