@@ -223,7 +223,7 @@ public abstract class BaseStoryView : BaseView
     }
 
     protected virtual IEnumerator OnFinishAnimFirst() {
-        Debug.Log("ON FINISH: " + (EStoryStep)(nextStep - 1));
+        Debug.Log("ON FINISH: " + (nextStep - 1));
         yield return new WaitForSeconds(0f);
         StartAnimSecond();
     }
@@ -243,7 +243,7 @@ public abstract class BaseStoryView : BaseView
     }
 
     protected virtual IEnumerator OnFinishAnimSecond() {
-        Debug.Log("ON FINISH: " + (EStoryStep)(nextStep - 1));
+        Debug.Log("ON FINISH: " + (nextStep - 1));
         yield return new WaitForSeconds(0f);
         StartAnimThird();
     }
@@ -263,7 +263,7 @@ public abstract class BaseStoryView : BaseView
     }
 
     protected virtual IEnumerator OnFinishAnimThird() {
-        Debug.Log("ON FINISH: " + (EStoryStep)(nextStep - 1));
+        Debug.Log("ON FINISH: " + (nextStep - 1));
         yield return new WaitForSeconds(0f);
         StartAnimFourth();
     }
@@ -284,7 +284,7 @@ public abstract class BaseStoryView : BaseView
     }
 
     protected virtual IEnumerator OnFinishAnimFourth() {
-        Debug.Log("ON FINISH: " + (EStoryStep)(nextStep - 1));
+        Debug.Log("ON FINISH: " + (nextStep - 1));
         yield return new WaitForSeconds(0f);
         StartAnimLast();
     }
@@ -304,7 +304,7 @@ public abstract class BaseStoryView : BaseView
     }
 
     protected virtual IEnumerator OnFinishAnimLast() {
-        Debug.Log("ON FINISH: " + (EStoryStep)(nextStep - 1));
+        Debug.Log("ON FINISH: " + (nextStep - 1));
         yield return new WaitForSeconds(0f);
         FinishStory();
     }

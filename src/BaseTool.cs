@@ -159,8 +159,8 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
 		
 		if( (lockType == LockType.Iap ? iapUnlockSprite : adUnlockSprite) != null && m_lockImg == null )
 		{
-			GameObject trapLockImg = new GameObject ("lockImg");
-			m_lockImg = trapLockImg.AddComponent<Image> ();
+			GameObject lockImgObject = new GameObject ("lockImg");
+			m_lockImg = lockImgObject.AddComponent<Image> ();
             m_lockImg.raycastTarget = false;
 			m_lockImg.sprite = lockType == LockType.Iap ? iapUnlockSprite : adUnlockSprite;
             if ( !string.IsNullOrEmpty(groupId) )
@@ -316,7 +316,7 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler, IDragHandler, IEndD
 
 	protected virtual bool DragValidCheck(PointerEventData eventData)
 	{
-		float angle = -Mathf.Atan2((eventData.pressPosition.y-eventData.position.y), (eventData.pressPosition.x-eventData.position.x)) * 180/Mathf.PI;//触控拖着的力方向
+		float angle = -Mathf.Atan2((eventData.pressPosition.y-eventData.position.y), (eventData.pressPosition.x-eventData.position.x)) * Mathf.Rad2Deg;//触控拖着的力方向
 		if( eventData.delta.y > 0 && angle > 30f && angle < 150 )
 			return true;
 

@@ -109,7 +109,7 @@ public class ConfirmPopUpController : MonoBehaviour
         RectTransform prefab = Resources.Load<RectTransform>("ConfirmPopUp");
         if (prefab)
         {
-            RectTransform alert = GameObject.Instantiate(prefab) as RectTransform;
+            RectTransform alert = GameObject.Instantiate(prefab);
             var Canvas = GameObject.FindGameObjectWithTag("Canvas");
             alert.SetParent(Canvas.transform);
             alert.localScale = Vector3.one;

@@ -60,7 +60,7 @@ public class GameTipPopUpController : MonoBehaviour
         RectTransform prefab = Resources.Load<RectTransform>("GameTipAlertPop");
         if (prefab)
         {
-            RectTransform alert = GameObject.Instantiate(prefab) as RectTransform;
+            RectTransform alert = GameObject.Instantiate(prefab);
             var Canvas = GameObject.FindGameObjectWithTag("Canvas");
             alert.SetParent(Canvas.transform);
             alert.localScale = Vector3.one;

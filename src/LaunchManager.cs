@@ -71,7 +71,7 @@ public class LaunchManager : MonoBehaviour {
 		}
 
 		// 设置声音的开关，声音大小，背景大小
-		AudioListener.volume = (float)PlayerPrefs.GetInt("audio", 1);
+		AudioListener.volume = PlayerPrefs.GetInt("audio", 1);
 		AudioManager.Instance.bgMusicVolume = bgVolume;
 
 		if (!UnlockManager.instance.GetUnlockAllContent()) {

@@ -88,12 +88,12 @@ public class TalkUIController : MonoBehaviour
                 leftIcon.anchoredPosition = new Vector2(-480f, leftIcon.anchoredPosition.y);
             }
         }
-        Image component = leftBg.GetChild(0).GetComponent<Image>();
+        Image infoImage = leftBg.GetChild(0).GetComponent<Image>();
         if (m_currPersion != Person.Left)
         {
             AudioManager.Instance.PlaySoundEffect("UI/pop_up_open", 1f, 0f);
         }
-        StartCoroutine(LoadSpriteAndReplace(infoUrl, component, delegate(Texture2D obj)
+        StartCoroutine(LoadSpriteAndReplace(infoUrl, infoImage, delegate(Texture2D obj)
         {
             leftBg.DOKill();
             leftBg.DOScale(1f, 0.5f).SetEase(Ease.OutBack);
@@ -137,12 +137,12 @@ public class TalkUIController : MonoBehaviour
                 rightIcon.anchoredPosition = new Vector2(480f, rightIcon.anchoredPosition.y);
             }
         }
-        Image component = rightBg.GetChild(0).GetComponent<Image>();
+        Image infoImage = rightBg.GetChild(0).GetComponent<Image>();
         if (m_currPersion != Person.Right)
         {
             AudioManager.Instance.PlaySoundEffect("UI/pop_up_open", 1f, 0f);
         }
-        StartCoroutine(LoadSpriteAndReplace(infoUrl, component, delegate(Texture2D obj)
+        StartCoroutine(LoadSpriteAndReplace(infoUrl, infoImage, delegate(Texture2D obj)
         {
             rightBg.DOKill();
             rightBg.DOScale(new Vector3(-1f, 1f, 1f), 0.5f).SetEase(Ease.OutBack);
@@ -239,9 +239,9 @@ public class TalkUIController : MonoBehaviour
         yield return www;
         if (www.isDone)
         {
-            if ((bool)sr)
+            if (sr)
             {
-                if ((bool)sr.sprite && !sr.sprite.packed && (bool)sr.sprite.texture)
+                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
                 {
                     UnityEngine.Object.DestroyImmediate(sr.sprite.texture, false);
                     UnityEngine.Object.DestroyImmediate(sr.sprite, false);
@@ -255,7 +255,7 @@ public class TalkUIController : MonoBehaviour
             {
                 Texture2D textureNonReadable = www.textureNonReadable;
                 textureNonReadable.wrapMode = TextureWrapMode.Clamp;
-                if ((bool)sr)
+                if (sr)
                 {
                     sr.sprite = Sprite.Create(textureNonReadable, new Rect(0f, 0f, textureNonReadable.width, textureNonReadable.height), Vector2.one * 0.5f);
                     sr.SetNativeSize();
