@@ -87,11 +87,11 @@ public class JuicePopupController : BasePopUp
         seq.OnComplete(() =>
         {
             // 把杯子里倒出果汁
-            var t1 = tool.GetComponent<JuiceBottle>();
+            var juiceBottle = tool.GetComponent<JuiceBottle>();
             var item = itemSelecteds[count];
             item.gameObject.SetActive(true);
-            item.color = t1.color;
-            item.bottle = t1.bottle;
+            item.color = juiceBottle.color;
+            item.bottle = juiceBottle.bottle;
             count++;
 
             // 杯子有弹动效果
@@ -104,7 +104,7 @@ public class JuicePopupController : BasePopUp
             });
 
             // 大杯子冒泡泡
-            t1.OnShowParticleWater(() =>
+            juiceBottle.OnShowParticleWater(() =>
             {
                 tool.drager.OnTweenOverAction -= BottleToolBack;
                 tool.drager.OnTweenOverAction += BottleToolBack;

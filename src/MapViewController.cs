@@ -43,8 +43,8 @@ public class MapViewController : MonoBehaviour
             lv.localScale = Vector3.zero;
             if (i >= unlocklv)
             {
-                Transform colorIdx = lv.GetChild(0);
-                colorIdx.GetComponent<SpriteRenderer>().color = new Color(57f/255f, 88f/255f, 148f/255f);
+                Transform number = lv.GetChild(0);
+                number.GetComponent<SpriteRenderer>().color = new Color(57f/255f, 88f/255f, 148f/255f);
                 lv.GetComponent<SpriteRenderer>().sprite = mapStatusGray;
                 lv.GetComponent<Collider2D>().enabled = false;
             }

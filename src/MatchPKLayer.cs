@@ -171,18 +171,18 @@ public class MatchPKLayer : MonoBehaviour
         }
         else if (playIndex == 2)
         {
-            int countAbove50 = 0;
+            int countAtMost50 = 0;
             foreach (MatchPKItem item in listPKItem)
             {
                 if (item.Percent <= 50)
                 {
-                    countAbove50 += 1;
+                    countAtMost50 += 1;
                 }
             }
 
             int result = 0;
 
-            if (countAbove50 < 2)
+            if (countAtMost50 < 2)
             {
                 result = Random.Range(30, 70);
                 if (result == 50)
@@ -224,10 +224,10 @@ public class MatchPKLayer : MonoBehaviour
             }
         }
 
-        MatchPKItem item2 = listPKItem[listPKItem.Count - 1];
-        if (item2.Percent > 50)
+        MatchPKItem lastPKItem = listPKItem[listPKItem.Count - 1];
+        if (lastPKItem.Percent > 50)
         {
-            Vector3 pos = item2.IsLeft ? itemLeft.transform.position : itemRight.transform.position;
+            Vector3 pos = lastPKItem.IsLeft ? itemLeft.transform.position : itemRight.transform.position;
             GamePageManager.PlayParticle(EGameParticle.QUANPINGSMALL, pos);
         }
     }

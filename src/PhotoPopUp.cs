@@ -150,13 +150,13 @@ public class PhotoPopUp : MonoBehaviour {
     private string SaveToLocal() {
         if (null != m_bytes && m_bytes.Length > 0) {
             if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor) {
-                string ext = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.jpg";
-                File.WriteAllBytes(ext, m_bytes);
-                return ext;
+                string path = Application.dataPath.Substring(0, Application.dataPath.Length - 6) + "/screenshot.jpg";
+                File.WriteAllBytes(path, m_bytes);
+                return path;
             } else {
-                string ext = Application.persistentDataPath + "/screenshot.jpg";
-                File.WriteAllBytes(ext, m_bytes);
-                return ext;
+                string path = Application.persistentDataPath + "/screenshot.jpg";
+                File.WriteAllBytes(path, m_bytes);
+                return path;
             }
         }
 

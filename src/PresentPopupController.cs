@@ -64,18 +64,18 @@ public class PresentPopupController : BasePopUp {
 
         reward.rectTransform.anchoredPosition = img.rectTransform.anchoredPosition;
 
-        int r = UnityEngine.Random.Range(0, awardsFormat.Length);
-        if(r == awardsFormat.Length) {
-            r = awardsFormat.Length - 1;
+        int formatIndex = UnityEngine.Random.Range(0, awardsFormat.Length);
+        if(formatIndex == awardsFormat.Length) {
+            formatIndex = awardsFormat.Length - 1;
         }
-        string fileFormat = awardsFormat[r];
+        string fileFormat = awardsFormat[formatIndex];
 
-        int r2 = UnityEngine.Random.Range(1, 7); // 1 - 6
-        if(r2 > 6) {
-            r2 = 6;
+        int iconNumber = UnityEngine.Random.Range(1, 7); // 1 - 6
+        if(iconNumber > 6) {
+            iconNumber = 6;
         }
 
-        string file = string.Format(fileFormat, r2);
+        string file = string.Format(fileFormat, iconNumber);
 
         StartCoroutine(LoadSpriteAndReplace(file, reward, obj => {
             reward.SetNativeSize();
